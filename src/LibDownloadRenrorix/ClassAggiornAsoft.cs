@@ -1,0 +1,584 @@
+namespace LibDownloadRenrorix
+{
+	using LibPaths;
+	using Safe;
+	using SPB;
+	using System;
+	using System.Collections.Generic;
+	using System.Diagnostics;
+	using System.IO;
+	using System.Windows.Forms;
+	using Microsoft.VisualBasic;
+	using Microsoft.VisualBasic.CompilerServices;
+	using FileSystem = Microsoft.VisualBasic.FileIO.FileSystem;
+
+	public class ClassAggiornAsoft
+	{
+		public class classDataFileManifest
+		{
+			public string nomefile;
+
+			public string data;
+
+			public string ora;
+
+			public string lenghtBytes;
+
+			public string fileProductVersion;
+
+			public string fileNameVersion;
+
+			public classDataFileManifest()
+			{
+				nomefile = "";
+				data = "";
+				ora = "";
+				lenghtBytes = "";
+				fileProductVersion = "";
+				fileNameVersion = "";
+			}
+		}
+
+		public List<classDataFileManifest> ListaFileSourceManifestRenrorix;
+
+		public List<classDataFileManifest> ListaFileSourceManifestFtdi;
+
+		public List<classDataFileManifest> GetFileListSourceFromManifestRenrorix(ref string ServerSoftwareVersion, TextBox log)
+		{
+			string text = "";
+			string text2;
+			int num;
+			StreamReader streamReader;
+			string[] array;
+			classDataFileManifest item;
+			List<classDataFileManifest> result;
+			try
+			{
+				text2 = "";
+				num = 0;
+				text = ClassManifest.GetPathManifest(ClassManifest.enumTipo.Renrorix);
+				Textbox.AppendText("Load file: " + text + "\r\n", log);
+				ListaFileSourceManifestRenrorix = new List<classDataFileManifest>();
+				streamReader = new StreamReader(text);
+				try
+				{
+					while (!streamReader.EndOfStream)
+					{
+						text2 = streamReader.ReadLine();
+						if ((text2 != null) && (Operators.CompareString(text2, "", false) != 0) && (text2.IndexOf(Conversions.ToChar(";")) >= 0))
+						{
+							array = text2.Split(new char[] { ';' });
+							if ((array != null) && (array.Length >= 4))
+							{
+								item = new classDataFileManifest();
+								item.nomefile = array[0];
+								if (array[1].IndexOf(Conversions.ToChar("_")) >= 0)
+								{
+									item.data = array[1].Split(new char[] { '_' })[0];
+									item.ora = array[1].Split(new char[] { '_' })[1];
+								}
+								item.lenghtBytes = array[2];
+								item.fileProductVersion = array[3];
+								if (EscludeFileSpeciali(item.nomefile, log))
+								{
+									num = checked(num + 1);
+									Textbox.AppendText("GetFileListSourceFromManifestRenrorix: " + Conversions.ToString(num) + ") : " + item.nomefile + " " + item.fileProductVersion + "\r\n", log);
+									ListaFileSourceManifestRenrorix.Add(item);
+									if (item.nomefile.ToLower().IndexOf("Renrorix".ToLower() + ".exe") >= 0)
+									{
+										ServerSoftwareVersion = item.fileProductVersion;
+									}
+								}
+							}
+						}
+					}
+				}
+				finally
+				{
+					if (streamReader != null)
+					{
+						((IDisposable)streamReader).Dispose();
+					}
+				}
+				Textbox.AppendText("n° files in manifest: " + FileSystem.GetName(text) + " " + Conversions.ToString(ListaFileSourceManifestRenrorix.Count) + "\r\n", log);
+				result = ListaFileSourceManifestRenrorix;
+			}
+			catch (Exception ex)
+			{
+				ProjectData.SetProjectError(ex);
+				Exception ex2 = ex;
+				Textbox.AppendText("GetFileListSource: " + FileSystem.GetName(text) + " " + ex2.Message + "\r\n", log);
+				result = null;
+				ProjectData.ClearProjectError();
+			}
+			return result;
+		}
+
+		private string NomeFileToVer(string nomefile)
+		{
+			int num;
+			string text;
+			string result;
+			try
+			{
+				num = -1;
+				text = Path.GetFileNameWithoutExtension(nomefile);
+				num = text.IndexOf("_v");
+				if (num >= 0)
+				{
+					result = text.Substring(checked(num + 2));
+					return result;
+				}
+				result = "";
+			}
+			catch (Exception ex)
+			{
+				ProjectData.SetProjectError(ex);
+				Exception ex2 = ex;
+				result = "";
+				ProjectData.ClearProjectError();
+			}
+			return result;
+		}
+
+		public List<classDataFileManifest> GetFileListSourceFromManifestFtdi(TextBox log)
+		{
+			string text = "";
+			string text2;
+			int num;
+			StreamReader streamReader;
+			string[] array;
+			classDataFileManifest item;
+			List<classDataFileManifest> result;
+			try
+			{
+				text2 = "";
+				num = 0;
+				text = ClassManifest.GetPathManifest(ClassManifest.enumTipo.Ftdi);
+				Textbox.AppendText("Load file: " + text + "\r\n", log);
+				ListaFileSourceManifestFtdi = new List<classDataFileManifest>();
+				streamReader = new StreamReader(text);
+				try
+				{
+					while (!streamReader.EndOfStream)
+					{
+						text2 = streamReader.ReadLine();
+						if ((text2 != null) && (Operators.CompareString(text2, "", false) != 0) && (text2.IndexOf(Conversions.ToChar(";")) >= 0))
+						{
+							array = text2.Split(new char[] { ';' });
+							if ((array != null) && (array.Length >= 4))
+							{
+								item = new classDataFileManifest();
+								item.nomefile = array[0];
+								if (array[1].IndexOf(Conversions.ToChar("_")) >= 0)
+								{
+									item.data = array[1].Split(new char[] { '_' })[0];
+									item.ora = array[1].Split(new char[] { '_' })[1];
+								}
+								item.lenghtBytes = array[2];
+								item.fileProductVersion = array[3];
+								item.fileNameVersion = NomeFileToVer(array[0]);
+								num = checked(num + 1);
+								Textbox.AppendText(Conversions.ToString(num) + ") : " + item.nomefile + " " + item.fileProductVersion + "\r\n", log);
+								ListaFileSourceManifestFtdi.Add(item);
+							}
+						}
+					}
+				}
+				finally
+				{
+					if (streamReader != null)
+					{
+						((IDisposable)streamReader).Dispose();
+					}
+				}
+				Textbox.AppendText("n° files in manifest: " + FileSystem.GetName(text) + " " + Conversions.ToString(ListaFileSourceManifestFtdi.Count) + "\r\n", log);
+				result = ListaFileSourceManifestFtdi;
+			}
+			catch (Exception ex)
+			{
+				ProjectData.SetProjectError(ex);
+				Exception ex2 = ex;
+				Textbox.AppendText("GetFileListSource: " + FileSystem.GetName(text) + " " + ex2.Message + "\r\n", log);
+				result = null;
+				ProjectData.ClearProjectError();
+			}
+			return result;
+		}
+
+		public bool CopyFilesFromListManifest(TextBox log, SmoothProgressBar progbar, System.Windows.Forms.Control stato)
+		{
+			string text = "";
+			string text2 = "";
+			int num;
+			double num2;
+			int num3;
+			int num4;
+			bool result;
+			try
+			{
+				num = 0;
+				num2 = 0.0;
+				Safe.Control.Text("Copying..\r\n", stato);
+				progbar.Value = 0;
+				progbar.Maximum = ListaFileSourceManifestRenrorix.Count;
+				progbar.Step = 1;
+				Safe.Control.Visible(true, progbar);
+				Textbox.AppendText("Date: " + DateAndTime.Now.ToString() + "\r\n", log);
+				if (ListaFileSourceManifestRenrorix != null)
+				{
+					if (ListaFileSourceManifestRenrorix.Count > 0)
+					{
+						Textbox.AppendText("Destination path: " + ClassPATH.GetLastPathRenrorix() + "\r\n", log);
+					}
+					num3 = checked(ListaFileSourceManifestRenrorix.Count - 1);
+					num4 = 0;
+					while (num4 <= num3)
+					{
+						num = checked(num + 1);
+						if (ListaFileSourceManifestRenrorix.Count != 0)
+						{
+							num2 = (double)checked(100 * num) / (double)ListaFileSourceManifestRenrorix.Count;
+						}
+						text = FileSystem.GetName(ListaFileSourceManifestRenrorix[num4].nomefile);
+						text2 = FileSystem.CombinePath(ClassPATH.GetLastPathRenrorix(), text);
+						text = FileSystem.CombinePath(ClassPATH.GetPathDownload(), text);
+						Safe.Control.Text(Strings.Format(num2, "0.0") + "% (" + Conversions.ToString(num) + "/" + Conversions.ToString(ListaFileSourceManifestRenrorix.Count) + ")  coping ... " + text, stato);
+						Textbox.AppendText("Copy : (" + Strings.Format(num2, "0.0") + "% : " + Conversions.ToString(num) + "/" + Conversions.ToString(ListaFileSourceManifestRenrorix.Count) + ") " + text + " \"" + FileSystem.GetFileInfo(ListaFileSourceManifestRenrorix[num4].nomefile).LastWriteTime.ToString() + "\" ... ", log);
+						FileSystem.CopyFile(text, text2, true);
+						Textbox.AppendText("ok \r\n", log);
+						progbar.PerformStep();
+						checked
+						{
+							num4++;
+						}
+					}
+					Safe.Control.Text("Copied " + Conversions.ToString(ListaFileSourceManifestRenrorix.Count) + " files.", stato);
+				}
+				result = true;
+			}
+			catch (Exception ex)
+			{
+				ProjectData.SetProjectError(ex);
+				Exception ex2 = ex;
+				string str = "Source: " + text + "\r\nDest. : " + text2 + "\r\n" + ex2.Message;
+				Textbox.AppendText(str + "\r\n", log);
+				MessageBox.Show(str, "CopyFilesFromListManifest", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+				result = false;
+				ProjectData.ClearProjectError();
+			}
+			return result;
+		}
+
+		public bool CreaListaFileDaAggiornareFtdi(TextBox log)
+		{
+			string text;
+			string text2;
+			bool result;
+			string text3;
+			string text4;
+			List<classDataFileManifest> list;
+			int num;
+			int num2;
+			int num3;
+			bool result2;
+			try
+			{
+				text = "";
+				text2 = "";
+				result = false;
+				text3 = "";
+				text4 = "";
+				list = new List<classDataFileManifest>();
+				num = 0;
+				if (ListaFileSourceManifestFtdi != null)
+				{
+					num2 = checked(ListaFileSourceManifestFtdi.Count - 1);
+					for (num3 = 0; num3 <= num2; num3 = checked(num3 + 1))
+					{
+						Textbox.AppendText("Create file list to upload ...\r\n", log);
+						text = FileSystem.GetName(ListaFileSourceManifestFtdi[num3].nomefile);
+						text2 = FileSystem.CombinePath(ClassPATH.GetPathDownload(), "FTDI");
+						text2 = FileSystem.CombinePath(text2, text);
+						text3 = NomeFileToVer(text);
+						text4 = NomeFileToVer(text2);
+						if (FileSystem.FileExists(text2))
+						{
+							if (Operators.CompareString(text3.ToUpper(), text4.ToUpper(), false) != 0)
+							{
+								num = checked(num + 1);
+								list.Add(ListaFileSourceManifestFtdi[num3]);
+								Textbox.AppendText("(" + Conversions.ToString(num) + ")" + ListaFileSourceManifestFtdi[num3].nomefile + " " + ListaFileSourceManifestFtdi[num3].fileNameVersion + ". ver. file manifest=" + text3 + " <> ver. file dest. =" + text4 + "\r\n", log);
+							}
+							else
+							{
+								Textbox.AppendText("  FTDi file with version =, then esclude " + ListaFileSourceManifestFtdi[num3].nomefile + " " + ListaFileSourceManifestFtdi[num3].fileProductVersion + ". ver. file manifest=" + text3 + " = ver. file dest. =" + text4 + "\r\n", log);
+							}
+						}
+						else
+						{
+							num = checked(num + 1);
+							list.Add(ListaFileSourceManifestFtdi[num3]);
+							Textbox.AppendText("(" + Conversions.ToString(num) + ")" + ListaFileSourceManifestFtdi[num3].nomefile + " " + ListaFileSourceManifestFtdi[num3].fileProductVersion + ". File not exist.\r\n", log);
+						}
+					}
+					ListaFileSourceManifestFtdi = list;
+					if (list.Count > 0)
+					{
+						result = true;
+						Textbox.AppendText("n° files to upload=" + Conversions.ToString(list.Count) + "\r\n", log);
+					}
+					else
+					{
+						result = false;
+						Textbox.AppendText("No files to upldoad!\r\n", log);
+					}
+					result2 = result;
+					return result2;
+				}
+				result2 = true;
+			}
+			catch (Exception ex)
+			{
+				ProjectData.SetProjectError(ex);
+				Exception ex2 = ex;
+				MessageBox.Show(ex2.Message, "CreaListaFileDaAggiornareFtdi", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+				result2 = false;
+				ProjectData.ClearProjectError();
+			}
+			return result2;
+		}
+
+		public bool CreaListaFileDaAggiornareRenrorix(TextBox log)
+		{
+			string text;
+			string text2;
+			bool result;
+			string text3;
+			string text4;
+			List<classDataFileManifest> list;
+			int num;
+			int num2;
+			int num3;
+			bool result2;
+			try
+			{
+				text = "";
+				text2 = "";
+				result = false;
+				text3 = "";
+				text4 = "";
+				list = new List<classDataFileManifest>();
+				num = 0;
+				if (ListaFileSourceManifestRenrorix != null)
+				{
+					num2 = checked(ListaFileSourceManifestRenrorix.Count - 1);
+					for (num3 = 0; num3 <= num2; num3 = checked(num3 + 1))
+					{
+						Textbox.AppendText("Create file list to upload ...\r\n", log);
+						text = FileSystem.GetName(ListaFileSourceManifestRenrorix[num3].nomefile);
+						if (EscludeFileSpeciali("CreaListaFileDaAggiornareRenrorix: " + text, log))
+						{
+							text2 = FileSystem.CombinePath(ClassPATH.GetLastPathRenrorix(), text);
+							FileSystem.GetFileInfo(ListaFileSourceManifestRenrorix[num3].nomefile).LastWriteTimeUtc.ToString();
+							FileSystem.GetFileInfo(text2).LastWriteTimeUtc.ToString();
+							text3 = ListaFileSourceManifestRenrorix[num3].fileProductVersion;
+							text4 = "";
+							if (FileSystem.FileExists(text2))
+							{
+								text4 = FileVersionInfo.GetVersionInfo(text2).ProductVersion;
+								if (ConfrontaProductVersion(text3, text4))
+								{
+									num = checked(num + 1);
+									list.Add(ListaFileSourceManifestRenrorix[num3]);
+									Textbox.AppendText("(" + Conversions.ToString(num) + ")" + ListaFileSourceManifestRenrorix[num3].nomefile + " " + ListaFileSourceManifestRenrorix[num3].fileProductVersion + ". ver. file manifest=" + text3 + " > ver. file dest. =" + text4 + "\r\n", log);
+								}
+								else
+								{
+									Textbox.AppendText(" don't up. file: " + ListaFileSourceManifestRenrorix[num3].nomefile + " " + ListaFileSourceManifestRenrorix[num3].fileProductVersion + ". ver. file manifest=" + text3 + " <= ver. file dest. =" + text4 + "\r\n", log);
+								}
+							}
+							else
+							{
+								num = checked(num + 1);
+								list.Add(ListaFileSourceManifestRenrorix[num3]);
+								Textbox.AppendText("(" + Conversions.ToString(num) + ")" + ListaFileSourceManifestRenrorix[num3].nomefile + " " + ListaFileSourceManifestRenrorix[num3].fileProductVersion + ". File not exist.\r\n", log);
+							}
+						}
+					}
+					ListaFileSourceManifestRenrorix = list;
+					if (list.Count > 0)
+					{
+						result = true;
+						Textbox.AppendText("n° files to upload=" + Conversions.ToString(list.Count) + "\r\n", log);
+					}
+					else
+					{
+						result = false;
+						Textbox.AppendText("No files to upldoad!\r\n", log);
+					}
+					result2 = result;
+					return result2;
+				}
+				result2 = true;
+			}
+			catch (Exception ex)
+			{
+				ProjectData.SetProjectError(ex);
+				Exception ex2 = ex;
+				MessageBox.Show(ex2.Message + "\r\n" + ex2.StackTrace, "CreaListaFileDaAggiornareRenrorix", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+				result2 = false;
+				ProjectData.ClearProjectError();
+			}
+			return result2;
+		}
+
+		public static bool ConfrontaProductVersion(string ProductVersionManifestFile, string ProductVersionDestFile)
+		{
+			bool result = default(bool);
+			try
+			{
+				List<int> arrayVersion = GetArrayVersion(ProductVersionManifestFile.Trim());
+				List<int> arrayVersion2 = GetArrayVersion(ProductVersionDestFile.Trim());
+
+				if ((arrayVersion.Count == 4) && (arrayVersion2.Count == 4))
+				{
+					if (arrayVersion[0] != arrayVersion2[0])
+					{
+						result = arrayVersion[0] > arrayVersion2[0];
+					}
+					else if (arrayVersion[1] != arrayVersion2[1])
+					{
+						result = arrayVersion[1] > arrayVersion2[1];
+					}
+					else if (arrayVersion[2] != arrayVersion2[2])
+					{
+						result = arrayVersion[2] > arrayVersion2[2];
+					}
+					else
+					{
+						result = arrayVersion[3] > arrayVersion2[3];
+					}
+				}
+				else
+				{
+					result = false;
+				}
+			}
+			catch (Exception ex)
+			{
+				ProjectData.SetProjectError(ex);
+				Exception ex2 = ex;
+				ProjectData.ClearProjectError();
+			}
+			return result;
+		}
+
+		public static List<int> GetArrayVersion(string ver)
+		{
+			int num;
+			List<int> list;
+			string[] array;
+			int num2;
+			int num3;
+			List<int> result = default(List<int>);
+			try
+			{
+				num = 0;
+				list = new List<int>();
+				if ((ver != null) && (ver.IndexOf(Conversions.ToChar(".")) >= 0))
+				{
+					array = ver.Split(new char[] { '.' });
+					if ((array != null) && (array.Length == 4))
+					{
+						num2 = checked(array.Length - 1);
+						num3 = 0;
+						while (num3 <= num2)
+						{
+							num = Conversions.ToInteger(array[num3]);
+							list.Add(num);
+							checked
+							{
+								num3++;
+							}
+						}
+					}
+				}
+				result = list;
+			}
+			catch (Exception ex)
+			{
+				ProjectData.SetProjectError(ex);
+				Exception ex2 = ex;
+				ProjectData.ClearProjectError();
+			}
+			return result;
+		}
+
+		public bool IsAlmenoUnFileDaAggiornare(TextBox txtLog, ref string ServerSoftwareVersion)
+		{
+			bool result = default(bool);
+			try
+			{
+				GetFileListSourceFromManifestRenrorix(ref ServerSoftwareVersion, txtLog);
+				GetFileListSourceFromManifestFtdi(txtLog);
+				result = CreaListaFileDaAggiornareRenrorix(txtLog) | CreaListaFileDaAggiornareFtdi(txtLog);
+			}
+			catch (Exception ex)
+			{
+				ProjectData.SetProjectError(ex);
+				Exception ex2 = ex;
+				ProjectData.ClearProjectError();
+			}
+			return result;
+		}
+
+		private bool EscludeFileSpeciali(string origine, TextBox log)
+		{
+			bool result;
+			try
+			{
+				if (origine.ToUpper().IndexOf("UpdateRenrorix.exe".ToUpper()) >= 0)
+				{
+					Textbox.AppendText("   Esclude file: " + "UpdateRenrorix.exe".ToUpper() + "\r\n", log);
+					result = false;
+					return result;
+				}
+				if (origine.ToUpper().IndexOf("LibDownloadRenrorix.dll".ToUpper()) >= 0)
+				{
+					Textbox.AppendText("   Esclude file: " + "LibDownloadRenrorix.dll".ToUpper() + "\r\n", log);
+					result = false;
+					return result;
+				}
+				if (origine.ToUpper().IndexOf("LibPaths.dll".ToUpper()) >= 0)
+				{
+					Textbox.AppendText("   Esclude file: " + "LibPaths.dll".ToUpper() + "\r\n", log);
+					result = false;
+					return result;
+				}
+				if (origine.ToUpper().IndexOf("SPB.dll".ToUpper()) >= 0)
+				{
+					Textbox.AppendText("   Esclude file: " + "SPB.dll".ToUpper() + "\r\n", log);
+					result = false;
+					return result;
+				}
+				if (origine.ToUpper().IndexOf("InfoRenrorix.txt".ToUpper()) >= 0)
+				{
+					Textbox.AppendText("   Esclude file: " + "InfoRenrorix.txt".ToUpper() + "\r\n", log);
+					result = false;
+					return result;
+				}
+				Textbox.AppendText("   Include file: " + "InfoRenrorix.txt".ToUpper() + "\r\n", log);
+				result = true;
+			}
+			catch (Exception ex)
+			{
+				ProjectData.SetProjectError(ex);
+				Exception ex2 = ex;
+				result = false;
+				ProjectData.ClearProjectError();
+			}
+			return result;
+		}
+	}
+}
