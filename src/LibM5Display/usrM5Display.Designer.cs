@@ -7,7 +7,6 @@ using System.Runtime.InteropServices;
 using System.Threading;
 using System.Windows.Forms;
 using LibConnectionType;
-using LibMiBxDr1Rec;
 using Microsoft.VisualBasic;
 using Microsoft.VisualBasic.CompilerServices;
 

@@ -439,7 +439,7 @@ public partial class usrM5Display : System.Windows.Forms.UserControl
 			// USB connections get their own timeout, and every other type gets the general
 			// default. If connType is null or reading it fails, the error is reported and 0 is
 			// returned.
-			if (connType.TipoCon == LibConnectionType.ClassConnection.enumConnType.PC_USB)
+			if (connType.TipoCon == LibConnectionType.ClassConnection.enumTipoConn.USB)
 			{
 				tempUDPsockeTimeoutDEFAULT = _UDPsockeTimeoutUSB;
 			}

@@ -1,0 +1,50 @@
+using System;
+using System.Drawing;
+using System.Windows.Forms;
+
+namespace LibClassSafe
+{
+    /// <summary>
+    /// Thread-safe setters for controls: the work runs on the control's own thread.
+    /// </summary>
+    public class classSafe
+    {
+        /// <summary>
+        /// Runs the action on the thread that owns the control; a null control, or one whose window is
+        /// gone, is skipped.
+        /// </summary>
+        public static void Esegui(Control ctrl, Action action)
+        {
+            if (ctrl == null)
+                return;
+            try
+            {
+                if (ctrl.InvokeRequired)
+                {
+                    if (!ctrl.IsDisposed && ctrl.IsHandleCreated)
+                        ctrl.Invoke(action);
+                }
+                else
+                    action();
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        public static void ControlText(string value, Control ctrl)
+        {
+            Esegui(ctrl, () => ctrl.Text = value);
+        }
+
+        public static void Image(Image value, PictureBox ctrl)
+        {
+            Esegui(ctrl, () => ctrl.Image = value);
+        }
+
+        public static void ChekboxCheked(bool value, CheckBox ctrl)
+        {
+            Esegui(ctrl, () => ctrl.Checked = value);
+        }
+    }
+}

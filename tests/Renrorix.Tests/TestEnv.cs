@@ -1,0 +1,24 @@
+using System;
+using System.IO;
+
+namespace Renrorix.Tests
+{
+    /// <summary>
+    /// Points the program's app-data folder at a folder of this test run, so that tests never touch
+    /// the user's own settings.
+    /// </summary>
+    public static class TestEnv
+    {
+        public static readonly string AppData = Path.Combine(Path.GetTempPath(), "renrorix-tests-" + Guid.NewGuid().ToString("N"));
+
+        static TestEnv()
+        {
+            Directory.CreateDirectory(AppData);
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", AppData);
+        }
+
+        public static void Init()
+        {
+        }
+    }
+}
