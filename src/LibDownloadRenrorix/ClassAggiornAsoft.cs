@@ -78,13 +78,13 @@ namespace LibDownloadRenrorix
 									item.ora = array[1].Split(new char[] { '_' })[1];
 								}
 								item.lenghtBytes = array[2];
-								item.fileProductVersion = array[3];
+								item.fileProductVersion = array[3].Trim();
 								if (EscludeFileSpeciali(item.nomefile, log))
 								{
 									num = checked(num + 1);
 									Textbox.AppendText("GetFileListSourceFromManifestRenrorix: " + Conversions.ToString(num) + ") : " + item.nomefile + " " + item.fileProductVersion + "\r\n", log);
 									ListaFileSourceManifestRenrorix.Add(item);
-									if (item.nomefile.ToLower().IndexOf("Renrorix".ToLower() + ".exe") >= 0)
+									if (item.nomefile.ToLower().EndsWith("Renrorix".ToLower() + ".exe"))
 									{
 										ServerSoftwareVersion = item.fileProductVersion;
 									}
@@ -176,7 +176,7 @@ namespace LibDownloadRenrorix
 									item.ora = array[1].Split(new char[] { '_' })[1];
 								}
 								item.lenghtBytes = array[2];
-								item.fileProductVersion = array[3];
+								item.fileProductVersion = array[3].Trim();
 								item.fileNameVersion = NomeFileToVer(array[0]);
 								num = checked(num + 1);
 								Textbox.AppendText(Conversions.ToString(num) + ") : " + item.nomefile + " " + item.fileProductVersion + "\r\n", log);
@@ -244,7 +244,7 @@ namespace LibDownloadRenrorix
 						text2 = FileSystem.CombinePath(ClassPATH.GetLastPathRenrorix(), text);
 						text = FileSystem.CombinePath(ClassPATH.GetPathDownload(), text);
 						Safe.Control.Text(Strings.Format(num2, "0.0") + "% (" + Conversions.ToString(num) + "/" + Conversions.ToString(ListaFileSourceManifestRenrorix.Count) + ")  coping ... " + text, stato);
-						Textbox.AppendText("Copy : (" + Strings.Format(num2, "0.0") + "% : " + Conversions.ToString(num) + "/" + Conversions.ToString(ListaFileSourceManifestRenrorix.Count) + ") " + text + " \"" + FileSystem.GetFileInfo(ListaFileSourceManifestRenrorix[num4].nomefile).LastWriteTime.ToString() + "\" ... ", log);
+						Textbox.AppendText("Copy : (" + Strings.Format(num2, "0.0") + "% : " + Conversions.ToString(num) + "/" + Conversions.ToString(ListaFileSourceManifestRenrorix.Count) + ") " + text + " \"" + FileSystem.GetFileInfo(text).LastWriteTime.ToString() + "\" ... ", log);
 						FileSystem.CopyFile(text, text2, true);
 						Textbox.AppendText("ok \r\n", log);
 						progbar.PerformStep();
@@ -568,7 +568,7 @@ namespace LibDownloadRenrorix
 					result = false;
 					return result;
 				}
-				Textbox.AppendText("   Include file: " + "InfoRenrorix.txt".ToUpper() + "\r\n", log);
+				Textbox.AppendText("   Include file: " + origine.ToUpper() + "\r\n", log);
 				result = true;
 			}
 			catch (Exception ex)

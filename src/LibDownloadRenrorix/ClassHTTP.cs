@@ -40,11 +40,17 @@ namespace LibDownloadRenrorix
 				}
 			}
 
+			/// <summary>
+			/// The server's folder: the setting FtpPath_Renrorix of section [Update] in Update.ini in
+			/// the program's app-data folder, by default the one below.
+			/// </summary>
 			public static string FtpPath_Renrorix
 			{
 				get
 				{
-					return "http://update.example/sw_update/Renrorix/";
+					string path = "http://update.example/sw_update/Renrorix/";
+					new LibRasBook.ClassIni(System.IO.Path.Combine(ClassPATH.CreaDirAppdataRenrorix() ?? "", "Update.ini")).GetValue("Update", "FtpPath_Renrorix", ref path);
+					return path;
 				}
 			}
 

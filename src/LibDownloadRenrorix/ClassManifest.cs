@@ -75,9 +75,9 @@ namespace LibDownloadRenrorix
 					lstBox.Items.Clear();
 				}
 				foreach (string data in My.MyProject.Computer.FileSystem.GetFiles(PathSourceServer)) {
-					// Keeps the manifest file itself out of its own listing. This is a substring
-					// match, so any name containing it is skipped too.
-					if (data.IndexOf("ManifestRenrorix.ini") < 0) {
+					// Keeps the manifest files out of the listing. This is a substring match, so
+					// any name containing one is skipped too.
+					if (data.IndexOf("ManifestRenrorix.ini") < 0 && data.IndexOf("ManifestFtdi.ini") < 0) {
 						files.Add(data);
 					}
 				}

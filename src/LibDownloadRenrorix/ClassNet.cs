@@ -29,7 +29,7 @@ namespace LibDownloadRenrorix
 		public static int DownloadFile(string remoteFilename, string localFilename, Label lbldesc, SmoothProgressBar pbar, int bytesAttesi, bool firstTime, bool showMsgErr)
 		{
 			// All downloads go through the HTTP path. The expected size is passed on in kilobytes.
-			return DownloadFile_http(remoteFilename, localFilename, lbldesc, pbar, bytesAttesi, firstTime, showMsgErr);
+			return DownloadFile_http(remoteFilename, localFilename, lbldesc, pbar, bytesAttesi / 1024, firstTime, showMsgErr);
 		}
 
 

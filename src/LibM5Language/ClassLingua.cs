@@ -353,7 +353,7 @@ namespace LibM5Language
             }
             catch (Exception ex)
             {
-                MessageBox.Show("File lingue error: \r\n\r\n" + ex.Message + "\r\n\r\nidCapitolo: " + idCapitolo + "\r\nNomeCapitolo: " + Capitoli[idCapitolo].NomeCapitolo, "Debug", MessageBoxButtons.OK, MessageBoxIcon.Stop);
+                MessageBox.Show("File lingue error: \r\n\r\n" + ex.Message + "\r\n\r\nidCapitolo: " + idCapitolo + "\r\nNomeCapitolo: " + (idCapitolo >= 0 ? Capitoli[idCapitolo].NomeCapitolo : ""), "Debug", MessageBoxButtons.OK, MessageBoxIcon.Stop);
 
             }
             return false;
