@@ -1,4 +1,5 @@
 using System;
+using LibClassSafe;
 using Microsoft.VisualBasic;
 using Microsoft.VisualBasic.CompilerServices;
 
@@ -144,8 +145,6 @@ namespace LibM5Display
 				return false;
 			}
 		}
-
-		private delegate void sPrintDisplayDelegato(object o);
 
 		private double[] _timeDraw = new double[16];   // buffer tempi per FVID
 		private System.Diagnostics.Stopwatch vObjStopWatchDisplayProcessingTime = new System.Diagnostics.Stopwatch();
@@ -388,14 +387,9 @@ namespace LibM5Display
 			}
 		}
 
-		public event DisplayMouseClickEventHandler DisplayMouseClickEvent;
-		public delegate void DisplayMouseClickEventHandler();
 		private void PictureBoxDisplay_MouseClick(object sender, System.Windows.Forms.MouseEventArgs e)
 		{
-			if (((DisplayMouseClickEvent != null)))
-			{
-				DisplayMouseClickEvent();
-			}
+			DisplayMouseClick?.Invoke();
 		}
 
 		public usrM5Display()

@@ -935,12 +935,5 @@ namespace LibM5Display
         private delegate void TextBoxTextDel(string s, TextBox c);
 
         private delegate void FormShowDialogDel(Form t);
-
-
-        public enum enumZoomDislpaly
-        {
-            Zoom,
-            Strecth
-        }
     }
 }

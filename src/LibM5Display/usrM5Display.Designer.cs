@@ -6,6 +6,7 @@ using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using System.Threading;
 using System.Windows.Forms;
+using LibClassSafe;
 using LibConnectionType;
 using Microsoft.VisualBasic;
 using Microsoft.VisualBasic.CompilerServices;
@@ -14,12 +15,12 @@ namespace LibM5Display;
 
 public partial class usrM5Display : UserControl
 {
-	private void CreaCmdFrame(byte nframe0_15, bool KeepOrRefresh)
+	private byte[] CreaCmdFrame(byte nframe0_15, bool KeepOrRefresh)
 	{
+		byte[] cmd = new byte[4];
 		try
 		{
 			nframe0_15 = (byte)(nframe0_15 & 0xF);
-			byte[] cmd = new byte[4];
 			if (KeepOrRefresh)
 			{
 				cmd[0] = (byte)(nframe0_15 | 0x10);
@@ -39,6 +40,7 @@ public partial class usrM5Display : UserControl
 			MsgErr(ex);
 			ProjectData.ClearProjectError();
 		}
+		return cmd;
 	}
 
 	private void PrintDisplayReq(byte[] aByteCommand)
@@ -207,7 +209,7 @@ public partial class usrM5Display : UserControl
 							{
 								swLogRas.Reset();
 								swLogRas.Start();
-								DisplayLogRasEventHandler displayLogRasEvent = DisplayLogRasEvent;
+								DisplayLogRasEventHandler displayLogRasEvent = DisplayLogRas;
 								if (displayLogRasEvent != null)
 								{
 									displayLogRasEvent("Timeout Udp bytes available in 2 sec");
@@ -219,7 +221,7 @@ public partial class usrM5Display : UserControl
 								usrM5Display.log.Print("Timeout UDP:" + Strings.Format(_swTimeoutUdpRx.Elapsed.TotalSeconds, "0.0") + " sec");
 								if (EnableTimeoutUdp)
 								{
-									TimeoutUdpDisplayEventHandler timeoutUdpDisplayEvent = TimeoutUdpDisplayEvent;
+									TimeoutUdpDisplayEventHandler timeoutUdpDisplayEvent = TimeoutUdpDisplay;
 									if (timeoutUdpDisplayEvent != null)
 									{
 										timeoutUdpDisplayEvent(_swTimeoutUdpRx.Elapsed.TotalSeconds, ReconnectPPPseTimeoutUdp);
@@ -439,7 +441,7 @@ public partial class usrM5Display : UserControl
 				int lastIndex = listUdp_frames.Count - 1;
 				for (int i = 0; i <= lastIndex; i++)
 				{
-					if (listUdp_frames[i].tipo == classUdp_frame.enumTipoFrame.Video)
+					if (listUdp_frames[i].tipo == classUdp_frame.enumTipoFrame.FrameVideo)
 					{
 						checkFrame.Rx.FrameVideo[listUdp_frames[i].frame_num] = true;
 					}

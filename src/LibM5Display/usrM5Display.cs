@@ -155,13 +155,11 @@ namespace LibM5Display
         private List<classdatabuffrx> listFVIDRxBuff;
         private List<byte> UdpReceiveBufferList;
         private bool _printingDisplay;
-        private byte[] _exp2;
-        private int[] _idx768;
-        private int[,] _indexa;
-        private double[] _timeDraw;
+        private byte[] _exp2 = new byte[8];
+        private int[] _idx768 = new int[8];
+        private int[,] _indexa = new int[16, 256];
         private double _timeMaxDrawMs;
         private int _timeMaxDrawIndex;
-        private Stopwatch vObjStopWatchDisplayProcessingTime;
         private bool _showMsgOnUdpErrorPack;
         private bool _showMsgOnUdpDecompressionError;
         private bool _showMsgOnUdpTimeout;

@@ -518,7 +518,7 @@ public partial class usrM5Display : System.Windows.Forms.UserControl
 			// Setting Value throws ArgumentOutOfRangeException when the stored seconds fall
 			// outside the control's Minimum..Maximum. The catch then skips the remaining
 			// checkboxes, the path and the log lines.
-			nudTimeoutUdpSec.Value = MySettings.Default.TimeoutUdpSec;
+			nudTimeoutUdpSec.Value = (decimal)MySettings.Default.TimeoutUdpSec;
 			chkReconnectPPPseTimeoutUdp.Checked = MySettings.Default.ReconnectPPPseTimeoutUdp;
 			chkRasLogToFile.Checked = MySettings.Default.enableLogRas;
 			tctPathRas.Text = MySettings.Default.pathRasLog;
