@@ -514,7 +514,7 @@ namespace LibM5Display
 						if (ISdtCicloTxConv.Checked)
 						{
 							nudTimeTraTx.Enabled = false;
-							_ISdtCicloTxCustom = true;
+							_ISdtCicloTxCustom = false;
 						}
 					}
 				}

@@ -296,16 +296,16 @@ public partial class usrM5Display : UserControl
 									}
 									checkFrame.Rx.FrameKbd = false;
 									checkFrame.Rx.FrameTiming = false;
-									if (_showMsgOnUdpErrorPack)
+									if (_showMsgOnUdpDecompressionError)
 									{
-										TopMostMessageBox.ShowNoBlock(errorPack.ToString(), "Error UDP decompression:", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+										TopMostMessageBox.ShowNoBlock(errorText, "Error UDP decompression:", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
 									}
 									result = true;
 									break;
 								}
 								if (errorPack != enumErrorPackUDP.NoError)
 								{
-									if (_showMsgOnUdpDecompressionError)
+									if (_showMsgOnUdpErrorPack)
 									{
 										TopMostMessageBox.ShowNoBlock(errorPack.ToString(), "Error pack UDP:", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
 									}
