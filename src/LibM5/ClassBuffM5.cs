@@ -106,12 +106,12 @@ namespace LibM5 {
                          // Year and month come from the time of saving, not from when the buffer
                          // started, so a run across midnight at month end is filed under the new
                          // month.
-                         nomeCartella = PathLibra + Cartella + @"\" + Strings.Format(DateAndTime.Now, "yyyy") + @"\" + Strings.Format(DateAndTime.Now, "MM") + @"\";
+                         nomeCartella = CartellaReport("Libra", PathLibra) + Cartella + @"\" + Strings.Format(DateAndTime.Now, "yyyy") + @"\" + Strings.Format(DateAndTime.Now, "MM") + @"\";
                     }
 
 
                     if (impianto == EnumImp.RD) {
-                         nomeCartella = PathRD + Cartella + @"\" + Strings.Format(DateAndTime.Now, "yyyy") + @"\" + Strings.Format(DateAndTime.Now, "MM") + @"\";
+                         nomeCartella = CartellaReport("RD", PathRD) + Cartella + @"\" + Strings.Format(DateAndTime.Now, "yyyy") + @"\" + Strings.Format(DateAndTime.Now, "MM") + @"\";
                     }
 
                     // With an empty subfolder the path keeps its trailing backslash, so callers
@@ -137,6 +137,19 @@ namespace LibM5 {
                return ret;
           }
 
+
+          /// <summary>
+          /// The report folders are settings: BufferM5.ini, [Paths] Libra= and RD=, in the
+          /// program's settings folder; the plant's shares are the defaults.
+          /// </summary>
+          private static string CartellaReport(string chiave, string predefinita) {
+               string ini = My.MyProject.Computer.FileSystem.CombinePath(ClassImpostazioniRenrorix.GetRootFolder(), "BufferM5.ini");
+               string v = new LibM5Display.Ini.IniFile(ini).IniReadValue("Paths", chiave).Trim();
+               if (v == "") {
+                    return predefinita;
+               }
+               return v.EndsWith(@"\") || v.EndsWith("/") ? v : v + @"\";
+          }
 
           Button btnStart;
           Button btnStop;
@@ -248,8 +261,10 @@ namespace LibM5 {
                          try {
                               withBlock.WriteLine(CreaHeader(ref header));
 
-                              foreach (string s in listCamp) {
-                                   withBlock.WriteLine(s);
+                              lock (listCamp) {
+                                   foreach (string s in listCamp) {
+                                        withBlock.WriteLine(s);
+                                   }
                               }
                          }
                          finally {
@@ -368,8 +383,10 @@ namespace LibM5 {
                          try {
                               withBlock.WriteLine(CreaHeader(ref header));
 
-                              foreach (string s in listCamp) {
-                                   withBlock.WriteLine(s);
+                              lock (listCamp) {
+                                   foreach (string s in listCamp) {
+                                        withBlock.WriteLine(s);
+                                   }
                               }
                          }
                          finally {
@@ -510,8 +527,8 @@ namespace LibM5 {
 
 
                          // While the link is down the loop only sleeps, so a stop request is still
-                         // seen.
-                         if (_connRas.IsConnected == true) {
+                         // seen. Without RAS (TCP/UDP mode) the link counts as up, as in ClassConnM5.
+                         if (_connRas == null || _connRas.IsConnected == true) {
                               tx(_ledConn, timeoutms, ref rispsosta, false, ref _sw, ref primoCmdDaScartare);
                          }
 
@@ -630,7 +647,9 @@ namespace LibM5 {
                               primoCmdDaScartare = false;
                          } else {
                               // listCamp has no size limit here and grows for the whole run.
-                              listCamp.Add(numSeq.ToString() + ";" + equ + ";" + rispsosta);
+                              lock (listCamp) {
+                                   listCamp.Add(numSeq.ToString() + ";" + equ + ";" + rispsosta);
+                              }
                          }
 
 

@@ -71,7 +71,8 @@ namespace LibM5
 
         /// <summary>
         /// Sends cmd and waits up to timeoutMs for the whole reply, which is returned in rx; dtms gets
-        /// the round-trip time in ms. On failure rx holds the reason and the connection is closed, so
+        /// the time from sending to the reply in ms. A connection is made first when there is none
+        /// (it may take timeoutMs too). On failure rx holds the reason and the connection is closed, so
         /// a late reply can never be taken for the next one.
         /// </summary>
         public bool SendReceive(string cmd, int timeoutMs, ref string rx, ref string dtms)
@@ -108,6 +109,7 @@ namespace LibM5
                     }
 
                     byte[] tx = StringToByte(cmd + (char)FineRichiesta);
+                    sw.Restart();
                     _socket.Send(tx);
 
                     var ricevuti = new System.Collections.Generic.List<byte>();

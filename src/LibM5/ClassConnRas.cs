@@ -1019,7 +1019,7 @@ namespace LibM5
 			try
 			{
 				_displayM5.StopTh();
-				_ConnM5.StopTh("ClassConnRas.disposeTh", waitBefore: false, 0);
+				_ConnM5.StopTh("ClassConnRas.disposeTh", wait: false, 0);
 			}
 			catch (Exception ex)
 			{
@@ -1047,7 +1047,7 @@ namespace LibM5
 				string text = datadisp.timeoutMs.ToString();
 				PrintLog("ClassConnRas.Dispose: wait " + text + " ms");
 				_displayM5.StopTh();
-				_ConnM5.StopTh("ClassConnRas.disposeTh", waitBefore: false, 0);
+				_ConnM5.StopTh("ClassConnRas.disposeTh", wait: false, 0);
 				CambiaStato(Stati.Dispose, "disposeTh");
 				// The loop ends as soon as the link is not connected or the state machine reports
 				// CLOSED or DISPOSED.
@@ -1205,7 +1205,7 @@ namespace LibM5
 				stopwatch.Start();
 				PrintLog("ClassConnRas._waitDisposeThread: in " + datadisp.timeoutMs + " ms");
 				_displayM5.StopTh();
-				_ConnM5.StopTh("ClassConnRas._waitDisposeThread", waitBefore: false, 0);
+				_ConnM5.StopTh("ClassConnRas._waitDisposeThread", wait: false, 0);
 				CambiaStato(Stati.Dispose, "_waitDisposeThread");
 				while (true)
 				{
@@ -1553,7 +1553,7 @@ namespace LibM5
 						}
 						if (_ConnM5 != null)
 						{
-							_ConnM5.StopTh("ClassConnRas.stateMachineThread", waitBefore: true, 2000);
+							_ConnM5.StopTh("ClassConnRas.stateMachineThread", wait: true, 2000);
 						}
 						if (M5Dut != null)
 						{
@@ -2177,7 +2177,7 @@ namespace LibM5
 				}
 				if (_ConnM5 != null)
 				{
-					_ConnM5.StopTh("ClassConnRas.CallDisconnectConn", waitBefore: true, 2000);
+					_ConnM5.StopTh("ClassConnRas.CallDisconnectConn", wait: true, 2000);
 				}
 				// The flag is checked here but set only inside _disconnecThread, so two calls
 				// close together can both pass this check.

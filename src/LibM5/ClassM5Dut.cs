@@ -157,6 +157,8 @@ namespace LibM5
                 // the property, not the field.
                 this.M5TcpSocket = new ClassClientM5(pbarCmd, lblNumBytesRx, log);
                 this.ConnType = connType;
+                // Without RAS the M5's address is the one of the connection settings.
+                this.M5TcpSocket.MemorizzaM5IP(connType.AddressIp);
                 this.ConnM5 = new ClassConnM5(ledConnM5, this.M5TcpSocket, null, log);
 
                 this.DisplayM5 = DisplayM5;
@@ -280,6 +282,7 @@ namespace LibM5
                     log.Print("ClassM5Dut.CreateOjects");
                 }
                 this.M5TcpSocket = new ClassClientM5(pbarCmd, lblNumBytesRx, log);
+                this.ConnType = connType;
                 bool LogEnable;
                 string logPath;
                 LogEnable = false;
@@ -346,9 +349,6 @@ namespace LibM5
 
 
                 this.ConnM5 = new ClassConnM5(null, this.M5TcpSocket, this.RasDut, log);
-                // The DisplayM5 field is assigned to itself here, so it keeps whatever value it
-                // already had.
-                this.DisplayM5 = DisplayM5;
                 this.RasDut.SetConnM5(this.ConnM5);
                 this.RasDut.SetDisplayM5(this.DisplayM5);
                 this.RasDut.SetClientM5(this.M5TcpSocket);
