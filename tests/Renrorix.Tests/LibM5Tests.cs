@@ -153,7 +153,7 @@ namespace Renrorix.Tests
         public void Buffer_WritesCsvOfTheReplies()
         {
             string reports = Path.Combine(TestEnv.AppData, "reports");
-            File.WriteAllText(Path.Combine(TestEnv.AppData, "Renrorix", "BufferM5.ini"), "[Paths]\r\nLibra=" + reports + "/\r\n");
+            File.WriteAllText(Path.Combine(LibPaths.ClassPATH.CreaDirAppdataRenrorix(), "BufferM5.ini"), "[Paths]\r\nLibra=" + reports + "/\r\n");
             ClassBuffM5 buff = link.Value.M5Dut.M5buff;
             var btnStart = new Button();
             buff.StartNewBuff(btnStart, new Button(), false);
