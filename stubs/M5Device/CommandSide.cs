@@ -88,18 +88,31 @@ namespace M5Device
             funzioni.Add(new Funzione { Codice = 3, Nome = "SENSVER", Menu = "Data", Display = "Sensor verify", Desc = "Sensor check report" });
             funzioni.Add(new Funzione { Codice = 4, Nome = "EVENTS", Menu = "Data", Display = "Events", Desc = "Event log", Abilitata = true, QuickStart = true });
 
-            TcpListener l = Ascolta(CommandPort);
-            var th = new Thread(() =>
+            lock (PortiLock)
             {
-                while (true)
+                if (_deviceCanali != null)
+                    return;
+                _deviceCanali = this;
+                TcpListener l = Ascolta(CommandPort);
+                var th = new Thread(() =>
                 {
-                    TcpClient c = l.AcceptTcpClient();
-                    new Thread(() => ServiComandi(c)) { IsBackground = true }.Start();
-                }
-            });
-            th.IsBackground = true;
-            th.Start();
+                    while (true)
+                    {
+                        TcpClient c = l.AcceptTcpClient();
+                        new Thread(() => ServiComandi(c)) { IsBackground = true }.Start();
+                    }
+                });
+                th.IsBackground = true;
+                th.Start();
+            }
         }
+
+        /// <summary>
+        /// One command and one file listener per process: they answer for the device started
+        /// first, so its state holds for the whole run even when a test starts another device.
+        /// </summary>
+        private static Device _deviceCanali;
+        private static readonly object PortiLock = new object();
 
         /// <summary>Listens on 127.0.0.1:port; a port held for a moment by another run is tried again for up to a minute.</summary>
         private static TcpListener Ascolta(int port)

@@ -26,19 +26,28 @@ namespace M5Device
         private int ftCodice = 201;
         private string ftTesto = "FT NO TRANSFER";
 
+        private static bool _fileAvviato;
+
         partial void StartFiles(string[] args)
         {
-            TcpListener l = Ascolta(FilePort);
-            var th = new Thread(() =>
+            lock (PortiLock)
             {
-                while (true)
+                if (_fileAvviato)
+                    return;
+                _fileAvviato = true;
+                Device d = _deviceCanali;
+                TcpListener l = Ascolta(FilePort);
+                var th = new Thread(() =>
                 {
-                    TcpClient c = l.AcceptTcpClient();
-                    new Thread(() => Trasferisci(c)) { IsBackground = true }.Start();
-                }
-            });
-            th.IsBackground = true;
-            th.Start();
+                    while (true)
+                    {
+                        TcpClient c = l.AcceptTcpClient();
+                        new Thread(() => d.Trasferisci(c)) { IsBackground = true }.Start();
+                    }
+                });
+                th.IsBackground = true;
+                th.Start();
+            }
         }
 
         private string PreparaUpload(string nome, out int codice)
