@@ -265,7 +265,7 @@ namespace M5FlashLib
 			catch (Exception ex)
 			{
 				vfStrErrorString = "Class name: " + Name + "\r\n" + "\r\nError source: " + ex.Source + "\r\n" + "\r\nError StackTrace: " + ex.StackTrace + "\r\n" + "\r\nError Message: " + ex.Message;
-				M5FlashLib.Module1.MsgErr(vfStrErrorString);
+				Module1.MsgErr(vfStrErrorString);
 				return false;
 			}
 		}
@@ -306,14 +306,14 @@ namespace M5FlashLib
 			catch (Exception ex)
 			{
 				vfStrErrorString = "Class name: " + Name + "\r\n" + "\r\nError source: " + ex.Source + "\r\n" + "\r\nError StackTrace: " + ex.StackTrace + "\r\n" + "\r\nError Message: " + ex.Message;
-				M5FlashLib.Module1.MsgErr(vfStrErrorString);
+				Module1.MsgErr(vfStrErrorString);
 				return false;
 			}
 		}
 		/// <summary>
 		/// Opens the adapter at the given location id and leaves it open on cf_OK. With getList it
 		/// first polls the device list, counting waits like sFTDIGetDevices. The adapter counts as
-		/// configured when the first six characters of its description equal cf_Manufacturer.
+		/// configured when the first eight characters of its description equal cf_Manufacturer.
 		/// </summary>
 		public byte FTDI_Open_Com_Direct(bool getList, uint vMaxWaitForList, int FTDI_LocID, string caller)
 		{
@@ -324,7 +324,7 @@ namespace M5FlashLib
 
 			try
 			{
-				if (@var.LogDettagliato)
+				if (FlashVar.LogDettagliato)
 				{
 					Log("FTDI_Open_Com_Direct: getList=" + getList.ToString() + ", vMaxWaitForList=" + vMaxWaitForList.ToString()
 						+ ", FTDI_LocID=" + FTDI_LocID.ToString() + "  >>>>>>> " + caller);
@@ -365,7 +365,7 @@ namespace M5FlashLib
 
 				//======================================
 
-				if (@var.LogDettagliato)
+				if (FlashVar.LogDettagliato)
 				{
 					Log("FTDI_Obj.OpenByLocation: " + FTDI_LocID.ToString());
 				}
@@ -387,9 +387,7 @@ namespace M5FlashLib
 				}
 
 				FTDI_Obj.GetDescription(out vfFTDIProductName);
-				// Only six characters are taken, while cf_Manufacturer has eight, so this
-				// comparison with it is never true.
-				SelCOMManufacturerStr = Strings.Mid(this.vfFTDIProductName, 1, 6);
+				SelCOMManufacturerStr = Strings.Mid(this.vfFTDIProductName, 1, 8);
 				if (SelCOMManufacturerStr == cf_Manufacturer)
 				{
 					this.FTDIConfigured = true;
@@ -404,12 +402,12 @@ namespace M5FlashLib
 			catch (Exception ex)
 			{
 				vfStrErrorString = "Class name: " + Name + "\r\n" + "\r\nError source: " + ex.Source + "\r\n" + "\r\nError StackTrace: " + ex.StackTrace + "\r\n" + "\r\nError Message: " + ex.Message;
-				M5FlashLib.Module1.MsgErr(vfStrErrorString);
+				Module1.MsgErr(vfStrErrorString);
 				return cf_ERR_DEV;
 			}
 			finally
 			{
-				if (@var.LogDettagliato)
+				if (FlashVar.LogDettagliato)
 				{
 					Log("FTDI_Open_Com_Direct in " + Strings.Format(Timer.Elapsed.TotalMilliseconds, "0") + " ms ++++++++++++++");
 				}
@@ -460,7 +458,7 @@ namespace M5FlashLib
 									break;
 								case EnumProgramCaller.RENRORIX_RESET:
 									string Desc = FTDI_Dev_List[ii].Description;
-									SelCOMManufacturerStr = Strings.Mid(Desc, 1, 6);
+									SelCOMManufacturerStr = Strings.Mid(Desc, 1, 8);
 									if (SelCOMManufacturerStr == cf_Manufacturer)
 									{
 										FTDI_Index = ii;
@@ -502,7 +500,7 @@ namespace M5FlashLib
 			catch (Exception ex)
 			{
 				vfStrErrorString = "Class name: " + Name + "\r\n" + "\r\nError source: " + ex.Source + "\r\n" + "\r\nError StackTrace: " + ex.StackTrace + "\r\n" + "\r\nError Message: " + ex.Message;
-				M5FlashLib.Module1.MsgErr(vfStrErrorString);
+				Module1.MsgErr(vfStrErrorString);
 				return false;
 			}
 		}
@@ -580,7 +578,7 @@ namespace M5FlashLib
 								break;
 							case EnumProgramCaller.RENRORIX_RESET:
 								string Desc = FTDI_Dev_List[ii].Description;
-								SelCOMManufacturerStr = Strings.Mid(Desc, 1, 6);
+								SelCOMManufacturerStr = Strings.Mid(Desc, 1, 8);
 								if (SelCOMManufacturerStr == cf_Manufacturer)
 								{
 									FTDI_Index = ii;
@@ -622,7 +620,7 @@ namespace M5FlashLib
 						}
 						vfFTDIProductName = FTDI_Dev_List[ii].Description;
 						SelCOMSerialNumberStr = FTDI_Dev_List[ii].SerialNumber;
-						SelCOMManufacturerStr = Strings.Mid(vfFTDIProductName, 1, 6);
+						SelCOMManufacturerStr = Strings.Mid(vfFTDIProductName, 1, 8);
 						if (SelCOMManufacturerStr == cf_Manufacturer)
 						{
 							this.FTDIConfigured = true;
@@ -640,7 +638,7 @@ namespace M5FlashLib
 			catch (Exception ex)
 			{
 				vfStrErrorString = "Class name: " + Name + "\r\n" + "\r\nError source: " + ex.Source + "\r\n" + "\r\nError StackTrace: " + ex.StackTrace + "\r\n" + "\r\nError Message: " + ex.Message;
-				M5FlashLib.Module1.MsgErr(vfStrErrorString);
+				Module1.MsgErr(vfStrErrorString);
 				return cf_ERR_SER;
 			}
 			finally
@@ -681,9 +679,7 @@ namespace M5FlashLib
 						byte Retval = FTDI_Open_Com_Direct(true, 0, (int)FTDI_LocID, "sFTDIConnection");
 						if (Retval != cf_OK)
 						{
-							// A wait state (cf_WAIT_LIST) ends as false; every other failure code
-							// ends as true.
-							return (Retval != cf_WAIT_LIST);
+							return false;
 						}
 						goto END_CONNECTION;
 					}
@@ -701,7 +697,7 @@ namespace M5FlashLib
 								break;
 							case EnumProgramCaller.RENRORIX_RESET:
 								string Desc = FTDI_Dev_List[FTDI_Index].Description;
-								SelCOMManufacturerStr = Strings.Mid(Desc, 1, 6);
+								SelCOMManufacturerStr = Strings.Mid(Desc, 1, 8);
 								if (SelCOMManufacturerStr == cf_Manufacturer)
 								{
 									ftStatus = FTDI_Obj.OpenByDescription(Desc);
@@ -958,7 +954,7 @@ namespace M5FlashLib
 			catch (Exception ex)
 			{
 				vfStrErrorString = "Class name: " + Name + "\r\n" + "\r\nError source: " + ex.Source + "\r\n" + "\r\nError StackTrace: " + ex.StackTrace + "\r\n" + "\r\nError Message: " + ex.Message;
-				M5FlashLib.Module1.MsgErr(vfStrErrorString);
+				Module1.MsgErr(vfStrErrorString);
 				return false;
 			}
 		}
@@ -1025,7 +1021,7 @@ namespace M5FlashLib
 						byte Retval = FTDI_Open_Com_Direct(false, 0, (int)FTDI_LocID, "sFTDICardDetect");
 						if (Retval != cf_OK)
 						{
-							return (Retval != cf_WAIT_LIST);
+							return false;
 						}
 						goto END_CONNECTION;
 					}
@@ -1043,7 +1039,7 @@ namespace M5FlashLib
 								break;
 							case EnumProgramCaller.RENRORIX_RESET:
 								string Desc = FTDI_Dev_List[FTDI_Index].Description;
-								SelCOMManufacturerStr = Strings.Mid(Desc, 1, 6);
+								SelCOMManufacturerStr = Strings.Mid(Desc, 1, 8);
 								if (SelCOMManufacturerStr == cf_Manufacturer)
 								{
 									ftStatus = FTDI_Obj.OpenByDescription(Desc);
@@ -1110,7 +1106,7 @@ namespace M5FlashLib
 			catch (Exception ex)
 			{
 				vfStrErrorString = "Class name: " + Name + "\r\n" + "\r\nError source: " + ex.Source + "\r\n" + "\r\nError StackTrace: " + ex.StackTrace + "\r\n" + "\r\nError Message: " + ex.Message;
-				M5FlashLib.Module1.MsgErr(vfStrErrorString);
+				Module1.MsgErr(vfStrErrorString);
 				return false;
 			}
 		}
@@ -1140,7 +1136,7 @@ namespace M5FlashLib
 						byte Retval = FTDI_Open_Com_Direct(false, 0, (int)FTDI_LocID, "sFTDIEEPROMConn");
 						if (Retval != cf_OK)
 						{
-							return (Retval != cf_WAIT_LIST);
+							return false;
 						}
 						goto END_CONNECTION;
 					}
@@ -1158,7 +1154,7 @@ namespace M5FlashLib
 								break;
 							case EnumProgramCaller.RENRORIX_RESET:
 								string Desc = FTDI_Dev_List[FTDI_Index].Description;
-								SelCOMManufacturerStr = Strings.Mid(Desc, 1, 6);
+								SelCOMManufacturerStr = Strings.Mid(Desc, 1, 8);
 								if (SelCOMManufacturerStr == cf_Manufacturer)
 								{
 									ftStatus = FTDI_Obj.OpenByDescription(Desc);
@@ -1513,7 +1509,7 @@ namespace M5FlashLib
 			catch (Exception ex)
 			{
 				vfStrErrorString = "Class name: " + Name + "\r\n" + "\r\nError source: " + ex.Source + "\r\n" + "\r\nError StackTrace: " + ex.StackTrace + "\r\n" + "\r\nError Message: " + ex.Message;
-				M5FlashLib.Module1.MsgErr(vfStrErrorString);
+				Module1.MsgErr(vfStrErrorString);
 				return false;
 			}
 		}
@@ -1534,7 +1530,7 @@ namespace M5FlashLib
 			catch (Exception ex)
 			{
 				vfStrErrorString = "Class name: " + Name + "\r\n" + "\r\nError source: " + ex.Source + "\r\n" + "\r\nError StackTrace: " + ex.StackTrace + "\r\n" + "\r\nError Message: " + ex.Message;
-				M5FlashLib.Module1.MsgErr(vfStrErrorString);
+				Module1.MsgErr(vfStrErrorString);
 				return 0;
 			}
 		}
@@ -1555,7 +1551,7 @@ namespace M5FlashLib
 			catch (Exception ex)
 			{
 				vfStrErrorString = "Class name: " + Name + "\r\n" + "\r\nError source: " + ex.Source + "\r\n" + "\r\nError StackTrace: " + ex.StackTrace + "\r\n" + "\r\nError Message: " + ex.Message;
-				M5FlashLib.Module1.MsgErr(vfStrErrorString);
+				Module1.MsgErr(vfStrErrorString);
 				return 0;
 			}
 		}
@@ -1576,7 +1572,7 @@ namespace M5FlashLib
 			catch (Exception ex)
 			{
 				vfStrErrorString = "Class name: " + Name + "\r\n" + "\r\nError source: " + ex.Source + "\r\n" + "\r\nError StackTrace: " + ex.StackTrace + "\r\n" + "\r\nError Message: " + ex.Message;
-				M5FlashLib.Module1.MsgErr(vfStrErrorString);
+				Module1.MsgErr(vfStrErrorString);
 				return 0;
 			}
 		}
@@ -1597,7 +1593,7 @@ namespace M5FlashLib
 			catch (Exception ex)
 			{
 				vfStrErrorString = "Class name: " + Name + "\r\n" + "\r\nError source: " + ex.Source + "\r\n" + "\r\nError StackTrace: " + ex.StackTrace + "\r\n" + "\r\nError Message: " + ex.Message;
-				M5FlashLib.Module1.MsgErr(vfStrErrorString);
+				Module1.MsgErr(vfStrErrorString);
 				return 0;
 			}
 		}
@@ -1621,9 +1617,7 @@ namespace M5FlashLib
 						byte Retval = FTDI_Open_Com_Direct(false, 0, (int)FTDI_LocID, "sFTDICBusCtrl");
 						if (Retval != cf_OK)
 						{
-							// Any failure from the direct open returns true here, unlike the
-							// sibling methods, which return false except for a wait state.
-							return (Retval != cf_OK);
+							return false;
 						}
 						goto END_CONNECTION;
 					}
@@ -1640,7 +1634,7 @@ namespace M5FlashLib
 								break;
 							case EnumProgramCaller.RENRORIX_RESET:
 								string Desc = FTDI_Dev_List[FTDI_Index].Description;
-								SelCOMManufacturerStr = Strings.Mid(Desc, 1, 6);
+								SelCOMManufacturerStr = Strings.Mid(Desc, 1, 8);
 								if (SelCOMManufacturerStr == cf_Manufacturer)
 								{
 									ftStatus = FTDI_Obj.OpenByDescription(Desc);
@@ -1730,7 +1724,7 @@ namespace M5FlashLib
 			catch (Exception ex)
 			{
 				vfStrErrorString = "Class name: " + Name + "\r\n" + "\r\nError source: " + ex.Source + "\r\n" + "\r\nError StackTrace: " + ex.StackTrace + "\r\n" + "\r\nError Message: " + ex.Message;
-				M5FlashLib.Module1.MsgErr(vfStrErrorString);
+				Module1.MsgErr(vfStrErrorString);
 				return false;
 			}
 			finally
@@ -1738,7 +1732,7 @@ namespace M5FlashLib
 				Timer.Stop();
 				if (Convert.ToInt32(Math.Round(Timer.Elapsed.TotalMilliseconds)) > 0)
 				{
-					if (@var.LogDettagliato)
+					if (FlashVar.LogDettagliato)
 					{
 						Log("sFTDICBusCtrl  in " + Strings.Format(Timer.Elapsed.TotalMilliseconds, "0") + " ms ---------> caller: " + callerDesc);
 					}
@@ -1877,7 +1871,7 @@ namespace M5FlashLib
 			catch (Exception ex)
 			{
 				vfStrErrorString = "Class name: " + Name + "\r\n" + "\r\nError source: " + ex.Source + "\r\n" + "\r\nError StackTrace: " + ex.StackTrace + "\r\n" + "\r\nError Message: " + ex.Message;
-				M5FlashLib.Module1.MsgErr(vfStrErrorString);
+				Module1.MsgErr(vfStrErrorString);
 				return false;
 			}
 		}
@@ -1913,7 +1907,7 @@ namespace M5FlashLib
 			catch (Exception ex)
 			{
 				vfStrErrorString = "Class name: " + Name + "\r\n" + "\r\nError source: " + ex.Source + "\r\n" + "\r\nError StackTrace: " + ex.StackTrace + "\r\n" + "\r\nError Message: " + ex.Message;
-				M5FlashLib.Module1.MsgErr(vfStrErrorString);
+				Module1.MsgErr(vfStrErrorString);
 				return 0;
 			}
 		}   //Card Detect
@@ -1989,7 +1983,7 @@ namespace M5FlashLib
 			catch (Exception ex)
 			{
 				vfStrErrorString = "Class name: " + Name + "\r\n" + "\r\nError source: " + ex.Source + "\r\n" + "\r\nError StackTrace: " + ex.StackTrace + "\r\n" + "\r\nError Message: " + ex.Message;
-				M5FlashLib.Module1.MsgErr(vfStrErrorString);
+				Module1.MsgErr(vfStrErrorString);
 				return 0;
 			}
 		}   //Card Detect
@@ -2065,7 +2059,7 @@ namespace M5FlashLib
 			catch (Exception ex)
 			{
 				vfStrErrorString = "Class name: " + Name + "\r\n" + "\r\nError source: " + ex.Source + "\r\n" + "\r\nError StackTrace: " + ex.StackTrace + "\r\n" + "\r\nError Message: " + ex.Message;
-				M5FlashLib.Module1.MsgErr(vfStrErrorString);
+				Module1.MsgErr(vfStrErrorString);
 				return false;
 			}
 		}
@@ -2088,7 +2082,7 @@ namespace M5FlashLib
 			catch (Exception ex)
 			{
 				vfStrErrorString = "Class name: " + Name + "\r\n" + "\r\nError source: " + ex.Source + "\r\n" + "\r\nError StackTrace: " + ex.StackTrace + "\r\n" + "\r\nError Message: " + ex.Message;
-				M5FlashLib.Module1.MsgErr(vfStrErrorString);
+				Module1.MsgErr(vfStrErrorString);
 				return false;
 			}
 		}   
@@ -2162,7 +2156,7 @@ namespace M5FlashLib
 
 						break;
 					default:
-						M5FlashLib.Module1.MsgErr("PinsSet <- FTDI not configured");
+						Module1.MsgErr("PinsSet <- FTDI not configured");
 						return false;
 				}
 
@@ -2178,7 +2172,7 @@ namespace M5FlashLib
 			catch (Exception ex)
 			{
 				vfStrErrorString = "Class name: " + Name + "\r\n" + "\r\nError source: " + ex.Source + "\r\n" + "\r\nError StackTrace: " + ex.StackTrace + "\r\n" + "\r\nError Message: " + ex.Message;
-				M5FlashLib.Module1.MsgErr(vfStrErrorString);
+				Module1.MsgErr(vfStrErrorString);
 				return false;
 			}
 			finally
@@ -2226,7 +2220,7 @@ namespace M5FlashLib
 			catch (Exception ex)
 			{
 				vfStrErrorString = "Class name: " + Name + "\r\n" + "\r\nError source: " + ex.Source + "\r\n" + "\r\nError StackTrace: " + ex.StackTrace + "\r\n" + "\r\nError Message: " + ex.Message;
-				M5FlashLib.Module1.MsgErr(vfStrErrorString);
+				Module1.MsgErr(vfStrErrorString);
 				return false;
 			}
 		}
@@ -2253,7 +2247,7 @@ namespace M5FlashLib
 			catch (Exception ex)
 			{
 				vfStrErrorString = "Class name: " + Name + "\r\n" + "\r\nError source: " + ex.Source + "\r\n" + "\r\nError StackTrace: " + ex.StackTrace + "\r\n" + "\r\nError Message: " + ex.Message;
-				M5FlashLib.Module1.MsgErr(vfStrErrorString);
+				Module1.MsgErr(vfStrErrorString);
 				return false;
 			}
 		}
@@ -2274,7 +2268,7 @@ namespace M5FlashLib
 			catch (Exception ex)
 			{
 				vfStrErrorString = "Class name: " + Name + "\r\n" + "\r\nError source: " + ex.Source + "\r\n" + "\r\nError StackTrace: " + ex.StackTrace + "\r\n" + "\r\nError Message: " + ex.Message;
-				M5FlashLib.Module1.MsgErr(vfStrErrorString);
+				Module1.MsgErr(vfStrErrorString);
 				return false;
 			}
 		}
@@ -2295,7 +2289,7 @@ namespace M5FlashLib
 			catch (Exception ex)
 			{
 				vfStrErrorString = "Class name: " + Name + "\r\n" + "\r\nError source: " + ex.Source + "\r\n" + "\r\nError StackTrace: " + ex.StackTrace + "\r\n" + "\r\nError Message: " + ex.Message;
-				M5FlashLib.Module1.MsgErr(vfStrErrorString);
+				Module1.MsgErr(vfStrErrorString);
 			}
 		}
 
@@ -2320,7 +2314,7 @@ namespace M5FlashLib
 			catch (Exception ex)
 			{
 				vfStrErrorString = "Class name: " + Name + "\r\n" + "\r\nError source: " + ex.Source + "\r\n" + "\r\nError StackTrace: " + ex.StackTrace + "\r\n" + "\r\nError Message: " + ex.Message;
-				M5FlashLib.Module1.MsgErr(vfStrErrorString);
+				Module1.MsgErr(vfStrErrorString);
 			}
 
 		}
@@ -2336,14 +2330,15 @@ namespace M5FlashLib
 
 				if (!(Information.IsNothing(vfObjSerial)))
 				{
-					vfObjSerial.ReceivedBytesThreshold = 1;
+					// ReceivedBytesThreshold is left at its default of 1, the value this set it to:
+					// Mono throws NotImplementedException for it.
 					vfObjSerial.Write(aByteBuffer, 0, aByteBuffer.Length);
 				}
 			}
 			catch (Exception ex)
 			{
 				vfStrErrorString = "Class name: " + Name + "\r\n" + "\r\nError source: " + ex.Source + "\r\n" + "\r\nError StackTrace: " + ex.StackTrace + "\r\n" + "\r\nError Message: " + ex.Message;
-				M5FlashLib.Module1.MsgErr(vfStrErrorString);
+				Module1.MsgErr(vfStrErrorString);
 			}
 
 		}
@@ -2358,14 +2353,15 @@ namespace M5FlashLib
 
 				if (!(Information.IsNothing(vfObjSerial)))
 				{
-					vfObjSerial.ReceivedBytesThreshold = 1;
+					// ReceivedBytesThreshold is left at its default of 1, the value this set it to:
+					// Mono throws NotImplementedException for it.
 					vfObjSerial.Write(ByteBuffer, (Int32)0, (Int32)1);
 				}
 			}
 			catch (Exception ex)
 			{
 				vfStrErrorString = "Class name: " + Name + "\r\n" + "\r\nError source: " + ex.Source + "\r\n" + "\r\nError StackTrace: " + ex.StackTrace + "\r\n" + "\r\nError Message: " + ex.Message;
-				M5FlashLib.Module1.MsgErr(vfStrErrorString);
+				Module1.MsgErr(vfStrErrorString);
 			}
 
 		}
@@ -2398,7 +2394,7 @@ namespace M5FlashLib
 			catch (Exception ex)
 			{
 				vfStrErrorString = "Class name: " + Name + "\r\n" + "\r\nError source: " + ex.Source + "\r\n" + "\r\nError StackTrace: " + ex.StackTrace + "\r\n" + "\r\nError Message: " + ex.Message;
-				M5FlashLib.Module1.MsgErr(vfStrErrorString);
+				Module1.MsgErr(vfStrErrorString);
 				return 0;
 			}
 		}
@@ -2429,7 +2425,7 @@ namespace M5FlashLib
 			catch (Exception ex)
 			{
 				vfStrErrorString = "Class name: " + Name + "\r\n" + "\r\nError source: " + ex.Source + "\r\n" + "\r\nError StackTrace: " + ex.StackTrace + "\r\n" + "\r\nError Message: " + ex.Message;
-				M5FlashLib.Module1.MsgErr(vfStrErrorString);
+				Module1.MsgErr(vfStrErrorString);
 				return false;
 			}
 		}
@@ -2449,7 +2445,7 @@ namespace M5FlashLib
 			catch (Exception ex)
 			{
 				vfStrErrorString = "Class name: " + Name + "\r\n" + "\r\nError source: " + ex.Source + "\r\n" + "\r\nError StackTrace: " + ex.StackTrace + "\r\n" + "\r\nError Message: " + ex.Message;
-				M5FlashLib.Module1.MsgErr(vfStrErrorString);
+				Module1.MsgErr(vfStrErrorString);
 			}
 		}
 
@@ -2466,7 +2462,7 @@ namespace M5FlashLib
 			catch (Exception ex)
 			{
 				vfStrErrorString = "Class name: " + Name + "\r\n" + "\r\nError source: " + ex.Source + "\r\n" + "\r\nError StackTrace: " + ex.StackTrace + "\r\n" + "\r\nError Message: " + ex.Message;
-				M5FlashLib.Module1.MsgErr(vfStrErrorString);
+				Module1.MsgErr(vfStrErrorString);
 			}
 		}
 
@@ -2484,7 +2480,7 @@ namespace M5FlashLib
 			catch (Exception ex)
 			{
 				vfStrErrorString = "Class name: " + Name + "\r\n" + "\r\nError source: " + ex.Source + "\r\n" + "\r\nError StackTrace: " + ex.StackTrace + "\r\n" + "\r\nError Message: " + ex.Message;
-				M5FlashLib.Module1.MsgErr(vfStrErrorString);
+				Module1.MsgErr(vfStrErrorString);
 			}
 		}
 
@@ -2504,7 +2500,7 @@ namespace M5FlashLib
 			catch (Exception ex)
 			{
 				vfStrErrorString = "Class name: " + Name + "\r\n" + "\r\nError source: " + ex.Source + "\r\n" + "\r\nError StackTrace: " + ex.StackTrace + "\r\n" + "\r\nError Message: " + ex.Message;
-				M5FlashLib.Module1.MsgErr(vfStrErrorString);
+				Module1.MsgErr(vfStrErrorString);
 				return false;
 			}
 
@@ -2542,7 +2538,7 @@ namespace M5FlashLib
 			catch (Exception ex)
 			{
 				vfStrErrorString = "Class name: " + Name + "\r\n" + "\r\nError source: " + ex.Source + "\r\n" + "\r\nError StackTrace: " + ex.StackTrace + "\r\n" + "\r\nError Message: " + ex.Message;
-				M5FlashLib.Module1.MsgErr(vfStrErrorString);
+				Module1.MsgErr(vfStrErrorString);
 				return Rd_Word;
 			}
 		}
@@ -2576,7 +2572,7 @@ namespace M5FlashLib
 			catch (Exception ex)
 			{
 				vfStrErrorString = "Class name: " + Name + "\r\n" + "\r\nError source: " + ex.Source + "\r\n" + "\r\nError StackTrace: " + ex.StackTrace + "\r\n" + "\r\nError Message: " + ex.Message;
-				M5FlashLib.Module1.MsgErr(vfStrErrorString);
+				Module1.MsgErr(vfStrErrorString);
 				return false;
 			}
 		}
@@ -2604,7 +2600,7 @@ namespace M5FlashLib
 			catch (Exception ex)
 			{
 				vfStrErrorString = "Class name: " + Name + "\r\n" + "\r\nError source: " + ex.Source + "\r\n" + "\r\nError StackTrace: " + ex.StackTrace + "\r\n" + "\r\nError Message: " + ex.Message;
-				M5FlashLib.Module1.MsgErr(vfStrErrorString);
+				Module1.MsgErr(vfStrErrorString);
 				return false;
 			}
 		}
@@ -2618,7 +2614,7 @@ namespace M5FlashLib
 			catch (Exception ex)
 			{
 				vfStrErrorString = "Class name: " + Name + "\r\n" + "\r\nError source: " + ex.Source + "\r\n" + "\r\nError StackTrace: " + ex.StackTrace + "\r\n" + "\r\nError Message: " + ex.Message;
-				M5FlashLib.Module1.MsgErr(vfStrErrorString);
+				Module1.MsgErr(vfStrErrorString);
 				return 0;
 			}
 		}

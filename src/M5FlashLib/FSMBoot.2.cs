@@ -21,7 +21,7 @@ namespace M5FlashLib
             {
                 // The log line is written only for real state changes and only when detailed
                 // logging is on.
-                if (aInqCmd != vfActualState && var.LogDettagliato)
+                if (aInqCmd != vfActualState && FlashVar.LogDettagliato)
                 {
                     Log("Boot loader FSM new state: " + aInqCmd.ToString());
                 }
@@ -878,7 +878,7 @@ namespace M5FlashLib
                             Board.BoardConnected &= 0x0F;
                             vfFSMErrorHandle = "File Boot Error\r\n" + 
                                 "Board is: " + board_current.Product + "\r\n" + 
-                                "Boot for: " + board_current.Product;
+                                "Boot for: board " + vfMOTHandle.BoardFromHeaderMot.ToString("X");
                             result = false;
                         }
                     }

@@ -16,7 +16,7 @@ namespace M5FlashLib
 			byte sUnmountUSBRet = default;
 			try
 			{
-				if (@var.LogDettagliato)
+				if (FlashVar.LogDettagliato)
 				{
 					Log("sUnmountUSB ...");
 				}
@@ -139,25 +139,25 @@ namespace M5FlashLib
 				byte board = (byte)Board.Check_micro_board(ref board_current);
 				switch (board)
 				{
-					case (int)Board.Board.MX1:
+					case (int)Board.microOnBoard.RX21A_ONLY:
 						state |= vfCOMHandle.fReset_1_Mask(false);
 						state |= vfCOMHandle.fReset_2_Mask(true);
 						break;
 
-					case (int)Board.Board.MX3:
+					case (int)Board.microOnBoard.RX64M_ONLY:
 						state |= vfCOMHandle.fReset_1_Mask(false);
 						state |= vfCOMHandle.fReset_2_Mask(true);
 						break;
 
-					case (int)Board.Board.MX2:
+					case (int)Board.microOnBoard.RX21A_AND_RX64M:
 						// For MX2 with a micro that is neither M16C nor RX, neither reset bit is
 						// set, yet the step goes on with only MD and PC7 high.
-						if (micro == (int)Micro.M16C)
+						if (micro == (int)Board.EnumMicroType.RX21A)
 						{
 							state |= vfCOMHandle.fReset_1_Mask(false);
 							state |= vfCOMHandle.fReset_2_Mask(true);
 						}
-						else if (micro == (int)Micro.RX)
+						else if (micro == (int)Board.EnumMicroType.RX64M)
 						{
 							state |= vfCOMHandle.fReset_1_Mask(true);
 							state |= vfCOMHandle.fReset_2_Mask(false);
@@ -433,35 +433,35 @@ namespace M5FlashLib
 					byte b = (byte)Board.Check_micro_board(ref board_current);
 					switch (b)
 					{
-						case (int)Board.Board.MX1:
+						case (int)Board.microOnBoard.RX21A_ONLY:
 							expectedByte = 0xE6;
 							break;
 
-						case (int)Board.Board.MX3:
+						case (int)Board.microOnBoard.RX64M_ONLY:
 							expectedByte = 0xC1;
 							break;
 
-						case (int)Board.Board.MX2:
+						case (int)Board.microOnBoard.RX21A_AND_RX64M:
 							// In erase-only mode no firmware file is loaded, so the MCU family
 							// comes from the micro field instead of the file name.
 							if (vfBootModeActive == eBootModes.cfERASE_ONLY)
 							{
-								if (micro == (int)Micro.M16C)
+								if (micro == (int)Board.EnumMicroType.RX21A)
 								{
 									expectedByte = 0xE6;
 								}
-								else if (micro == (int)Micro.RX)
+								else if (micro == (int)Board.EnumMicroType.RX64M)
 								{
 									expectedByte = 0xC1;
 								}
 							}
 							else
 							{
-								if (vfMOTHandle.MicroFromFileName == ((int)(Micro.M16C)))
+								if (vfMOTHandle.MicroFromFileName == ((int)(Board.EnumMicroType.RX21A)))
 								{
 									expectedByte = 0xE6;
 								}
-								else if (vfMOTHandle.MicroFromFileName == ((int)(Micro.RX)))
+								else if (vfMOTHandle.MicroFromFileName == ((int)(Board.EnumMicroType.RX64M)))
 								{
 									expectedByte = 0xC1;
 								}
@@ -573,7 +573,7 @@ namespace M5FlashLib
 			{
 				if (aInqCmd != vfInquiryState)
 				{
-					if (@var.LogDettagliato)
+					if (FlashVar.LogDettagliato)
 					{
 						Log("Inquiry FSM new state: " + aInqCmd.ToString());
 					}

@@ -217,7 +217,7 @@ namespace M5FlashLib
             {
                 if (aInqCmd != vfProgrammingState)
                 {
-                    if (@var.LogDettagliato)
+                    if (FlashVar.LogDettagliato)
                         Log("Programming FSM new state: " + aInqCmd.ToString());
                 }
 

@@ -7,7 +7,11 @@ namespace M5FlashLib
 		{
 			cfCOMPLETE,
 			cfERASE_ONLY,
-			cfCONFIGURE
+			cfCONFIGURE,
+			// The program mode is read under these three names as well.
+			cfPROGRAM_ONLY = cfCOMPLETE,
+			boot_mode = cfCOMPLETE,
+			cfBOOTSINGLE2 = cfCOMPLETE
 		}
 
 		public struct PROGRESSHANDLE
@@ -524,6 +528,10 @@ namespace M5FlashLib
 		{
 			this.Stampa = Stampa;
 			this.vfCOMHandle = COMHandle;
+			vfMOTHandle = new MOTHandle();
+			vfRxBuffer = new RxBufferMot();
+			vfExitState = cfFSM_END;
+			vfErrorState = cfFSM_INIT;
 		}
 
 	}

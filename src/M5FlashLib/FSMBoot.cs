@@ -482,11 +482,6 @@ namespace M5FlashLib
         public string vfFSMErrorHandle;
 
 
-        /// <summary>
-        /// The delegate field starts as null, and invoking it while null throws
-        /// NullReferenceException.
-        /// </summary>
-        public delegate void PROGRESSHANDLE(int part);
         public PROGRESSHANDLE vfFSMProgressHandle;
 
         /// <summary>
@@ -495,20 +490,11 @@ namespace M5FlashLib
         public string[] vfCOMReport = new string[16];
         public int vfCOMReportNum;
 
-        /// <summary>
-        /// Numbering starts at 1, so an unassigned eBootModes field holds 0, which matches no named
-        /// mode.
-        /// </summary>
-        public enum eBootModes { SerialMode = 1, GPIOMode, UserMode };
         public eBootModes vfBootModeActive;
         public bool vfCPUSelect;
         private string vfProcessor;
         private int vfProcessorIndex;
 
-        /// <summary>
-        /// Numbering starts at 0, so an unassigned caller reads as Program_WriteFwFile.
-        /// </summary>
-        public enum EnumProgramCaller { Program_WriteFwFile, Program_WriteFlash, SchedaComAssemblerNonRL78 };
         public EnumProgramCaller BootProgramCaller;
 
         public byte micro;

@@ -336,7 +336,7 @@ namespace M5FlashLib
                 System.Threading.Thread.Sleep(cfWAITSTATEFSM);
                 // Only real changes are logged. A transition to the same state still sleeps and
                 // restarts the timer.
-                if (@var.LogDettagliato && vfActualState != aInqCmd)
+                if (FlashVar.LogDettagliato && vfActualState != aInqCmd)
                 {
                     Log("BootFMS new state: " + aInqCmd.ToString());
                 }
@@ -459,7 +459,7 @@ namespace M5FlashLib
                         }
                         break;
                     case cfFSM_OPENCOM:
-                        if (vfCOMHandle.PrgCaller == EnumProgramCaller.TESTBENCH)
+                        if (vfCOMHandle.PrgCaller == COMHandle.EnumProgramCaller.TESTBENCH)
                         {
                             vfCOMHandle.FTDI_ObjClose("cfFSM_OPENCOM");
                         }
@@ -1457,7 +1457,7 @@ namespace M5FlashLib
             // sUserloaderCloseSerial again on each repeated call until the wait is over.
             try
             {
-                if (@var.LogDettagliato)
+                if (FlashVar.LogDettagliato)
                 {
                     Log("fCloseSerialState " + vfComPort + " *********");
                 }

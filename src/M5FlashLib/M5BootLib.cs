@@ -52,9 +52,9 @@ namespace M5FlashLib
     public M5BootLib.sGraphManageLib vfGraphManageLib;
 
     /// <summary>
-    /// Sets up the boot state machine and queues programming on the thread pool. vfProgressSts ends
-    /// up 3 on return, even when the path or COM checks above set it to 2. Those errors survive
-    /// only in vfErrorDesc until the worker overwrites them.
+    /// Sets up the boot state machine and queues programming on the thread pool. A missing path or
+    /// COM port, or a file that fails its check, returns at once with vfProgressSts 2 and the
+    /// reason in vfErrorDesc.
     /// </summary>
     public void M5BootExe(FSMBoot.eBootModes aBootModeActive, Board.EnumMicroType micro, FSMBoot.EnumProgramCaller PrgCaller, string Com_Speed, ref Board.Board_desc board_current)
     {
@@ -69,11 +69,13 @@ namespace M5FlashLib
           {
             this.vfErrorDesc = "Path Empty";
             this.vfProgressSts = 2U;
+            return;
           }
           if (Operators.CompareString(this.vfComPort, (string) null, false) == 0)
           {
             this.vfErrorDesc = "COM Empty";
             this.vfProgressSts = 2U;
+            return;
           }
           this.vfFSMBoot.vfProgrammingBaudRate = this.vfProgrammingBaudRate;
           this.vfFSMBoot.vfComPort = this.vfComPort;
@@ -84,7 +86,10 @@ namespace M5FlashLib
             this.vfFSMBoot.Com_Speed = Com_Speed;
           // The file is checked only in cfBOOTSINGLE2 mode, before the worker starts.
           if (aBootModeActive == FSMBoot.eBootModes.cfBOOTSINGLE2 && this.CheckFile(micro, ref board_current) != 0U)
+          {
             this.vfProgressSts = 2U;
+            return;
+          }
           // board_current is boxed, so the worker gets a copy; changes the worker makes never
           // reach the caller's ref.
           ThreadPool.QueueUserWorkItem(new WaitCallback(this.sThreadBootloaderSafe), (object)board_current);
@@ -110,9 +115,7 @@ namespace M5FlashLib
       try
       {
         FileInfo fileInfo = My.MyProject.Computer.FileSystem.GetFileInfo(this.vfPathNameFileName);
-        // Despite the field name, this stores the file name without its directory, and that is
-        // what Path_Firmware gets.
-        this.vfCurrentDirectory = Path.GetFileName(this.vfPathNameFileName);
+        this.vfCurrentDirectory = Path.GetDirectoryName(Path.GetFullPath(this.vfPathNameFileName));
         if (this.vfCurrentDirectory.Length > 0)
         {
           My.MySettingsProperty.Settings.Path_Firmware = this.vfCurrentDirectory;

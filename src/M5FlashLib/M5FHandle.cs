@@ -92,7 +92,7 @@ namespace M5FlashLib
         }
         this.vfFileData = new byte[checked ((int) unchecked (this.vfFileLength - 1L) + 1)];
         this.vfFileDataChar = new char[checked ((int) unchecked (this.vfFileLength - 1L) + 1)];
-        for (long index = 0; this.vfFileLength > index; checked (++index))
+        for (long index = 0; this.vfFileLength > index; index = checked (index + 1))
         {
           this.vfFileData[(int) index] = binaryReader.ReadByte();
           this.vfFileDataChar[(int) index] = Convert.ToChar(this.vfFileData[(int) index]);

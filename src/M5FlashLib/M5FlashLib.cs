@@ -158,9 +158,6 @@ namespace M5FlashLib
                         vfProgressSts = 2;
                         return;
                     }
-                    // CheckFile also returns cfOKFILE when it catches an exception, so this check
-                    // passes in that case and the flash is still queued, with vfProgressSts reset
-                    // to 3 below.
                     if (CheckFile() != cfOKFILE)
                     {
                         // imposta stato esci e errore file
@@ -199,9 +196,7 @@ namespace M5FlashLib
             {
                 // aggiorna info path e nome file        
                 vlFileControl = My.MyProject.Computer.FileSystem.GetFileInfo(vfPathNameFileName);
-                // This stores the file name, not its folder, despite the field's name; an empty
-                // result means the path ends in a separator.
-                vfCurrentDirectory = System.IO.Path.GetFileName(vfPathNameFileName);
+                vfCurrentDirectory = System.IO.Path.GetDirectoryName(System.IO.Path.GetFullPath(vfPathNameFileName));
                 // salva PATH in Setting file
                 if (vfCurrentDirectory.Length > 0)
                 {
@@ -237,7 +232,7 @@ namespace M5FlashLib
                 // imposta stato esci
                 vfProgressSts = 2;
                 // uscita
-                return cfOKFILE;
+                return cfFILEERROR;
             }
             // uscita
             return cfOKFILE;
