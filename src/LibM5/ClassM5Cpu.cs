@@ -29,8 +29,7 @@ namespace LibM5
         }
 
         /// <summary>
-        /// Returns true even when the port could not be opened within the timeout, so true does not
-        /// prove the line was set.
+        /// Returns false when the port could not be opened within the timeout.
         /// </summary>
         public bool ChangeCpu(enumCpu tipo)
         {
@@ -52,8 +51,8 @@ namespace LibM5
                     }
 
                     sp.Close();
+                    functionReturnValue = true;
                 }
-                functionReturnValue = true;
             }
             catch (Exception ex)
             {

@@ -158,14 +158,14 @@ namespace LibM5FlashUsr
         }
 
         /// <summary>
-        /// The board with this id in Boards.txt, next to this library: lines
+        /// The board with this id in Boards.txt, next to the program: lines
         /// "id;product;RX21A;RX64M;boot name RX21A;boot name RX64M;FS|HS" (a micro is fitted when
         /// its field is not 0). An id not listed is an unknown card ("UNKWN").
         /// </summary>
         private static Board.Board_desc ReadBoard(byte id)
         {
             var board = new Board.Board_desc { Product = "UNKWN", BootRX21A = "", BootRX64M = "" };
-            string table = Path.Combine(Path.GetDirectoryName(typeof(M5Flash).Assembly.Location), "Boards.txt");
+            string table = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Boards.txt");
             foreach (string line in File.ReadAllLines(table))
             {
                 string[] f = line.Split(';');

@@ -146,6 +146,7 @@ namespace M5FlashLib
         Exception exception = ex;
         this.vfStrErrorString = "Class name: FSMBoot\r\n\r\nError source: " + exception.Source + "\r\n" + ("\r\nError StackTrace: " + exception.StackTrace + "\r\n") + "\r\nError Message: " + exception.Message;
         Module1.MsgErr(this.vfStrErrorString);
+        this.vfErrorDesc = exception.Message;
         uint num = 2;
         ProjectData.ClearProjectError();
         return num;

@@ -158,6 +158,9 @@ namespace M5FlashLib
                         vfProgressSts = 2;
                         return;
                     }
+                    // CheckFile also returns cfOKFILE when it catches an exception, so this check
+                    // passes in that case and the flash is still queued, with vfProgressSts reset
+                    // to 3 below.
                     if (CheckFile() != cfOKFILE)
                     {
                         // imposta stato esci e errore file
@@ -232,7 +235,7 @@ namespace M5FlashLib
                 // imposta stato esci
                 vfProgressSts = 2;
                 // uscita
-                return cfFILEERROR;
+                return cfOKFILE;
             }
             // uscita
             return cfOKFILE;

@@ -1,17 +1,28 @@
-using System.Windows.Forms;
-using LibM5DriverInstall;
+using System;
+using System.IO;
+using LibPaths;
 
 namespace M5FlashLib
 {
     public static class Module1
     {
+        private static readonly object logLock = new object();
+
         /// <summary>
-        /// Shows an error report in a top-most box without waiting for OK, so the flashing thread
-        /// that reports it goes on.
+        /// Logs an error report, with its time, to LogM5Flash.txt in Renrorix's app-data folder; the
+        /// flashing thread that reports it goes on (the user sees the run's own error text).
         /// </summary>
         public static void MsgErr(string s)
         {
-            ClassMessageBoxOkNonBloccante.Show(s, "M5FlashLib", MessageBoxIcon.Error);
+            try
+            {
+                string dir = ClassPATH.CreaDirAppdataRenrorix();
+                lock (logLock)
+                    File.AppendAllText(Path.Combine(dir, "LogM5Flash.txt"), "[" + DateTime.Now.ToString("dd/MM/yyyy HH:mm:ss.fff") + "] " + s + "\r\n");
+            }
+            catch (Exception)
+            {
+            }
         }
     }
 }
