@@ -521,8 +521,10 @@ namespace M5FlashLib
 
 
 		/// <summary>
-		/// Stampa and COMHandle are stored for the state steps. The port object is used directly by
-		/// every command, so it must be open before any step runs.
+		/// Stampa and COMHandle are stored for the state steps, the .mot reader and the receive
+		/// buffer made, and the states the caller watches set: END (17) for done, INIT (0) for a
+		/// failure. The port object is used directly by every command, so it must be open before any
+		/// step runs.
 		/// </summary>
 		public FSMBoot(COMHandle.StampaDel Stampa, COMHandle COMHandle)
 		{

@@ -349,7 +349,7 @@ namespace M5FlashLib
         // Simulating enumeration for control of  FSMBoot micro programming
 
         public ushort vfActualState;
-        public ushort vfExitState; // == cfFSM_RESETAFTERPROGRAMMING save micro in normal operating condition
+        public ushort vfExitState; // == cfFSM_END (set by the constructor): reached after the reset that puts the micro back in normal operating condition
         public ushort vfErrorState;
         public ushort vfAbortState; // == cfFSM_RESET close the serial link and open it for boot re-entry
         public ushort vfBootState;
