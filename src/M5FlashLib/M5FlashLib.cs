@@ -199,9 +199,7 @@ namespace M5FlashLib
             {
                 // aggiorna info path e nome file        
                 vlFileControl = My.MyProject.Computer.FileSystem.GetFileInfo(vfPathNameFileName);
-                // This stores the file name, not its folder, despite the field's name; an empty
-                // result means the path ends in a separator.
-                vfCurrentDirectory = System.IO.Path.GetFileName(vfPathNameFileName);
+                vfCurrentDirectory = System.IO.Path.GetDirectoryName(System.IO.Path.GetFullPath(vfPathNameFileName));
                 // salva PATH in Setting file
                 if (vfCurrentDirectory.Length > 0)
                 {
