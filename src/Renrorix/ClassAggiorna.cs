@@ -128,12 +128,12 @@ namespace Renrorix
                     {
                         if (ActualSoftawreVersion.Trim() == NewSoftvare.Trim())
                         {
-                            LibM5.TopMostMessageBox.Show("Installed version: " + ActualSoftawreVersion + "\r\n\r\nSome file missing. Please download last version.", "Software avaiable!", MessageBoxButtons.OK, MessageBoxIcon.Information);
+                            TopMostMessageBox.Show("Installed version: " + ActualSoftawreVersion + "\r\n\r\nSome file missing. Please download last version.", "Software avaiable!", MessageBoxButtons.OK, MessageBoxIcon.Information);
 
                         }
                         else
                         {
-                            LibM5.TopMostMessageBox.Show("Installed version: " + ActualSoftawreVersion + "\r\n\r\nLast version avaiable: " + NewSoftvare, "New software avaiable!", MessageBoxButtons.OK, MessageBoxIcon.Information);
+                            TopMostMessageBox.Show("Installed version: " + ActualSoftawreVersion + "\r\n\r\nLast version avaiable: " + NewSoftvare, "New software avaiable!", MessageBoxButtons.OK, MessageBoxIcon.Information);
 
                         }
 
@@ -269,7 +269,7 @@ namespace Renrorix
                 if (A.IsAlmenoUnFileDaAggiornare(TbFileLog, ref NewSoftvare))
                 {
                     ClassAggiorna.Log.Print("_thAggiorna: _scarica.IsAlmenoUnFileDaAggiornare: yes");
-                    if (LibM5.TopMostMessageBox.Show(manifestActual + ActualSoftawreVersion + "\r\n\r\n" + LastVer + NewSoftvare + "\r\n\r\n" + InstLastVer, Attention, MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
+                    if (TopMostMessageBox.Show(manifestActual + ActualSoftawreVersion + "\r\n\r\n" + LastVer + NewSoftvare + "\r\n\r\n" + InstLastVer, Attention, MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
                     {
                         updateObj = new ClassUpdate(ClassPATH.CreaDirAppdataDownload());
                         updateObj.DownLoadFilesListFinishLogSaved += downloadFinishLogSAved;
@@ -279,7 +279,7 @@ namespace Renrorix
                 else
                 {
                     ClassAggiorna.Log.Print("_thAggiorna: _scarica.IsAlmenoUnFileDaAggiornare: no");
-                    LibM5.TopMostMessageBox.ShowNoBlock(UpgrNoNecessary, "Renrorix "+ActualSoftawreVersion, MessageBoxButtons.OK, MessageBoxIcon.Information);
+                    TopMostMessageBox.ShowNoBlock(UpgrNoNecessary, "Renrorix "+ActualSoftawreVersion, MessageBoxButtons.OK, MessageBoxIcon.Information);
                    EnableItem(true, _m);
                 }
 

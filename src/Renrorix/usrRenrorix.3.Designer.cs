@@ -442,7 +442,7 @@ namespace Renrorix
                 }
                 catch (Exception ex)
                 {
-                    LibM5.TopMostMessageBox.ShowNoBlock(ex.Message, "Srnum: " + srnum, MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                    TopMostMessageBox.ShowNoBlock(ex.Message, "Srnum: " + srnum, MessageBoxButtons.OK, MessageBoxIcon.Hand);
                 }
 
                 return fullname;
