@@ -556,15 +556,16 @@ namespace Renrorix
 						// Greedy packing into send frames. A command joins the current frame while
 						// prefix + command + frame so far stays within 1022 characters. Otherwise
 						// the frame is closed and the same command is tried again on an empty
-						// frame. Example with a 10-char prefix and 500-char commands: 10+500+0
-						// fits (frame 501), 10+500+501=1011 fits (frame 1002), 10+500+1002 does
-						// not, so the third command starts a new frame.
+						// frame; a command too long for any frame goes alone in one. Example with
+						// a 10-char prefix and 500-char commands: 10+500+0 fits (frame 501),
+						// 10+500+501=1011 fits (frame 1002), 10+500+1002 does not, so the third
+						// command starts a new frame.
 						while (num5 <= list.Count - 1)
 						{
 							// The prefix is counted here because it is prepended to every frame at
 							// send time. The ';' just appended is already part of the frame
 							// length, but the trailing one is trimmed before storing.
-							if (text.Length + list[num5].Length + text2.Length <= 1022)
+							if (text.Length + list[num5].Length + text2.Length <= 1022 || Operators.CompareString(text2, "", TextCompare: false) == 0)
 							{
 								text2 = text2 + list[num5] + ";";
 								num5++;
@@ -614,7 +615,7 @@ namespace Renrorix
 							// Only successful sends add a reply to list2. A failed send makes
 							// list2 shorter than list, which EsitoInvio then reports as a count
 							// mismatch.
-							if (classdata.usrRenrorix1.AddTxtCmdFunction(text3, classdata.M5Dut, show: true, ref RxPrev))
+							if (classdata.usrRenrorix1.AddTxtCmdFunction(text3, classdata.M5Dut, enter: true, ref RxPrev))
 							{
 								list2.Add(RxPrev);
 								list6 = ClassSplitRenrorix.SplitCmd(text3);

@@ -397,7 +397,7 @@ namespace Renrorix
             catch (System.Exception ex)
             {
                 MessageBox.Show(ex.Message, "", MessageBoxButtons.OK, MessageBoxIcon.Hand);
-                LibM5.Safe.Control.Enabled(true, btnStartDownload);
+                LibM5.Safe.Control.Enabled(true, btnStartUpload);
             }
         }
         private void btnStopDwn_Click(object sender, System.EventArgs e)

@@ -22,6 +22,8 @@ namespace Renrorix
             {
                 vendor = Conversions.ToInteger("0");
                 URL = "ftp://MV:" + Strings.Format(vendor, "00000000") + "@" + M5Dut.RasDut.IpAddress;
+                System.Diagnostics.Process.Start(URL);
+                LibM5.Safe.Control.Enabled(true, btnOpenFolderFtp);
             }
             catch (Exception ex)
             {
@@ -221,7 +223,8 @@ namespace Renrorix
                     if (IsInList(cmd) == false)
                     {
                         listCmdSended.Add(cmd);
-                        lastCmdSendedIdx = listCmdSended.Count - 1;
+                        // One past the newest, so the first Up recalls the newest.
+                        lastCmdSendedIdx = listCmdSended.Count;
                     }
                 }
                 catch (Exception ex)
@@ -396,7 +399,11 @@ namespace Renrorix
                                         return true;
                                     }
                                     else
+                                    {
+                                        // The device's clock was just set: the next drift is measured from now.
+                                        SaveLastDtime(srnum, formatdtPcNow, RTCALC, dtConvNowStr, dtPcNowStr, deltaConvPc, deltaCOnvFileSec, "0", "0");
                                         return false;
+                                    }
                                 }
                                 else
                                 {
@@ -406,8 +413,11 @@ namespace Renrorix
                                 }
                             }
                             else
-                                // Far aggiornare
+                            {
+                                // Far aggiornare. The device's clock was just set: the next drift is measured from now.
+                                SaveLastDtime(srnum, formatdtPcNow, RTCALC, dtConvNowStr, dtPcNowStr, deltaConvPc, deltaCOnvFileSec, "0", "0");
                                 return false;
+                            }
                         }
                         else
                         {

@@ -861,8 +861,8 @@ namespace Renrorix
                     // Client coordinates of the last character are turned into screen coordinates
                     // by adding the control's screen origin. For example, an origin of (100,200)
                     // and a character at (40,15) give a position of (140,215).
-                    posiz.X = RichTextBox1.PointToScreen(RichTextBox1.Location).X + point.X;
-                    posiz.Y = RichTextBox1.PointToScreen(RichTextBox1.Location).Y + point.Y;
+                    posiz.X = RichTextBox1.PointToScreen(Point.Empty).X + point.X;
+                    posiz.Y = RichTextBox1.PointToScreen(Point.Empty).Y + point.Y;
                     frmlast.Location = posiz;
 
                     // Called after Location is set, so it works on the final position.
