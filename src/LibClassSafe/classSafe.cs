@@ -19,10 +19,15 @@ namespace LibClassSafe
                 return;
             try
             {
-                if (ctrl.InvokeRequired)
+                // A control whose window is not made yet (a hidden one) belongs to the thread of the
+                // nearest parent that has one (Mono does not look there for InvokeRequired).
+                Control owner = ctrl;
+                while (owner.Parent != null && !owner.IsHandleCreated)
+                    owner = owner.Parent;
+                if (owner.InvokeRequired)
                 {
-                    if (!ctrl.IsDisposed && ctrl.IsHandleCreated)
-                        ctrl.Invoke(action);
+                    if (!owner.IsDisposed && owner.IsHandleCreated)
+                        owner.Invoke(action);
                 }
                 else
                     action();

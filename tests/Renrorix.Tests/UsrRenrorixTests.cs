@@ -62,9 +62,12 @@ namespace Renrorix.Tests
                 h.Form.Load += (s, e) =>
                 {
                     usrRenrorix RX = h.RX;
+                    // No byte-count label (RX hides lblnbytesRx): ClassClientM5 sets it with a
+                    // waiting Invoke from its worker while the UI thread waits for the reply.
                     h.M5Dut.CreateOjects("M5 USB", new ClassLedCircle(), RX.lblRasStat, new ClassLedCircle(), RX.listboxConnRas, RX.txtPhoneBook, RX.lblErrorRas,
-                        RX.ledEventRas, RX.UsrM5Display1, "", new ClassLedCircle(), RX.txtLogRas, null, RX.lblDeviceIp, new SmoothProgressBar(), RX.lblnbytesRx,
+                        RX.ledEventRas, RX.UsrM5Display1, "", new ClassLedCircle(), RX.txtLogRas, null, RX.lblDeviceIp, new SmoothProgressBar(), null,
                         RX.txtlinkStat, h.ConnType, h.Form);
+                    h.M5Dut.ConnM5.ENABLECicloComm = true;
                     RX.M5Dut = h.M5Dut;
                     RX.InitDownload(h.M5Dut, new ClassImpostazioniRenrorix(), h.ConnType);
                 };
@@ -79,6 +82,7 @@ namespace Renrorix.Tests
             // Connected: the dial, the access code, the function list and the command box.
             h.M5Dut.RasDut.CambiaStato(ClassConnRas.Stati.Connecting, "test");
             Attendi(() => h.M5Dut.RasDut.IsConnected && h.M5Dut.RasDut.Status == ClassConnRas.Stati.CONNECTED, 20000);
+            Attendi(() => h.M5Dut.ConnM5.srnum == "12345678", 10000);
             ClassAcode.Pwd = "2222";
             string rx = Invia(h, "FLIST");
             h.Form.Invoke(new Action(() =>
@@ -125,12 +129,15 @@ namespace Renrorix.Tests
         private static T Dialogo<T>(int timeoutMs = 20000) where T : Form
         {
             T f = null;
-            Attendi(() =>
+            var sw = Stopwatch.StartNew();
+            while (true)
             {
                 f = Application.OpenForms.Cast<Form>().ToList().OfType<T>().FirstOrDefault(x => x.Visible);
-                return f != null;
-            }, timeoutMs);
-            return f;
+                if (f != null)
+                    return f;
+                Assert.True(sw.ElapsedMilliseconds < timeoutMs, "no " + typeof(T).Name);
+                Thread.Sleep(50);
+            }
         }
 
         private static void Chiudi(Form f)
@@ -278,28 +285,46 @@ namespace Renrorix.Tests
         }
 
         [Fact]
-        public void LoadFile_FunctionList_EditedBeforeItIsSent()
+        public void SaveFslst_ShowsTheList_LoadFile_EditsItBeforeItIsSent()
         {
             Host h = host.Value;
-            string file = Path.Combine(TestEnv.AppData, "M5SIM_12345678_FSLST.txt");
-            File.WriteAllText(file, Invia(h, "FSLST"));
-            Assert.Contains("FNESS=1;DISPLAY=1,View,Display,Live display", File.ReadAllText(file));
+            string file = My.MyProject.Computer.FileSystem.CombinePath(ClassConfigFiles.CreatePath(), "M5SIM_12345678_FSLST.txt");
+            if (File.Exists(file))
+                File.Delete(file);
+            Ui(h, () =>
+            {
+                h.RX.UsrConfigFile1.chkShow.Checked = true;
+                Clicca(h.RX.UsrConfigFile1.btnSaveFuncList);
+            });
+            DialogRead dr = Dialogo<DialogRead>();
+            Attendi(() => (int)dr.Invoke(new Func<int>(() => dr.DataGridView1.Rows.Count)) == 4, 5000);
+            dr.Invoke(new Action(() =>
+            {
+                Assert.Equal(file, dr.lblNomefile.Text);
+                Assert.Equal(new object[] { "3", "No", "Data", "Sensor verify", "Sensor check report" }, dr.DataGridView1.Rows[2].Cells.Cast<DataGridViewCell>().Select(c => c.Value));
+                Assert.Equal(Color.Red, dr.DataGridView1.Rows[2].Cells[0].Style.BackColor);
+            }));
+            Chiudi(dr);
+            Assert.Contains("FNESS=1;DISPLAY=1,View,Display,Live display\r\n", File.ReadAllText(file));
+
             CaricaFile(h, file);
             DialogWrite dw = Dialogo<DialogWrite>();
+            Attendi(() => (int)dw.Invoke(new Func<int>(() => dw.DataGridView1.Rows.Count)) == 4, 5000);
             dw.Invoke(new Action(() =>
             {
                 Assert.Equal("FNESS=", dw.DataGridView1.Columns[1].HeaderText);
-                Assert.Equal(4, dw.DataGridView1.Rows.Count);
                 dw.DataGridView1.Rows[0].Cells[1].Value = false;
                 dw.DataGridView1.Rows[2].Cells[1].Value = true;
                 dw.btnOK.PerformClick();
             }));
             DialogRenrorixErr dlg = Dialogo<DialogRenrorixErr>();
             Assert.True(dlg.PassFail);
+            Assert.Equal(new[] { "ACODE=****", "FNESS=1", "DISPLAY=0", "FNESS=2", "DATALOG=1", "FNESS=3", "SENSVER=1", "FNESS=4", "EVENTS=1" }, dlg.listTx);
             Chiudi(dlg);
             Assert.Equal("FNESS=1;DISPLAY=0,View,Display,Live display\r\nFNESS=2;DATALOG=1,Data,Datalogger,Daily datalogger files\r\n" +
                 "FNESS=3;SENSVER=1,Data,Sensor verify,Sensor check report\r\nFNESS=4;EVENTS=1,Data,Events,Event log", Invia(h, "FSLST"));
             Invia(h, "FNESS=1;DISPLAY=1;FNESS=3;SENSVER=0");
+            Attendi(() => h.RX.UsrConfigFile1.btnLoadFile.Enabled, 5000);
         }
 
         /// <summary>
@@ -317,6 +342,8 @@ namespace Renrorix.Tests
             righe.Insert(130, lungo);
             righe.Add("LANGU=3;FNESS=9;XYZZY=1");
             File.WriteAllLines(file, righe);
+            // Mono's RichTextBox wraps long unbroken lines slowly: the console starts empty.
+            Ui(h, () => Clicca(h.RX.btnClearText));
             CaricaFile(h, file);
             DialogRenrorixErr dlg = Dialogo<DialogRenrorixErr>(60000);
             Assert.False(dlg.PassFail);
@@ -332,7 +359,7 @@ namespace Renrorix.Tests
             string[] log = File.ReadAllLines(LastCmdFuncList("CFLST.txt"));
             Assert.StartsWith("listTxCmd=4, listRxCmd=4,", log[0]);
             int[] tx = log.Where(l => l.StartsWith("<<< ")).Select(l => int.Parse(l.Split(new[] { "tx: " }, StringSplitOptions.None)[1].Split(' ')[0])).ToArray();
-            Assert.Equal(new[] { 1019, 43, 1112, 11 + 70 * 8 + 23 + 1 }, tx);
+            Assert.Equal(new[] { 1019, 43, 11 + 1106 + 1, 11 + 70 * 8 + 23 + 1 }, tx);
             Assert.Equal("ACODE=****;" + lungo, log[Array.FindIndex(log, l => l.StartsWith("<<< 3 >>>")) + 1]);
             Assert.Equal(new[] { lungo + " 2,102:MCPI PARAMETER ERROR", "LANGU=3;FNESS=9 73,102:MCPI PARAMETER ERROR", "XYZZY=1 74,101:MCPI MNEMONIC CODE NOT VALID" },
                 File.ReadAllLines(LastCmdFuncList("LastCmdsErr.txt")));
@@ -360,6 +387,8 @@ namespace Renrorix.Tests
                 sel.TextBox1.Text = pc;
                 ((Button)sel.AcceptButton).PerformClick();
             }));
+            // Once the device is ready (FRCVE answered), FTSTA tells the end of the transfer.
+            Attendi(() => { lock (h.Log) return h.Log.Any(l => l.StartsWith("ClassM5Dut.SendAsyncWait: <- ") && l.Contains("FT UPLOAD READY")); }, 20000);
             bool ok = false;
             Attendi(() => ClassRenrorixError.IsFT_finish(Invia(h, "FTSTA"), ref ok), 20000);
             Assert.True(ok);
