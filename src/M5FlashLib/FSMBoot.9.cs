@@ -7,7 +7,11 @@ namespace M5FlashLib
 		{
 			cfCOMPLETE,
 			cfERASE_ONLY,
-			cfCONFIGURE
+			cfCONFIGURE,
+			// The program mode is read under these three names as well.
+			cfPROGRAM_ONLY = cfCOMPLETE,
+			boot_mode = cfCOMPLETE,
+			cfBOOTSINGLE2 = cfCOMPLETE
 		}
 
 		public struct PROGRESSHANDLE
@@ -517,13 +521,19 @@ namespace M5FlashLib
 
 
 		/// <summary>
-		/// Stampa and COMHandle are stored for the state steps. The port object is used directly by
-		/// every command, so it must be open before any step runs.
+		/// Stampa and COMHandle are stored for the state steps, the .mot reader and the receive
+		/// buffer made, and the states the caller watches set: END (17) for done, INIT (0) for a
+		/// failure. The port object is used directly by every command, so it must be open before any
+		/// step runs.
 		/// </summary>
 		public FSMBoot(COMHandle.StampaDel Stampa, COMHandle COMHandle)
 		{
 			this.Stampa = Stampa;
 			this.vfCOMHandle = COMHandle;
+			vfMOTHandle = new MOTHandle();
+			vfRxBuffer = new RxBufferMot();
+			vfExitState = cfFSM_END;
+			vfErrorState = cfFSM_INIT;
 		}
 
 	}

@@ -349,7 +349,7 @@ namespace M5FlashLib
         // Simulating enumeration for control of  FSMBoot micro programming
 
         public ushort vfActualState;
-        public ushort vfExitState; // == cfFSM_RESETAFTERPROGRAMMING save micro in normal operating condition
+        public ushort vfExitState; // == cfFSM_END (set by the constructor): reached after the reset that puts the micro back in normal operating condition
         public ushort vfErrorState;
         public ushort vfAbortState; // == cfFSM_RESET close the serial link and open it for boot re-entry
         public ushort vfBootState;
@@ -482,11 +482,6 @@ namespace M5FlashLib
         public string vfFSMErrorHandle;
 
 
-        /// <summary>
-        /// The delegate field starts as null, and invoking it while null throws
-        /// NullReferenceException.
-        /// </summary>
-        public delegate void PROGRESSHANDLE(int part);
         public PROGRESSHANDLE vfFSMProgressHandle;
 
         /// <summary>
@@ -495,20 +490,11 @@ namespace M5FlashLib
         public string[] vfCOMReport = new string[16];
         public int vfCOMReportNum;
 
-        /// <summary>
-        /// Numbering starts at 1, so an unassigned eBootModes field holds 0, which matches no named
-        /// mode.
-        /// </summary>
-        public enum eBootModes { SerialMode = 1, GPIOMode, UserMode };
         public eBootModes vfBootModeActive;
         public bool vfCPUSelect;
         private string vfProcessor;
         private int vfProcessorIndex;
 
-        /// <summary>
-        /// Numbering starts at 0, so an unassigned caller reads as Program_WriteFwFile.
-        /// </summary>
-        public enum EnumProgramCaller { Program_WriteFwFile, Program_WriteFlash, SchedaComAssemblerNonRL78 };
         public EnumProgramCaller BootProgramCaller;
 
         public byte micro;
