@@ -23,8 +23,22 @@ namespace Renrorix.Tests
     /// ClassM5Dut.CreateOjects with usrRenrorix's controls, M5Dut, InitDownload), connected over the
     /// DotRas stand-in to the M5 stand-in. The buttons are clicked, the dialogs found and closed.
     /// </summary>
-    public class UsrRenrorixTests
+    public class UsrRenrorixTests : IClassFixture<UsrRenrorixTests.Chiusura>
     {
+        /// <summary>At the end the display and the polling stop and the form closes, so the run can end.</summary>
+        public class Chiusura : IDisposable
+        {
+            public void Dispose()
+            {
+                if (!host.IsValueCreated)
+                    return;
+                Host h = host.Value;
+                h.RX.UsrM5Display1.StopTh();
+                h.M5Dut.ConnM5.StopTh("test", false, 0);
+                h.Form.Invoke(new Action(h.Form.Close));
+            }
+        }
+
         private class Host
         {
             public Form Form;
@@ -68,6 +82,7 @@ namespace Renrorix.Tests
                         RX.ledEventRas, RX.UsrM5Display1, "", new ClassLedCircle(), RX.txtLogRas, null, RX.lblDeviceIp, new SmoothProgressBar(), null,
                         RX.txtlinkStat, h.ConnType, h.Form);
                     h.M5Dut.ConnM5.ENABLECicloComm = true;
+                    RX.UsrM5Display1.EseguiSendDiplay = true;
                     RX.M5Dut = h.M5Dut;
                     RX.InitDownload(h.M5Dut, new ClassImpostazioniRenrorix(), h.ConnType);
                 };
