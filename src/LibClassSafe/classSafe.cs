@@ -11,7 +11,8 @@ namespace LibClassSafe
     {
         /// <summary>
         /// Runs the action on the thread that owns the control; a null control, or one whose window is
-        /// gone, is skipped.
+        /// gone, is skipped. From another thread it is posted, not waited for: the UI thread itself
+        /// waits for workers (ClassConnM5.SendAsyncWait), and a worker waiting for it would hang both.
         /// </summary>
         public static void Esegui(Control ctrl, Action action)
         {
@@ -27,7 +28,7 @@ namespace LibClassSafe
                 if (owner.InvokeRequired)
                 {
                     if (!owner.IsDisposed && owner.IsHandleCreated)
-                        owner.Invoke(action);
+                        owner.BeginInvoke(action);
                 }
                 else
                     action();

@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 
+// The test classes run one after another: Mono's WinForms does not start forms on several UI
+// threads at once, and the M5 stand-in's ports and the access code are one per process.
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
 
 namespace Renrorix.Tests

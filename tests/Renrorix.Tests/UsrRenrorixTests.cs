@@ -16,10 +16,6 @@ using LibPaths;
 using SPB;
 using Xunit;
 
-// The test classes run one after another: Mono's WinForms does not start forms on several UI
-// threads at once, and the M5 stand-in's ports and the access code are one per process.
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
 namespace Renrorix.Tests
 {
     /// <summary>
