@@ -487,8 +487,15 @@ public partial class usrM5Display : System.Windows.Forms.UserControl
 	/// </summary>
 	/// <param name="sender"></param>
 	/// <param name="e"></param>
+	private bool _caricato;
+
 	private void usrM5Display_Load(object sender, EventArgs e)
 	{
+		// Mono raises Load again whenever the control's window is made anew (a parent's border
+		// changing, for one); the screen's buffers are set up once.
+		if (_caricato)
+			return;
+		_caricato = true;
 		try
 		{
 			// The error labels are attached first, so failures in the steps below can already be

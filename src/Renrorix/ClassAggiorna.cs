@@ -328,7 +328,7 @@ namespace Renrorix
         }
 
 
-        private void QuitRenrorixConn()
+        public void QuitRenrorixConn()
         {
             try
             {

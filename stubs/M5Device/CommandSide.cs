@@ -284,6 +284,11 @@ namespace M5Device
                         return erroreParametro;
                     funzione = codiceF;
                     return Esito(0, "OK");
+                case "RTCAC":
+                    // Read back as N:R (the calibration, then the reverse-polarity update).
+                    if (valore == null)
+                        return impostazioni[nome] + ":0";
+                    break;
                 case "FWUPD":
                     if (valore != "LOADER")
                         return erroreParametro;

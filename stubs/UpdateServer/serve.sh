@@ -7,7 +7,7 @@
 set -e
 dir=stubs/UpdateServer/www/sw_update/Renrorix
 mkdir -p $dir/FTDI
-cp src/Renrorix/bin/Debug/net48/*.* src/UpdateRenrorix/bin/Debug/net48/UpdateRenrorix.* $dir
+cp src/Renrorix/bin/Debug/net48/*.* src/UpdateRenrorix/bin/Debug/net48/UpdateRenrorix.exe $dir
 for t in Renrorix:$dir Ftdi:$dir/FTDI; do
   csharp -r:$dir/LibDownloadRenrorix.dll -r:System.Windows.Forms -e "LibDownloadRenrorix.ClassManifest.CreaManifestRenrorixFtdi(\"${t#*:}\", LibDownloadRenrorix.ClassManifest.enumTipo.${t%%:*}, null);" >/dev/null
 done

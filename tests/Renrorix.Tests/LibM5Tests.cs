@@ -205,7 +205,7 @@ namespace Renrorix.Tests
 
                 string rx = Invia(tx);
                 Assert.StartsWith("1,0:OK;", rx);
-                Assert.Equal("12345678;3,0:OK;3", ClassAcode.TogliRxOkAcode(tx, rx));
+                Assert.Equal("12345678;3,0:OK;3:0", ClassAcode.TogliRxOkAcode(tx, rx));
                 Assert.Equal("1,0:OK;x", ClassAcode.TogliRxOkAcode("SRNUM?", "1,0:OK;x"));
                 Assert.Contains("MCPI ACCESS LEVEL NOT VALID", Invia("RTCAC=3"));
                 Assert.Equal("ACODE=****;X;ACODE=**", ClassAcode.MascheraAcode("ACODE=1111;X;ACODE=22"));
