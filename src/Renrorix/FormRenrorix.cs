@@ -321,7 +321,8 @@ namespace Renrorix
                     RX.ShowFlash();
                     break;
                 case ClassDragDrop.enumTipo.txt:
-                    ClassConfigFiles.StartLoadFile(RX.UsrConfigFile1.btnLoadFile, path, M5Dut, RX, true, RX.UsrConfigFile1.pbarTot, RX.UsrConfigFile1.lblcmdTot);
+                    RX.UsrConfigFile1.btnLoadFile.Enabled = false;
+                    ClassConfigFiles.StartLoadFile(RX.UsrConfigFile1.btnLoadFile, path, M5Dut, RX, RX.UsrConfigFile1.chkShow.Checked, RX.UsrConfigFile1.pbarTot, RX.UsrConfigFile1.lblcmdTot);
                     break;
             }
         }

@@ -9,23 +9,21 @@ using System.Reflection;
 using System.Text;
 using System.Threading;
 using System.Windows.Forms;
-using LibConnectionType;
-using LibCtrl;
 using LibM5;
 using LibPaths;
-using SPB;
+using LibRasBook;
 using Xunit;
 
 namespace Renrorix.Tests
 {
     /// <summary>
-    /// usrRenrorix hosted in a plain form joined to LibM5 as the main form joins it (ClassConnection,
-    /// ClassM5Dut.CreateOjects with usrRenrorix's controls, M5Dut, InitDownload), connected over the
-    /// DotRas stand-in to the M5 stand-in. The buttons are clicked, the dialogs found and closed.
+    /// The program as MyApplication starts it: the splash, then FormRenrorix, which connects by
+    /// itself over the USB modem (the FTDI and DotRas stand-ins, the machine's phonebook) to the M5
+    /// stand-in and loads the function list. The buttons are clicked, the dialogs found and closed.
     /// </summary>
     public class UsrRenrorixTests : IClassFixture<UsrRenrorixTests.Chiusura>
     {
-        /// <summary>At the end the display and the polling stop and the form closes, so the run can end.</summary>
+        /// <summary>At the end the form closes, which ends the program's run and its RAS link; the phonebook is put back.</summary>
         public class Chiusura : IDisposable
         {
             public void Dispose()
@@ -33,19 +31,30 @@ namespace Renrorix.Tests
                 if (!host.IsValueCreated)
                     return;
                 Host h = host.Value;
-                h.RX.UsrM5Display1.StopTh();
-                h.M5Dut.ConnM5.StopTh("test", false, 0);
                 h.Form.Invoke(new Action(h.Form.Close));
+                h.Finito.Wait(30000);
+                // The program hangs up on its way out; the entry is the machine's, as on Windows.
+                Attendi(() => h.M5Dut.RasDut.IsClosed(), 20000);
+                if (h.Rubrica == null)
+                    File.Delete(ClassRasBook.CreaPathPhonebook());
+                else
+                    File.WriteAllText(ClassRasBook.CreaPathPhonebook(), h.Rubrica);
             }
         }
 
         private class Host
         {
-            public Form Form;
+            public FormRenrorix Form;
             public usrRenrorix RX;
             public ClassM5Dut M5Dut;
-            public ClassConnection ConnType;
-            public readonly List<string> Log = new List<string>();
+            public string Rubrica;
+            public readonly ManualResetEventSlim Finito = new ManualResetEventSlim();
+
+            /// <summary>The program's log lines (LogRenrorix.txt), without the time stamp.</summary>
+            public List<string> Log
+            {
+                get { return File.ReadAllLines(Path.Combine(ClassPATH.CreaDirAppdataRenrorix(), "LogRenrorix.txt")).Where(l => l.Contains("] ")).Select(l => l.Substring(l.IndexOf("] ") + 2)).ToList(); }
+            }
         }
 
         private static readonly Lazy<Host> host = new Lazy<Host>(Apri);
@@ -58,55 +67,25 @@ namespace Renrorix.Tests
         private static Host Apri()
         {
             new M5Device.Device().Start(new string[0]);
-            string pbk = Path.Combine(TestEnv.AppData, "M5rx.pbk");
-            File.WriteAllText(pbk, "[M5 USB]\r\nMEDIA=serial\r\nPort=COM3\r\nDevice=M5 USB Modem\r\nDEVICE=modem\r\nPhoneNumber=*99#\r\n");
             var h = new Host();
-            var shown = new ManualResetEventSlim();
+            string pbk = ClassRasBook.CreaPathPhonebook();
+            if (File.Exists(pbk))
+                h.Rubrica = File.ReadAllText(pbk);
+            SerialRig.Init();
+            File.WriteAllText(pbk, "[M5 USB]\r\nMEDIA=serial\r\nPort=" + SerialRig.Port + "\r\nDevice=M5 USB Modem\r\nDEVICE=modem\r\nPhoneNumber=*99#\r\n");
             var ui = new Thread(() =>
             {
-                h.Form = new Form { Text = "usrRenrorix", Width = 1280, Height = 860 };
-                h.RX = new usrRenrorix { Dock = DockStyle.Fill };
-                h.Form.Controls.Add(h.RX);
-                h.ConnType = new ClassConnection { TipoCon = ClassConnection.enumTipoConn.Custom, PhoneBookFile = pbk };
-                h.M5Dut = new ClassM5Dut(s =>
-                {
-                    lock (h.Log)
-                        h.Log.Add(s);
-                });
-                h.Form.Load += (s, e) =>
-                {
-                    usrRenrorix RX = h.RX;
-                    // No byte-count label (RX hides lblnbytesRx): ClassClientM5 sets it with a
-                    // waiting Invoke from its worker while the UI thread waits for the reply.
-                    h.M5Dut.CreateOjects("M5 USB", new ClassLedCircle(), RX.lblRasStat, new ClassLedCircle(), RX.listboxConnRas, RX.txtPhoneBook, RX.lblErrorRas,
-                        RX.ledEventRas, RX.UsrM5Display1, "", new ClassLedCircle(), RX.txtLogRas, null, RX.lblDeviceIp, new SmoothProgressBar(), null,
-                        RX.txtlinkStat, h.ConnType, h.Form);
-                    h.M5Dut.ConnM5.ENABLECicloComm = true;
-                    RX.UsrM5Display1.EseguiSendDiplay = true;
-                    RX.M5Dut = h.M5Dut;
-                    RX.InitDownload(h.M5Dut, new ClassImpostazioniRenrorix(), h.ConnType);
-                };
-                h.Form.Shown += (s, e) => shown.Set();
-                Application.Run(h.Form);
+                My.MyProject.Application.Run(new string[0]);
+                h.Finito.Set();
             });
             ui.SetApartmentState(ApartmentState.STA);
             ui.IsBackground = true;
             ui.Start();
-            Assert.True(shown.Wait(30000));
-
-            // Connected: the dial, the access code, the function list and the command box.
-            h.M5Dut.RasDut.CambiaStato(ClassConnRas.Stati.Connecting, "test");
-            Attendi(() => h.M5Dut.RasDut.IsConnected && h.M5Dut.RasDut.Status == ClassConnRas.Stati.CONNECTED, 20000);
-            Attendi(() => h.M5Dut.ConnM5.srnum == "12345678", 10000);
+            Attendi(() => (h.Form = Application.OpenForms.Cast<Form>().ToList().OfType<FormRenrorix>().FirstOrDefault(f => f.Visible)) != null, 30000);
+            h.RX = h.Form.RX;
+            Attendi(() => (h.M5Dut = (ClassM5Dut)typeof(FormRenrorix).GetField("M5Dut", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(h.Form)) != null, 10000);
+            Attendi(() => h.RX.Flist != null && h.RX.txtCmdRenrorix.Enabled, 40000);
             ClassAcode.Pwd = "2222";
-            string rx = Invia(h, "FLIST");
-            h.Form.Invoke(new Action(() =>
-            {
-                h.RX.Flist = new ClassFlist(h.RX.TabControlFlist);
-                h.RX.Flist.Load(rx, ClassFlist.enumTipo.DividedByMenu);
-                h.RX.AggiornaAutocomplete(h.RX.Flist.sortList.Select(d => d.Cmd).ToList());
-                h.RX.txtCmdRenrorix.Enabled = true;
-            }));
             return h;
         }
 
@@ -175,14 +154,48 @@ namespace Renrorix.Tests
             return Path.Combine(ClassPATH.CreaDirAppdataRenrorix(), "LastCmdFuncList", nome);
         }
 
-        /// <summary>Loads a list file as the Config. Files tab hands it on (its BtnLoadFile event).</summary>
+        /// <summary>Drops a file on the window, as the user drags it there.</summary>
         private static void CaricaFile(Host h, string file)
         {
-            Button btn = h.RX.UsrConfigFile1.btnLoadFile;
+            var e = new DragEventArgs(new DataObject(DataFormats.FileDrop, new[] { file }), 0, 0, 0, DragDropEffects.Copy, DragDropEffects.Copy);
+            Ui(h, () => typeof(Control).GetMethod("OnDragDrop", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(h.RX, new object[] { e }));
+        }
+
+        /// <summary>A key pressed in the command box.</summary>
+        private static void Tasto(Host h, Keys k)
+        {
+            typeof(Control).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(h.RX.txtCmdRenrorix, new object[] { new KeyEventArgs(k) });
+        }
+
+        [Fact]
+        public void Start_TheFormConnectsByItselfOverTheUsbModem_AndLoadsTheFunctionList()
+        {
+            Host h = host.Value;
+            List<string> log = h.Log;
+            Assert.True(log.IndexOf("ControllaIstanza end") < log.IndexOf("FormRenrorix_Load: start"));
+            Assert.True(h.M5Dut.RasDut.IsConnected);
+            Assert.Equal("12345678", h.M5Dut.ConnM5.srnum);
+            Assert.Contains("ComChanged: " + SerialRig.Port + " M5 USB", log);
             Ui(h, () =>
             {
-                btn.Enabled = false;
-                typeof(usrRenrorix).GetMethod("UsrConfigFile1_BtnLoadFile", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(h.RX, new object[] { btn, file, true });
+                Assert.Equal("FLIST", h.RX.TabControlFlist.TabPages[0].Text);
+                Assert.Contains(h.RX.Flist.sortList, d => d.Cmd == "DTIME");
+            });
+        }
+
+        [Fact]
+        public void DragDrop_AnM5fOpensTheFlashControl_TheMenuHidesItAgain()
+        {
+            Host h = host.Value;
+            string file = Path.Combine(TestEnv.AppData, "drop.M5F");
+            CaricaFile(h, file);
+            var menu = (ToolStripMenuItem)typeof(FormRenrorix).GetField("menuFlash", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(h.Form);
+            Ui(h, () =>
+            {
+                Assert.Equal(file, h.RX.M5Flash1.PathM5F);
+                Assert.True(h.RX.M5Flash1.Visible);
+                menu.PerformClick();
+                Assert.False(h.RX.M5Flash1.Visible);
             });
         }
 
@@ -195,9 +208,9 @@ namespace Renrorix.Tests
             {
                 Clicca(h.RX.btnClearText);
                 h.RX.txtCmdRenrorix.Text = "LANGU=3;LANGU?";
-                h.RX.SendTypedTxt(h.M5Dut);
+                Tasto(h, Keys.Enter);
                 h.RX.txtCmdRenrorix.Text = "XYZZY?";
-                h.RX.SendTypedTxt(h.M5Dut);
+                Tasto(h, Keys.Enter);
             });
             Assert.Equal("3", Invia(h, "LANGU?"));
             Ui(h, () =>
@@ -213,28 +226,25 @@ namespace Renrorix.Tests
 
                 // Up recalls the newest first, then the older; Down comes back; none is sent.
                 h.RX.txtCmdRenrorix.Text = "";
-                h.RX.AddTxtCmdLAstDos(true);
+                Tasto(h, Keys.Up);
                 Assert.Equal("XYZZY?", h.RX.txtCmdRenrorix.Text);
-                h.RX.AddTxtCmdLAstDos(true);
+                Tasto(h, Keys.Up);
                 Assert.Equal("LANGU=3;LANGU?", h.RX.txtCmdRenrorix.Text);
-                h.RX.AddTxtCmdLAstDos(false);
+                Tasto(h, Keys.Down);
                 Assert.Equal("XYZZY?", h.RX.txtCmdRenrorix.Text);
             });
 
             // An empty command: no send, no echo, no history.
-            int nLog;
-            lock (h.Log)
-                nLog = h.Log.Count(s => s.StartsWith("ClassM5Dut.SendAsyncWait: ->"));
+            int nLog = h.Log.Count(s => s.StartsWith("ClassM5Dut.SendAsyncWait: ->"));
             string prima = null;
             Ui(h, () =>
             {
                 prima = r.Text;
                 h.RX.txtCmdRenrorix.Text = "   ";
-                h.RX.SendTypedTxt(h.M5Dut);
+                Tasto(h, Keys.Enter);
                 Assert.Equal(prima, r.Text);
             });
-            lock (h.Log)
-                Assert.Equal(nLog, h.Log.Count(s => s.StartsWith("ClassM5Dut.SendAsyncWait: ->")));
+            Assert.Equal(nLog, h.Log.Count(s => s.StartsWith("ClassM5Dut.SendAsyncWait: ->")));
         }
 
         [Fact]
@@ -403,7 +413,7 @@ namespace Renrorix.Tests
                 ((Button)sel.AcceptButton).PerformClick();
             }));
             // Once the device is ready (FRCVE answered), FTSTA tells the end of the transfer.
-            Attendi(() => { lock (h.Log) return h.Log.Any(l => l.StartsWith("ClassM5Dut.SendAsyncWait: <- ") && l.Contains("FT UPLOAD READY")); }, 20000);
+            Attendi(() => h.Log.Any(l => l.StartsWith("ClassM5Dut.SendAsyncWait: <- ") && l.Contains("FT UPLOAD READY")), 20000);
             bool ok = false;
             Attendi(() => ClassRenrorixError.IsFT_finish(Invia(h, "FTSTA"), ref ok), 20000);
             Assert.True(ok);
