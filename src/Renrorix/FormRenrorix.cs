@@ -85,7 +85,8 @@ namespace Renrorix
 
         /// <summary>
         /// Size, place, layout, splits, language, console zoom, function list order and display
-        /// ratio from AspectRenrorix.ini; what is not there stays as it is.
+        /// ratio from AspectRenrorix.ini; what is not there stays as it is. The layout comes
+        /// before the splits, which were saved in it.
         /// </summary>
         private void CaricaAspetto()
         {
@@ -104,6 +105,9 @@ namespace Renrorix
                 bool max = false;
                 if (a.LoadFormIsMaximized(ref max) && max)
                     WindowState = FormWindowState.Maximized;
+                ClassFormAspect.enumType tipo = ClassFormAspect.enumType.All;
+                a.LoadFormAspect(ref tipo);
+                usrRenrorix.ChangeAspect(tipo, RX);
                 int vertical = 0, horizontal = 0, renrorix = 0;
                 if (a.LoadAspectSplit(ref vertical, ref horizontal))
                 {
@@ -112,9 +116,6 @@ namespace Renrorix
                 }
                 if (a.LoadAspectSplitRenrorix(ref renrorix))
                     RX.SplitRenrorix.SplitterDistance = renrorix;
-                ClassFormAspect.enumType tipo = ClassFormAspect.enumType.All;
-                a.LoadFormAspect(ref tipo);
-                usrRenrorix.ChangeAspect(tipo, RX);
                 string lingua = "English";
                 a.LoadLanguage(ref lingua);
                 Lingua((ClassLingua.enumLingua)Enum.Parse(typeof(ClassLingua.enumLingua), lingua));
