@@ -171,7 +171,6 @@ namespace Renrorix
             this.menuFlash.Name = "menuFlash";
             this.menuFlash.Text = "Flash";
             this.menuFlash.Image = global::Renrorix.My.Resources.Resources.M5;
-            this.menuFlash.CheckOnClick = true;
             this.menuFlash.Click += new System.EventHandler(this.menuFlash_Click);
             //
             //menuDatalogger

@@ -318,7 +318,6 @@ namespace Renrorix
             {
                 case ClassDragDrop.enumTipo.M5f:
                     RX.M5Flash1.PathM5F = path;
-                    menuFlash.Checked = true;
                     RX.ShowFlash();
                     break;
                 case ClassDragDrop.enumTipo.txt:
@@ -379,14 +378,11 @@ namespace Renrorix
         }
 
         /// <summary>
-        /// Shows the flash control over the rest, or hides it again.
+        /// Shows the flash control over the rest; the view toggle hides it again.
         /// </summary>
         private void menuFlash_Click(object sender, EventArgs e)
         {
-            if (menuFlash.Checked)
-                RX.ShowFlash();
-            else
-                RX.M5Flash1.Visible = false;
+            RX.ShowFlash();
         }
 
         private void menuDatalogger_Click(object sender, EventArgs e)

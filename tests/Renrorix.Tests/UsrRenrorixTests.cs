@@ -184,18 +184,21 @@ namespace Renrorix.Tests
         }
 
         [Fact]
-        public void DragDrop_AnM5fOpensTheFlashControl_TheMenuHidesItAgain()
+        public void DragDrop_AnM5fOpensTheFlashControl_TheViewToggleHidesIt()
         {
             Host h = host.Value;
             string file = Path.Combine(TestEnv.AppData, "drop.M5F");
             CaricaFile(h, file);
-            var menu = (ToolStripMenuItem)typeof(FormRenrorix).GetField("menuFlash", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(h.Form);
+            var menu = (ToolStripMenuItem)typeof(FormRenrorix).GetField("menuToggleCflst", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(h.Form);
             Ui(h, () =>
             {
                 Assert.Equal(file, h.RX.M5Flash1.PathM5F);
                 Assert.True(h.RX.M5Flash1.Visible);
                 menu.PerformClick();
                 Assert.False(h.RX.M5Flash1.Visible);
+                Assert.Equal("Display", menu.Text);
+                menu.PerformClick();
+                Assert.Equal("Config", menu.Text);
             });
         }
 
