@@ -172,10 +172,12 @@ namespace Renrorix.Tests
         {
             Host h = host.Value;
             List<string> log = h.Log;
-            Assert.True(log.IndexOf("ControllaIstanza end") < log.IndexOf("FormRenrorix_Load: start"));
+            // The modems are polled once the splash has found no other copy running.
+            int comChanged = log.FindIndex(l => l.StartsWith("ComChanged: "));
+            Assert.InRange(log.IndexOf("GetListProcessRenrorixActive n=0"), 0, comChanged - 1);
+            Assert.Equal("ComChanged: " + SerialRig.Port + " M5 USB", log[comChanged]);
             Assert.True(h.M5Dut.RasDut.IsConnected);
             Assert.Equal("12345678", h.M5Dut.ConnM5.srnum);
-            Assert.Contains("ComChanged: " + SerialRig.Port + " M5 USB", log);
             Ui(h, () =>
             {
                 Assert.Equal("FLIST", h.RX.TabControlFlist.TabPages[0].Text);
