@@ -230,7 +230,7 @@ namespace Renrorix
             M5Dut.StartDisconnectRas(1000, "DispositivoScollegato");
             using (DialogDevDisconnected d = new DialogDevDisconnected())
             {
-                foreach (ClassRasBook.classEntry entry in ClassGestioneUsb.GetRasBookEntries(ClassRasBook.CreaPathPhonebook()))
+                foreach (ClassRasBook.classEntry entry in new ClassRasBook().GetEntryList())
                 {
                     d.lentry.Add(entry.EntryName);
                     d.lcom.Add(entry.ComPort);
