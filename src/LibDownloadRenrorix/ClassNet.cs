@@ -144,6 +144,7 @@ namespace LibDownloadRenrorix
 				return TotalBytesRead;
 
 			} catch (Exception ex) {
+				TotalBytesRead = 0;
 				ClassLog.Addtext("\r\n" + "DownloadFile" + ": " + ex.Message + "\r\n" + "\r\n" + "Remote file" + ": " + remoteFilename + "\r\n" + "\r\n" + "Local file" + ": " + localFilename + "\r\n");
 				if (showMsgErr) {
 					MessageBox.Show(ex.Message + "\r\n" + "\r\n" + "Remote file" + ": " + remoteFilename + "\r\n" + "\r\n" + "Local file" + ": " + localFilename, "DownloadFile" + ": " + remoteFilename + " ...", MessageBoxButtons.OK, MessageBoxIcon.Error);
