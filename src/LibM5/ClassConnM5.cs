@@ -447,11 +447,14 @@ namespace LibM5
 			finally {
 				PrintLog("Fine thread","cicloComm");
     
-				// Runs however the loop ends, so the indicator is always reset and _running is
-				// cleared. This lets StopTh and StartTh see that the thread has stopped.
-				_ledConn.Stato=false;
-				_ledConn.ColoreOn=System.Drawing.Color.Lime;
-				_ledConn.Caption="---";
+				// Runs however the loop ends, so the indicator, when supplied, is reset and _running
+				// is cleared. This lets StopTh and StartTh see that the thread has stopped.
+				if (_ledConn != null)
+				{
+					_ledConn.Stato=false;
+					_ledConn.ColoreOn=System.Drawing.Color.Lime;
+					_ledConn.Caption="---";
+				}
 				_running=false;
 			}
 		}
