@@ -154,9 +154,9 @@ namespace LibM5
                     s = str.Replace(',', '.');
                 }
                 double x;
-                // TryParse uses the current thread culture, not ci; the two must agree on the
-                // separator for the replacement above to help.
-                if (double.TryParse(s, out x))
+                // TryParse uses ci, so the separator chosen above is read as the decimal
+                // separator.
+                if (double.TryParse(s, NumberStyles.Float | NumberStyles.AllowThousands, ci, out x))
                 {
                     functionReturnValue = x;
                     return functionReturnValue;
@@ -191,12 +191,12 @@ namespace LibM5
                 }
                 if (Operators.CompareString(ci.NumberFormat.NumberDecimalSeparator, ",", false) == 0)
                 {
-                    // String.Replace returns a new string, so s is not changed by this call.
-                    s.Replace('.', ',');
+                    // String.Replace returns a new string, so the result is assigned back to s.
+                    s = s.Replace('.', ',');
                 }
                 if (Operators.CompareString(ci.NumberFormat.NumberDecimalSeparator, ".", false) == 0)
                 {
-                    s.Replace(',', '.');
+                    s = s.Replace(',', '.');
                 }
                 functionReturnValue = s;
             }
@@ -220,11 +220,11 @@ namespace LibM5
                 s = d.ToString();
                 if (Operators.CompareString(ci.NumberFormat.NumberDecimalSeparator, ",", false) == 0)
                 {
-                    s.Replace('.', ',');
+                    s = s.Replace('.', ',');
                 }
                 if (Operators.CompareString(ci.NumberFormat.NumberDecimalSeparator, ".", false) == 0)
                 {
-                    s.Replace(',', '.');
+                    s = s.Replace(',', '.');
                 }
                 functionReturnValue = s;
             }
