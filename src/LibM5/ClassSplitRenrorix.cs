@@ -42,9 +42,9 @@ namespace LibM5
                 {
                     ClassRenrorixData dato = new ClassRenrorixData();
                     pos = list[i].IndexOf(":'");
-                    // When ":'" is absent pos is -1, so the search starts at index 1. The comment
+                    // When ":'" is absent pos is -1, so no closing quote is searched. The comment
                     // branch is then skipped by the pos test.
-                    poE = list[i].IndexOf("'", pos + 2);
+                    poE = pos >= 0 ? list[i].IndexOf("'", pos + 2) : -1;
                     string tmp = "";
                     if (pos >= 0 && poE >= 0)
                     {

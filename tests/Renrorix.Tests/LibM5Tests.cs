@@ -224,6 +224,7 @@ namespace Renrorix.Tests
             var d = ClassSplitRenrorix.Split("NAME=A=B:'note';Q?");
             Assert.Equal(new[] { "NAME", "A=B", "'note'" }, new[] { d[0].Cmd, d[0].Value, d[0].Comment });
             Assert.Equal(new[] { "Q?", "", "" }, new[] { d[1].Cmd, d[1].Value, d[1].Comment });
+            Assert.Equal(new[] { "C?", "" }, ClassSplitRenrorix.Split("C?;").Select(x => x.Cmd));
             Assert.Equal(new List<string> { "A=1", "B=2" }, ClassRENRORIX.CFLST("A=1\r\n\r\nB=2[0D][0A]"));
             Assert.Equal(new byte[] { 0x41, 0x0D, 0x0A, 0xFF, 0x5B }, ClassClientM5.StringToByte("A[0D][0A][FF]["));
         }
