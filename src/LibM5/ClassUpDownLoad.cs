@@ -1620,7 +1620,7 @@ namespace LibM5
                             // smaller after a short read. Later reads ask for bufSize into that
                             // smaller array, which throws once the array is shorter than bufSize.
                             buf = (byte[])Microsoft.VisualBasic.CompilerServices.Utils.CopyArray(buf, new byte[nb - 1 + 1]);
-                            UploadSocket.Send(buf, nb, SocketFlags.MaxIOVectorLength | SocketFlags.ControlDataTruncated);
+                            UploadSocket.Send(buf, nb, SocketFlags.None);
 
                             totBytes += nb;
 
