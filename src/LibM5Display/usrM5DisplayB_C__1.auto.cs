@@ -697,6 +697,7 @@ public partial class usrM5Display : System.Windows.Forms.UserControl
 			// The bordered full screen uses the "_1" name in the dated folder, not in the quadrant
 			// list.
 			pippo.Save(progCond1ImgA, ImageFormat.Png);
+			return true;
 		}
 		catch (Exception ex)
 		{
