@@ -22,17 +22,17 @@ namespace LibRasBook
 						text = streamReader.ReadLine();
 						if (text.IndexOf('[') >= 0 && text.IndexOf(']') >= 0)
 						{
-							// Substring match: a header counts as the wanted section whenever it
-							// contains Gruppo anywhere, so "Work" also matches "[Work2]". Any
-							// bracketed line sets the flag again, which ends the previous section.
-							flag = text.IndexOf(Gruppo) >= 0;
+							// A header counts as the wanted section only when its name equals
+							// Gruppo. Any bracketed line sets the flag again, which ends the
+							// previous section.
+							flag = text.Replace("[", "").Replace("]", "").Trim() == Gruppo;
 						}
-						// The key is also a substring match, so the first line containing it wins.
-						if (flag && text.IndexOf('[') < 0 && text.IndexOf(']') < 0 && text.IndexOf(key) >= 0 && text.IndexOf('=') >= 0)
+						// The key must equal the name before the first '=' on the line.
+						if (flag && text.IndexOf('[') < 0 && text.IndexOf(']') < 0 && text.IndexOf('=') >= 0 && text.Substring(0, text.IndexOf('=')).Trim() == key)
 						{
-							// Only the text between the first and second '=' is returned, so
-							// "a=b=c" yields "b".
-							value = text.Split(new char[1] { '=' })[1].Trim();
+							// Everything after the first '=' is returned, so
+							// "a=b=c" yields "b=c".
+							value = text.Substring(text.IndexOf('=') + 1).Trim();
 							return true;
 						}
 					}

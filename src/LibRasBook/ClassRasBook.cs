@@ -57,8 +57,8 @@ namespace LibRasBook
             {
                 classEntry entry = new classEntry();
                 entry.EntryName = name.Trim();
-                ini.GetValue("[" + entry.EntryName + "]", "Port=", ref entry.ComPort);
-                ini.GetValue("[" + entry.EntryName + "]", "Device=", ref entry.Device);
+                ini.GetValue(entry.EntryName, "Port", ref entry.ComPort);
+                ini.GetValue(entry.EntryName, "Device", ref entry.Device);
                 list.Add(entry);
             }
             return list;
