@@ -24,11 +24,17 @@ namespace M5FlashLib
 				// Waiting for phisical FTDI USB unmount...
 				// If, for any reason, the USB driver connection exceeds 8 sec, then ... ERROR
 				int waitTime = cfWAITSTATEEEPROM;
-				// WaitTimer returns false while time remains, so this fails only when the adapter
-				// reports disconnected and the wait has expired; otherwise the step logs success.
-				if (vfCOMHandle.IsFTDIdisconnect(0) & !WaitTimer(ref waitTime))
+				// WaitTimer returns false while time remains, so the step waits while the adapter
+				// reports disconnected and fails once the wait has expired; otherwise it logs success.
+				if (vfCOMHandle.IsFTDIdisconnect(0))
 				{
-					sUnmountUSBRet = 0;
+					if (!WaitTimer(ref waitTime))
+					{
+						sUnmountUSBRet = 0;
+						return sUnmountUSBRet;
+					}
+					vfFSMErrorHandle = "USB unmount - Timeout error";
+					sUnmountUSBRet = 128;
 					return sUnmountUSBRet;
 				}
 				else
