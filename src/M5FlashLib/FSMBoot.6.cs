@@ -486,6 +486,7 @@ namespace M5FlashLib
                 Exception exception = ex;
                 this.vfStrErrorString = "Class name: FSMBoot\r\n\r\nError source: " + exception.Source + "\r\n" + "\r\nError StackTrace: " + exception.StackTrace + "\r\n" + "\r\nError Message: " + exception.Message;
                 Module1.MsgErr(this.vfStrErrorString);
+                num1 = (ushort)128;
                 ProjectData.ClearProjectError();
             }
             return num1;
@@ -618,6 +619,7 @@ namespace M5FlashLib
                 Exception exception = ex;
                 this.vfStrErrorString = "Class name: FSMBoot\r\n\r\nError source: " + exception.Source + "\r\n" + "\r\nError StackTrace: " + exception.StackTrace + "\r\n" + "\r\nError Message: " + exception.Message;
                 Module1.MsgErr(this.vfStrErrorString);
+                num1 = (ushort)128;
                 ProjectData.ClearProjectError();
             }
             return num1;
@@ -850,6 +852,7 @@ namespace M5FlashLib
                 Exception exception = ex;
                 this.vfStrErrorString = "Class name: FSMBoot\r\n\r\nError source: " + exception.Source + "\r\n" + "\r\nError StackTrace: " + exception.StackTrace + "\r\n" + "\r\nError Message: " + exception.Message;
                 Module1.MsgErr(this.vfStrErrorString);
+                num1 = (ushort)128;
                 ProjectData.ClearProjectError();
             }
             return num1;
@@ -1001,6 +1004,7 @@ namespace M5FlashLib
                 Exception exception = ex;
                 this.vfStrErrorString = "Class name: FSMBoot\r\n\r\nError source: " + exception.Source + "\r\n" + "\r\nError StackTrace: " + exception.StackTrace + "\r\n" + "\r\nError Message: " + exception.Message;
                 Module1.MsgErr(this.vfStrErrorString);
+                num1 = (ushort)128;
                 ProjectData.ClearProjectError();
             }
             return num1;
