@@ -22,8 +22,7 @@ namespace M5FlashLib
             byte nextStatus;
             int waitTime;
 
-            // An exception is shown to the user and the method returns whatever
-            // function_return_value holds at that moment, usually 0.
+            // An exception is shown to the user and the method returns 128.
             try
             {
                 switch (RX64M_Sts)
@@ -208,6 +207,7 @@ namespace M5FlashLib
                 var e = ex;
                 vfStrErrorString = "Class name: FSMBoot" + "\r\n\r\nError source: " + e.Source + "\r\n" + "\r\nError StackTrace: " + e.StackTrace + "\r\n" + "\r\nError Message: " + e.Message;
                 Module1.MsgErr(vfStrErrorString);
+                function_return_value = 128;
                 ProjectData.ClearProjectError();
             }
 
@@ -503,6 +503,7 @@ namespace M5FlashLib
                 var e = ex;
                 vfStrErrorString = "Class name: FSMBoot" + "\r\n\r\nError source: " + e.Source + "\r\n" + "\r\nError StackTrace: " + e.StackTrace + "\r\n" + "\r\nError Message: " + e.Message;
                 Module1.MsgErr(vfStrErrorString);
+                function_return_value = 128;
                 ProjectData.ClearProjectError();
             }
 
@@ -986,6 +987,7 @@ namespace M5FlashLib
                 var e = ex;
                 vfStrErrorString = "Class name: FSMBoot" + "\r\n\r\nError source: " + e.Source + "\r\n" + "\r\nError StackTrace: " + e.StackTrace + "\r\n" + "\r\nError Message: " + e.Message;
                 Module1.MsgErr(vfStrErrorString);
+                function_return_value = 128;
                 ProjectData.ClearProjectError();
             }
 
@@ -1192,6 +1194,7 @@ namespace M5FlashLib
                 var e = ex;
                 vfStrErrorString = "Class name: FSMBoot" + "\r\n\r\nError source: " + e.Source + "\r\n" + "\r\nError StackTrace: " + e.StackTrace + "\r\n" + "\r\nError Message: " + e.Message;
                 Module1.MsgErr(vfStrErrorString);
+                function_return_value = 128;
                 ProjectData.ClearProjectError();
             }
 
