@@ -238,12 +238,12 @@ namespace M5FlashLib
             }
             catch (Exception exc)
             {
-                // An exception is shown to the user here. The method then returns whatever value
-                // was last set, which is 0 unless an error code had already been stored.
+                // An exception is shown to the user here, and the command reports failure (0x80).
                 string argerrorMessage = "Class name: FSMBoot";
                 vfStrErrorString = argerrorMessage + "\r\n\r\n" + "Error source: " + exc.Source + "\r\n" + "\r\n" + "Error StackTrace: " + exc.StackTrace + "\r\n" + "\r\n" + "Error Message: " + exc.Message;
 
                 Module1.MsgErr(vfStrErrorString);
+                functionReturnValue = 0x80;
             }
 
             return functionReturnValue;
@@ -444,6 +444,7 @@ namespace M5FlashLib
                 vfStrErrorString = argerrorMessage + "\r\n\r\n" + "Error source: " + exc.Source + "\r\n" + "\r\n" + "Error StackTrace: " + exc.StackTrace + "\r\n" + "\r\n" + "Error Message: " + exc.Message;
 
                 Module1.MsgErr(vfStrErrorString);
+                functionReturnValue = 0x80;
             }
 
             return functionReturnValue;
@@ -474,7 +475,7 @@ namespace M5FlashLib
                             // Header: [1..2]=length 0x0011 = 17 (command plus 16 ID bytes),
                             // [3]=0x2A. The ID bytes go in [4..19], the checksum in [20] and 0x03
                             // in [21].
-                            RX64M_TX_Buf = new byte[23]; // ID Code설정
+                            RX64M_TX_Buf = new byte[22]; // ID Code설정
                             RX64M_TX_Buf[0] = 0x01;
                             RX64M_TX_Buf[1] = 0x00;
                             RX64M_TX_Buf[2] = 0x11;
@@ -683,6 +684,7 @@ namespace M5FlashLib
                 vfStrErrorString = argerrorMessage + "\r\n\r\n" + "Error source: " + exc.Source + "\r\n" + "\r\n" + "Error StackTrace: " + exc.StackTrace + "\r\n" + "\r\n" + "Error Message: " + exc.Message;
 
                 Module1.MsgErr(vfStrErrorString);
+                functionReturnValue = 0x80;
             }
 
             return functionReturnValue;
@@ -1015,6 +1017,7 @@ namespace M5FlashLib
                 vfStrErrorString = argerrorMessage + "\r\n\r\n" + "Error source: " + exc.Source + "\r\n" + "\r\n" + "Error StackTrace: " + exc.StackTrace + "\r\n" + "\r\n" + "Error Message: " + exc.Message;
 
                 Module1.MsgErr(vfStrErrorString);
+                functionReturnValue = 0x80;
             }
 
             return functionReturnValue;
