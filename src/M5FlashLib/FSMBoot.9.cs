@@ -326,9 +326,13 @@ namespace M5FlashLib
 				"\r\n" +
 				"Error Message: " + ex.Message;
 
-				// An exception is shown to the user and not rethrown. functionReturnValue keeps
-				// whatever it held, often 0 (in progress), so the caller may keep polling.
+				// An exception is shown to the user and not rethrown. The step is reset to 0 and
+				// the command reports failure, so the caller stops polling.
 				Module1.MsgErr(vfStrErrorString);
+				nextSts = 0;
+				RX64M_command_change_status(ref nextSts);
+				vfFSMErrorHandle = "RX64M Configuration Clearing Command" + "\r\n" + ex.Message;
+				functionReturnValue = 0x80;
 			}
 
 			return functionReturnValue;
@@ -514,6 +518,7 @@ namespace M5FlashLib
 				"Error Message: " + ex.Message;
 
 				Module1.MsgErr(vfStrErrorString);
+				functionReturnValue = 0x80;
 			}
 
 			return functionReturnValue;
