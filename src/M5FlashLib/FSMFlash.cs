@@ -2316,8 +2316,7 @@ namespace M5FlashLib
                         // block.
                         if (lvErrorInt == 0x01)
                         {
-                            // Any result other than 0x01 from fCheckTransferEnd, including cf_END
-                            // for a block running past the end of the file, goes back to
+                            // Any result other than 0x01 from fCheckTransferEnd goes back to
                             // cfPRG_INIT. fWaitProgrammingState reads that as a failure.
                             if (fCheckTransferEnd(ref vfProgramData.StartDataAddr,
                                                   ref vfProgramData.LengthData) == 0x01)
@@ -2647,13 +2646,13 @@ namespace M5FlashLib
                 }
 
                 // A block ending past vfFileLength has aLengthData cut to the bytes that remain,
-                // written back through ref, and returns cf_END. Example: file 5000, offset 4096,
-                // length 2048 gives 6144 > 5000, so the length becomes 904.
+                // written back through ref, and returns 0x01 so the trimmed block is sent. Example:
+                // file 5000, offset 4096, length 2048 gives 6144 > 5000, so the length becomes 904.
                 if (vfM5FHandle.vfFileLength < (aStartAddress + aLengthData))
                 {
                     aLengthData = (uint)((vfM5FHandle.vfFileLength) - aStartAddress);
 
-                    return cf_END;
+                    return 0x01;
                 }
                 else
                 {
