@@ -158,9 +158,8 @@ namespace M5FlashLib
                         vfProgressSts = 2;
                         return;
                     }
-                    // CheckFile also returns cfOKFILE when it catches an exception, so this check
-                    // passes in that case and the flash is still queued, with vfProgressSts reset
-                    // to 3 below.
+                    // CheckFile returns an error code when it catches an exception, so the flash
+                    // is not queued in that case.
                     if (CheckFile() != cfOKFILE)
                     {
                         // imposta stato esci e errore file
@@ -232,10 +231,11 @@ namespace M5FlashLib
                 vfStrErrorString = "Error source: " + ex.Source + "\r\n" + "\r\nError StackTrace: " + ex.StackTrace + "\r\n" + "\r\nError Message: " + ex.Message;
                 // visualizza dati eccezione
                 Module1.MsgErr(vfStrErrorString);
+                vfErrorDesc = ex.Message;
                 // imposta stato esci
                 vfProgressSts = 2;
                 // uscita
-                return cfOKFILE;
+                return cfFILEERROR;
             }
             // uscita
             return cfOKFILE;

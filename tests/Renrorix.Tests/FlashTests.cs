@@ -177,7 +177,7 @@ namespace Renrorix.Tests
         {
             bool restarted;
             string[] missing = RunControl(Path.Combine(TestEnv.AppData, "none.m5f"), SerialRig.Port, out restarted);
-            Assert.Equal("ERROR: Name file or path file error", missing[0]);
+            Assert.StartsWith("ERROR: Could not find file", missing[0]);
 
             string[] closed = RunControl(M5f("closed.m5f", 300), Path.Combine(SerialRig.Dir, "noport"), out restarted);
             Assert.Equal("ERROR: The COM is closed - COM Closed Error", closed[0]);
