@@ -713,12 +713,10 @@ namespace M5FlashLib
                             for (int index = 0; index < dataChars / 2; index++)
                             {
                                 string hexByte = Strings.Mid(field, index * 2 + 1, 2);
-                                // The same byte goes into the 48-byte option image and into the
-                                // firmware buffer at the same offset. An offset past 47 throws,
-                                // and the read fails.
+                                // The byte goes into the 48-byte option image only. An offset
+                                // past 47 throws, and the read fails.
                                 option_setting_memory[vfDataLength_REC_S2] = Convert.ToByte(hexByte, 16);
-                                vfFirmwareData[vfDataLength_REC_S2] = Convert.ToByte(hexByte, 16);
-                                fSumCalc(ref vfFirmwareData[vfDataLength_REC_S2]);
+                                fSumCalc(ref option_setting_memory[vfDataLength_REC_S2]);
                                 vfDataLength_REC_S2 = checked(vfDataLength_REC_S2 + 1);
                             }
                         }

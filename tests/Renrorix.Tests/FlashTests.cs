@@ -234,6 +234,14 @@ namespace Renrorix.Tests
             Assert.Equal((uint)BootImage.Sum(b => b), mot.vfUserBootChecksum);
             Assert.Equal(15, mot.BoardFromHeaderMot);
             Assert.Equal(0, mot.MicroFromFileName);
+
+            // An RX64M file whose boot data starts above the base: its S2 option bytes go to the option image only.
+            List<string> lines = MotLines("M5BOOT64_CF");
+            lines.Insert(lines.Count - 1, Record("S2", 0x120040u, 3, new byte[] { 0x12, 0x34 }));
+            var mot64 = new MOTHandle { micro = 1, vfPathNameFileName = Mot("rx64m.mot", lines) };
+            Assert.True(mot64.MotHandleMain(new Board.Board_desc { Product = "MV255-HW05", RX64M = 1, BootRX64M = "M5BOOT64" }));
+            Assert.Equal(new byte[] { 0x12, 0x34, 0xFF }, mot64.option_setting_memory.Take(3));
+            Assert.Equal(new byte[] { 0xFF, 0xFF, 0xFF }, mot64.vfFirmwareData.Take(3));
         }
 
         [Theory]
