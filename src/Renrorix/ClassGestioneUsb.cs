@@ -634,6 +634,12 @@ namespace Renrorix
                                 evento = enumChanged.UsbPluggedMorePresent;
                             }
                         }
+                        else if (evento == enumChanged.None)
+                        {
+                            // Same plugged count but a different list: the active modem is
+                            // selected again, and ComChanged is raised only if its port differs.
+                            evento = enumChanged.UsbPluggedMorePresent;
+                        }
 
                         stw.Stop();
 
