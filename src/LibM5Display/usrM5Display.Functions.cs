@@ -612,11 +612,11 @@ public partial class usrM5Display : System.Windows.Forms.UserControl
 		Bitmap tempImageD;
 		Bitmap Bitmap3;
 
-		Bitmap pippoA;
-		Bitmap pippoB;
-		Bitmap pippoC;
-		Bitmap pippoD;
-		Bitmap pippo;
+		Bitmap borderedA;
+		Bitmap borderedB;
+		Bitmap borderedC;
+		Bitmap borderedD;
+		Bitmap bordered;
 
 		try
 		{
@@ -671,32 +671,32 @@ public partial class usrM5Display : System.Windows.Forms.UserControl
 				// The checked block makes an overflowing border size throw OverflowException
 				// instead of wrapping. A zero or negative size makes the Bitmap constructor throw.
 				// Both are reported through MsgErr, and no quadrant file is written.
-				pippoA = new Bitmap(w + (2 * bordox), h + (2 * bordoy));
-				pippoB = new Bitmap(w + (2 * bordox), h + (2 * bordoy));
-				pippoC = new Bitmap(w + (2 * bordox), h + (2 * bordoy));
-				pippoD = new Bitmap(w + (2 * bordox), h + (2 * bordoy));
-				pippo = new Bitmap(256 + (2 * bordox), 128 + (2 * bordoy));
+				borderedA = new Bitmap(w + (2 * bordox), h + (2 * bordoy));
+				borderedB = new Bitmap(w + (2 * bordox), h + (2 * bordoy));
+				borderedC = new Bitmap(w + (2 * bordox), h + (2 * bordoy));
+				borderedD = new Bitmap(w + (2 * bordox), h + (2 * bordoy));
+				bordered = new Bitmap(256 + (2 * bordox), 128 + (2 * bordoy));
 			}
 
-			bordoImage(ref tempImageA, ref pippoA, w, h, bordox, bordoy);
-			bordoImage(ref tempImageB, ref pippoB, w, h, bordox, bordoy);
-			bordoImage(ref tempImageC, ref pippoC, w, h, bordox, bordoy);
-			bordoImage(ref tempImageD, ref pippoD, w, h, bordox, bordoy);
-			bordoImage(ref Bitmap3, ref pippo, 256, 128, bordox, bordoy);
+			bordoImage(ref tempImageA, ref borderedA, w, h, bordox, bordoy);
+			bordoImage(ref tempImageB, ref borderedB, w, h, bordox, bordoy);
+			bordoImage(ref tempImageC, ref borderedC, w, h, bordox, bordoy);
+			bordoImage(ref tempImageD, ref borderedD, w, h, bordox, bordoy);
+			bordoImage(ref Bitmap3, ref bordered, 256, 128, bordox, bordoy);
 
 			tempImageA.Save(progCond1ImgA_png, ImageFormat.Png);
 			tempImageB.Save(progCond1ImgB_png, ImageFormat.Png);
 			tempImageC.Save(progCond1ImgC_png, ImageFormat.Png);
 			tempImageD.Save(progCond1ImgD_png, ImageFormat.Png);
 
-			pippoA.Save(progCond1ImgA1_png, ImageFormat.Png);
-			pippoB.Save(progCond1ImgB1_png, ImageFormat.Png);
-			pippoC.Save(progCond1ImgC1_png, ImageFormat.Png);
-			pippoD.Save(progCond1ImgD1_png, ImageFormat.Png);
+			borderedA.Save(progCond1ImgA1_png, ImageFormat.Png);
+			borderedB.Save(progCond1ImgB1_png, ImageFormat.Png);
+			borderedC.Save(progCond1ImgC1_png, ImageFormat.Png);
+			borderedD.Save(progCond1ImgD1_png, ImageFormat.Png);
 
 			// The bordered full screen uses the "_1" name in the dated folder, not in the quadrant
 			// list.
-			pippo.Save(progCond1ImgA, ImageFormat.Png);
+			bordered.Save(progCond1ImgA, ImageFormat.Png);
 			return true;
 		}
 		catch (Exception ex)
