@@ -106,8 +106,7 @@ namespace LibDownloadRenrorix
 			catch (Exception ex)
 			{
 				ProjectData.SetProjectError(ex);
-				Exception ex2 = ex;
-				Textbox.AppendText("GetFileListSource: " + FileSystem.GetName(text) + " " + ex2.Message + "\r\n", log);
+				Textbox.AppendText("GetFileListSource: " + FileSystem.GetName(text) + " " + ex.Message + "\r\n", log);
 				result = null;
 				ProjectData.ClearProjectError();
 			}
@@ -134,7 +133,6 @@ namespace LibDownloadRenrorix
 			catch (Exception ex)
 			{
 				ProjectData.SetProjectError(ex);
-				Exception ex2 = ex;
 				result = "";
 				ProjectData.ClearProjectError();
 			}
@@ -198,8 +196,7 @@ namespace LibDownloadRenrorix
 			catch (Exception ex)
 			{
 				ProjectData.SetProjectError(ex);
-				Exception ex2 = ex;
-				Textbox.AppendText("GetFileListSource: " + FileSystem.GetName(text) + " " + ex2.Message + "\r\n", log);
+				Textbox.AppendText("GetFileListSource: " + FileSystem.GetName(text) + " " + ex.Message + "\r\n", log);
 				result = null;
 				ProjectData.ClearProjectError();
 			}
@@ -260,8 +257,7 @@ namespace LibDownloadRenrorix
 			catch (Exception ex)
 			{
 				ProjectData.SetProjectError(ex);
-				Exception ex2 = ex;
-				string str = "Source: " + text + "\r\nDest. : " + text2 + "\r\n" + ex2.Message;
+				string str = "Source: " + text + "\r\nDest. : " + text2 + "\r\n" + ex.Message;
 				Textbox.AppendText(str + "\r\n", log);
 				MessageBox.Show(str, "CopyFilesFromListManifest", MessageBoxButtons.OK, MessageBoxIcon.Hand);
 				result = false;
@@ -341,8 +337,7 @@ namespace LibDownloadRenrorix
 			catch (Exception ex)
 			{
 				ProjectData.SetProjectError(ex);
-				Exception ex2 = ex;
-				MessageBox.Show(ex2.Message, "CreaListaFileDaAggiornareFtdi", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+				MessageBox.Show(ex.Message, "CreaListaFileDaAggiornareFtdi", MessageBoxButtons.OK, MessageBoxIcon.Hand);
 				result2 = false;
 				ProjectData.ClearProjectError();
 			}
@@ -425,8 +420,7 @@ namespace LibDownloadRenrorix
 			catch (Exception ex)
 			{
 				ProjectData.SetProjectError(ex);
-				Exception ex2 = ex;
-				MessageBox.Show(ex2.Message + "\r\n" + ex2.StackTrace, "CreaListaFileDaAggiornareRenrorix", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+				MessageBox.Show(ex.Message + "\r\n" + ex.StackTrace, "CreaListaFileDaAggiornareRenrorix", MessageBoxButtons.OK, MessageBoxIcon.Hand);
 				result2 = false;
 				ProjectData.ClearProjectError();
 			}
@@ -468,7 +462,6 @@ namespace LibDownloadRenrorix
 			catch (Exception ex)
 			{
 				ProjectData.SetProjectError(ex);
-				Exception ex2 = ex;
 				ProjectData.ClearProjectError();
 			}
 			return result;
@@ -509,7 +502,6 @@ namespace LibDownloadRenrorix
 			catch (Exception ex)
 			{
 				ProjectData.SetProjectError(ex);
-				Exception ex2 = ex;
 				ProjectData.ClearProjectError();
 			}
 			return result;
@@ -527,7 +519,6 @@ namespace LibDownloadRenrorix
 			catch (Exception ex)
 			{
 				ProjectData.SetProjectError(ex);
-				Exception ex2 = ex;
 				ProjectData.ClearProjectError();
 			}
 			return result;
@@ -574,7 +565,6 @@ namespace LibDownloadRenrorix
 			catch (Exception ex)
 			{
 				ProjectData.SetProjectError(ex);
-				Exception ex2 = ex;
 				result = false;
 				ProjectData.ClearProjectError();
 			}

@@ -129,8 +129,7 @@ namespace LibM5 {
                }
                catch (Exception ex) {
                     ProjectData.SetProjectError(ex);
-                    Exception ex2 = ex;
-                    MessageBox.Show("Errore creazione cartella:\r\n" + nomeCartella + "\r\n" + ex2.Message, "", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                    MessageBox.Show("Errore creazione cartella:\r\n" + nomeCartella + "\r\n" + ex.Message, "", MessageBoxButtons.OK, MessageBoxIcon.Hand);
 
                     ProjectData.ClearProjectError();
                }
@@ -187,7 +186,6 @@ namespace LibM5 {
                }
                catch (Exception ex) {
                     ProjectData.SetProjectError(ex);
-                    Exception ex2 = ex;
 
                     ProjectData.ClearProjectError();
                }
@@ -206,7 +204,6 @@ namespace LibM5 {
                }
                catch (Exception ex) {
                     ProjectData.SetProjectError(ex);
-                    Exception ex2 = ex;
 
                     ProjectData.ClearProjectError();
                }
@@ -278,7 +275,6 @@ namespace LibM5 {
                }
                catch (Exception ex) {
                     ProjectData.SetProjectError(ex);
-                    Exception ex2 = ex;
                     if (log != null) {
                          // Only the path is logged here, not the exception text, which is returned
                          // to the caller instead.
@@ -286,7 +282,7 @@ namespace LibM5 {
                     }
                     Safe.Control.Text("Error", ctrSave);
 
-                    ret = "Error:" + ex2.Message + ". " + file;
+                    ret = "Error:" + ex.Message + ". " + file;
                     ProjectData.ClearProjectError();
                }
 
@@ -320,7 +316,6 @@ namespace LibM5 {
                }
                catch (Exception ex) {
                     ProjectData.SetProjectError(ex);
-                    Exception ex2 = ex;
 
                     ProjectData.ClearProjectError();
                }
@@ -347,7 +342,6 @@ namespace LibM5 {
                }
                catch (Exception ex) {
                     ProjectData.SetProjectError(ex);
-                    Exception ex2 = ex;
 
                     ProjectData.ClearProjectError();
                }
@@ -401,14 +395,13 @@ namespace LibM5 {
                }
                catch (Exception ex) {
                     ProjectData.SetProjectError(ex);
-                    Exception ex2 = ex;
                     if (log != null) {
-                         log.Print("ClassBuffM5.threadSaveBuff: error " + ex2.Message);
+                         log.Print("ClassBuffM5.threadSaveBuff: error " + ex.Message);
                     }
 
                     Safe.Control.Text("Error", infoSave.lblsave);
-                    Safe.Control.Text(ex2.Message, infoSave.lblsave);
-                    MessageBox.Show(ex2.Message, "SaveBuff", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                    Safe.Control.Text(ex.Message, infoSave.lblsave);
+                    MessageBox.Show(ex.Message, "SaveBuff", MessageBoxButtons.OK, MessageBoxIcon.Hand);
                     ProjectData.ClearProjectError();
                }
                finally {
@@ -441,7 +434,6 @@ namespace LibM5 {
                }
                catch (Exception ex) {
                     ProjectData.SetProjectError(ex);
-                    Exception ex2 = ex;
 
                     ProjectData.ClearProjectError();
                }
@@ -481,8 +473,7 @@ namespace LibM5 {
                }
                catch (Exception ex) {
                     ProjectData.SetProjectError(ex);
-                    Exception ex2 = ex;
-                    MessageBox.Show(ex2.Message, "setTipoBuff", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                    MessageBox.Show(ex.Message, "setTipoBuff", MessageBoxButtons.OK, MessageBoxIcon.Hand);
 
                     ProjectData.ClearProjectError();
                }
@@ -547,7 +538,6 @@ namespace LibM5 {
                }
                catch (Exception ex) {
                     ProjectData.SetProjectError(ex);
-                    Exception ex2 = ex;
                     ProjectData.ClearProjectError();
                }
                finally {
@@ -610,7 +600,6 @@ namespace LibM5 {
                }
                catch (Exception ex) {
                     ProjectData.SetProjectError(ex);
-                    Exception ex2 = ex;
 
                     ProjectData.ClearProjectError();
                }
@@ -668,8 +657,7 @@ namespace LibM5 {
                }
                catch (Exception ex) {
                     ProjectData.SetProjectError(ex);
-                    Exception ex2 = ex;
-                    MessageBox.Show(ex2.Message + "\r\n" + ex2.StackTrace, "ClassConnM5.tx", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                    MessageBox.Show(ex.Message + "\r\n" + ex.StackTrace, "ClassConnM5.tx", MessageBoxButtons.OK, MessageBoxIcon.Hand);
 
                     ProjectData.ClearProjectError();
                }
@@ -784,8 +772,7 @@ namespace LibM5 {
                }
                catch (Exception ex) {
                     ProjectData.SetProjectError(ex);
-                    Exception ex2 = ex;
-                    MessageBox.Show(ex2.Message + "\r\n" + ex2.StackTrace, "ClassConnM5.tx", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                    MessageBox.Show(ex.Message + "\r\n" + ex.StackTrace, "ClassConnM5.tx", MessageBoxButtons.OK, MessageBoxIcon.Hand);
 
                     ProjectData.ClearProjectError();
                }

@@ -112,7 +112,6 @@ namespace LibM5
 				catch (Exception ex3)
 				{
 					ProjectData.SetProjectError(ex3);
-					Exception ex4 = ex3;
 					ProjectData.ClearProjectError();
 				}
 			}
@@ -144,7 +143,6 @@ namespace LibM5
 				catch (Exception ex)
 				{
 					ProjectData.SetProjectError(ex);
-					Exception ex2 = ex;
 					ProjectData.ClearProjectError();
 				}
 			}
@@ -199,7 +197,6 @@ namespace LibM5
 				catch (Exception ex3)
 				{
 					ProjectData.SetProjectError(ex3);
-					Exception ex4 = ex3;
 					ProjectData.ClearProjectError();
 				}
 			}
@@ -228,8 +225,7 @@ namespace LibM5
 				catch (Exception ex)
 				{
 					ProjectData.SetProjectError(ex);
-					Exception ex2 = ex;
-					TopMostMessageBox.ShowNoBlock(ex2.Message + "\r\nFile name: " + _nomefile + "\r\nFolder: " + _PathLogFileRas, "Create file log ras", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+					TopMostMessageBox.ShowNoBlock(ex.Message + "\r\nFile name: " + _nomefile + "\r\nFolder: " + _PathLogFileRas, "Create file log ras", MessageBoxButtons.OK, MessageBoxIcon.Hand);
 					ProjectData.ClearProjectError();
 				}
 			}
@@ -259,7 +255,6 @@ namespace LibM5
 				catch (Exception ex)
 				{
 					ProjectData.SetProjectError(ex);
-					Exception ex2 = ex;
 					ProjectData.ClearProjectError();
 				}
 			}
@@ -295,7 +290,6 @@ namespace LibM5
 				catch (Exception ex)
 				{
 					ProjectData.SetProjectError(ex);
-					Exception ex2 = ex;
 					ProjectData.ClearProjectError();
 				}
 				return result;
@@ -614,7 +608,6 @@ namespace LibM5
 			catch (Exception ex2)
 			{
 				ProjectData.SetProjectError(ex2);
-				Exception ex3 = ex2;
 				TopMostMessageBox.Show(ex.Message + "\r\n" + ex.StackTrace, "MsgErr", MessageBoxButtons.OK, MessageBoxIcon.Hand);
 				ProjectData.ClearProjectError();
 			}
@@ -647,7 +640,6 @@ namespace LibM5
 			catch (Exception ex)
 			{
 				ProjectData.SetProjectError(ex);
-				Exception ex2 = ex;
 				ProjectData.ClearProjectError();
 			}
 		}
@@ -674,8 +666,7 @@ namespace LibM5
 			catch (Exception ex)
 			{
 				ProjectData.SetProjectError(ex);
-				Exception ex2 = ex;
-				MsgErr(ex2);
+				MsgErr(ex);
 				ProjectData.ClearProjectError();
 			}
 		}
@@ -690,8 +681,7 @@ namespace LibM5
 			catch (Exception ex)
 			{
 				ProjectData.SetProjectError(ex);
-				Exception ex2 = ex;
-				MsgErr(ex2);
+				MsgErr(ex);
 				ProjectData.ClearProjectError();
 			}
 		}
@@ -706,8 +696,7 @@ namespace LibM5
 			catch (Exception ex)
 			{
 				ProjectData.SetProjectError(ex);
-				Exception ex2 = ex;
-				MsgErr(ex2);
+				MsgErr(ex);
 				ProjectData.ClearProjectError();
 			}
 		}
@@ -722,8 +711,7 @@ namespace LibM5
 			catch (Exception ex)
 			{
 				ProjectData.SetProjectError(ex);
-				Exception ex2 = ex;
-				MsgErr(ex2);
+				MsgErr(ex);
 				ProjectData.ClearProjectError();
 			}
 		}
@@ -740,7 +728,6 @@ namespace LibM5
 			catch (Exception ex2)
 			{
 				ProjectData.SetProjectError(ex2);
-				Exception ex3 = ex2;
 				ProjectData.ClearProjectError();
 			}
 		}
@@ -754,8 +741,7 @@ namespace LibM5
 			catch (Exception ex)
 			{
 				ProjectData.SetProjectError(ex);
-				Exception ex2 = ex;
-				printError(ex2, "SetConnM5", "");
+				printError(ex, "SetConnM5", "");
 				ProjectData.ClearProjectError();
 			}
 		}
@@ -769,8 +755,7 @@ namespace LibM5
 			catch (Exception ex)
 			{
 				ProjectData.SetProjectError(ex);
-				Exception ex2 = ex;
-				printError(ex2, "SetConnM5", "");
+				printError(ex, "SetConnM5", "");
 				ProjectData.ClearProjectError();
 			}
 		}
@@ -784,8 +769,7 @@ namespace LibM5
 			catch (Exception ex)
 			{
 				ProjectData.SetProjectError(ex);
-				Exception ex2 = ex;
-				printError(ex2, "SetDisplayM5", "");
+				printError(ex, "SetDisplayM5", "");
 				ProjectData.ClearProjectError();
 			}
 		}
@@ -806,8 +790,7 @@ namespace LibM5
 			catch (Exception ex)
 			{
 				ProjectData.SetProjectError(ex);
-				Exception ex2 = ex;
-				printError(ex2, "GetPhoneBookPathLibra", "");
+				printError(ex, "GetPhoneBookPathLibra", "");
 				ProjectData.ClearProjectError();
 			}
 			return result;
@@ -823,7 +806,6 @@ namespace LibM5
 			catch (Exception ex)
 			{
 				ProjectData.SetProjectError(ex);
-				Exception ex2 = ex;
 				ProjectData.ClearProjectError();
 			}
 			return result;
@@ -850,7 +832,6 @@ namespace LibM5
 			catch (Exception ex)
 			{
 				ProjectData.SetProjectError(ex);
-				Exception ex2 = ex;
 				ProjectData.ClearProjectError();
 			}
 			return text;
@@ -906,8 +887,7 @@ namespace LibM5
 			catch (Exception ex)
 			{
 				ProjectData.SetProjectError(ex);
-				Exception ex2 = ex;
-				printError(ex2, "GetPhoneBookPath", "");
+				printError(ex, "GetPhoneBookPath", "");
 				ProjectData.ClearProjectError();
 			}
 			return result;
@@ -957,8 +937,7 @@ namespace LibM5
 			catch (Exception ex)
 			{
 				ProjectData.SetProjectError(ex);
-				Exception ex2 = ex;
-				printError(ex2, "NomeRasPhoneByPcName", "");
+				printError(ex, "NomeRasPhoneByPcName", "");
 				ProjectData.ClearProjectError();
 			}
 			return result;
@@ -986,8 +965,7 @@ namespace LibM5
 			catch (Exception ex)
 			{
 				ProjectData.SetProjectError(ex);
-				Exception ex2 = ex;
-				printError(ex2, "Restart", "");
+				printError(ex, "Restart", "");
 				ProjectData.ClearProjectError();
 			}
 		}
@@ -1005,8 +983,7 @@ namespace LibM5
 			catch (Exception ex)
 			{
 				ProjectData.SetProjectError(ex);
-				Exception ex2 = ex;
-				printError(ex2, "Disconnect", "");
+				printError(ex, "Disconnect", "");
 				ProjectData.ClearProjectError();
 			}
 		}
@@ -1024,7 +1001,6 @@ namespace LibM5
 			catch (Exception ex)
 			{
 				ProjectData.SetProjectError(ex);
-				Exception ex2 = ex;
 				ProjectData.ClearProjectError();
 			}
 		}
@@ -1075,8 +1051,7 @@ namespace LibM5
 			catch (Exception ex)
 			{
 				ProjectData.SetProjectError(ex);
-				Exception ex2 = ex;
-				printError(ex2, "Dispose", "");
+				printError(ex, "Dispose", "");
 				ProjectData.ClearProjectError();
 			}
 		}
@@ -1120,8 +1095,7 @@ namespace LibM5
 			catch (Exception ex)
 			{
 				ProjectData.SetProjectError(ex);
-				Exception ex2 = ex;
-				printError(ex2, "_waitRestartThread", num.ToString());
+				printError(ex, "_waitRestartThread", num.ToString());
 				ProjectData.ClearProjectError();
 			}
 		}
@@ -1178,8 +1152,7 @@ namespace LibM5
 				catch (Exception ex)
 				{
 					ProjectData.SetProjectError(ex);
-					Exception ex2 = ex;
-					printError(ex2, "_waitDisconnectFunc", timeoutMs.ToString());
+					printError(ex, "_waitDisconnectFunc", timeoutMs.ToString());
 					ProjectData.ClearProjectError();
 				}
 			}
@@ -1230,8 +1203,7 @@ namespace LibM5
 			catch (Exception ex)
 			{
 				ProjectData.SetProjectError(ex);
-				Exception ex2 = ex;
-				printError(ex2, "_waitDisposeThread", datadisp.timeoutMs.ToString());
+				printError(ex, "_waitDisposeThread", datadisp.timeoutMs.ToString());
 				ProjectData.ClearProjectError();
 			}
 		}
@@ -1246,8 +1218,7 @@ namespace LibM5
 			catch (Exception ex)
 			{
 				ProjectData.SetProjectError(ex);
-				Exception ex2 = ex;
-				printError(ex2, "Start", "");
+				printError(ex, "Start", "");
 				ProjectData.ClearProjectError();
 			}
 		}
@@ -1261,8 +1232,7 @@ namespace LibM5
 			catch (Exception ex)
 			{
 				ProjectData.SetProjectError(ex);
-				Exception ex2 = ex;
-				printError(ex2, "Abort", "");
+				printError(ex, "Abort", "");
 				ProjectData.ClearProjectError();
 			}
 		}
@@ -1283,8 +1253,7 @@ namespace LibM5
 				catch (Exception ex)
 				{
 					ProjectData.SetProjectError(ex);
-					Exception ex2 = ex;
-					printError(ex2, "IsClosed", "");
+					printError(ex, "IsClosed", "");
 					ProjectData.ClearProjectError();
 				}
 			}
@@ -1360,8 +1329,7 @@ namespace LibM5
 			catch (Exception ex)
 			{
 				ProjectData.SetProjectError(ex);
-				Exception ex2 = ex;
-				printError(ex2, "cambiaStato", "");
+				printError(ex, "cambiaStato", "");
 				ProjectData.ClearProjectError();
 			}
 		}
@@ -1386,8 +1354,7 @@ namespace LibM5
 			catch (Exception ex)
 			{
 				ProjectData.SetProjectError(ex);
-				Exception ex2 = ex;
-				printError(ex2, "Wait", "");
+				printError(ex, "Wait", "");
 				ProjectData.ClearProjectError();
 			}
 		}
@@ -1401,8 +1368,7 @@ namespace LibM5
 			catch (Exception ex)
 			{
 				ProjectData.SetProjectError(ex);
-				Exception ex2 = ex;
-				printError(ex2, "PrintIpOff", "");
+				printError(ex, "PrintIpOff", "");
 				ProjectData.ClearProjectError();
 			}
 		}
@@ -1416,8 +1382,7 @@ namespace LibM5
 			catch (Exception ex)
 			{
 				ProjectData.SetProjectError(ex);
-				Exception ex2 = ex;
-				printError(ex2, "PrintIp", "");
+				printError(ex, "PrintIp", "");
 				ProjectData.ClearProjectError();
 			}
 		}
@@ -1444,8 +1409,7 @@ namespace LibM5
 			catch (Exception ex)
 			{
 				ProjectData.SetProjectError(ex);
-				Exception ex2 = ex;
-				printError(ex2, "_printLedStatusRas", "");
+				printError(ex, "_printLedStatusRas", "");
 				ProjectData.ClearProjectError();
 			}
 		}
@@ -1657,11 +1621,10 @@ namespace LibM5
 			catch (Exception ex)
 			{
 				ProjectData.SetProjectError(ex);
-				Exception ex2 = ex;
-				printError(ex2, "stateMachineThread", ConnectionName);
+				printError(ex, "stateMachineThread", ConnectionName);
 				if (ShowErrorMessageStateMachine)
 				{
-					MessageBox.Show(ex2.Message + "\r\n" + ex2.StackTrace + "\r\nStatus: " + Status, "stateMachineThread", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+					MessageBox.Show(ex.Message + "\r\n" + ex.StackTrace + "\r\nStatus: " + Status, "stateMachineThread", MessageBoxButtons.OK, MessageBoxIcon.Hand);
 				}
 				ProjectData.ClearProjectError();
 			}
@@ -1805,8 +1768,7 @@ namespace LibM5
 			catch (Exception ex3)
 			{
 				ProjectData.SetProjectError(ex3);
-				Exception ex4 = ex3;
-				printError(ex4, "printStatistics", "");
+				printError(ex3, "printStatistics", "");
 				if (_RasIsConnected)
 				{
 					DisconnectedEventHandler disconnectedEvent4 = DisconnectedEvent;
@@ -1857,8 +1819,7 @@ namespace LibM5
 			catch (Exception ex)
 			{
 				ProjectData.SetProjectError(ex);
-				Exception ex2 = ex;
-				printError(ex2, "threadRestartAuto", "");
+				printError(ex, "threadRestartAuto", "");
 				ProjectData.ClearProjectError();
 			}
 		}
@@ -1875,7 +1836,6 @@ namespace LibM5
 			catch (Exception ex)
 			{
 				ProjectData.SetProjectError(ex);
-				Exception ex2 = ex;
 				ProjectData.ClearProjectError();
 			}
 		}
@@ -1979,7 +1939,6 @@ namespace LibM5
 			catch (Exception ex7)
 			{
 				ProjectData.SetProjectError(ex7);
-				Exception ex8 = ex7;
 				// Only the other exceptions are counted. On the 10th, auto-restart is turned off,
 				// the counter goes back to 0 and a disconnect is requested.
 				_ntentConnect = checked(_ntentConnect + 1);
@@ -2006,10 +1965,10 @@ namespace LibM5
 				{
 					_ledStatusRas.ColoreOn = Color.Red;
 				}
-				printError(ex8, "Connetti ntent: " + _ntentConnect, ConnectionName + ". \"" + NomeRasPhoneByPcName() + "\"");
+				printError(ex7, "Connetti ntent: " + _ntentConnect, ConnectionName + ". \"" + NomeRasPhoneByPcName() + "\"");
 				if (descErr != null)
 				{
-					descErr = ex8.Message;
+					descErr = ex7.Message;
 				}
 				// Throttles retries when Connecting loops on errors.
 				Thread.Sleep(1000);
@@ -2049,7 +2008,6 @@ namespace LibM5
 			catch (Exception ex)
 			{
 				ProjectData.SetProjectError(ex);
-				Exception ex2 = ex;
 				ProjectData.ClearProjectError();
 			}
 			return result;
@@ -2083,8 +2041,7 @@ namespace LibM5
 			catch (Exception ex)
 			{
 				ProjectData.SetProjectError(ex);
-				Exception ex2 = ex;
-				printError(ex2, "MemorizzaIndirizziIp", ConnectionName + ". \"" + NomeRasPhoneByPcName() + "\"");
+				printError(ex, "MemorizzaIndirizziIp", ConnectionName + ". \"" + NomeRasPhoneByPcName() + "\"");
 				ProjectData.ClearProjectError();
 			}
 		}
@@ -2113,8 +2070,7 @@ namespace LibM5
 			catch (Exception ex)
 			{
 				ProjectData.SetProjectError(ex);
-				Exception ex2 = ex;
-				printError(ex2, "TrySaveFileHandle", "");
+				printError(ex, "TrySaveFileHandle", "");
 				ProjectData.ClearProjectError();
 			}
 		}
@@ -2130,8 +2086,7 @@ namespace LibM5
 			catch (Exception ex)
 			{
 				ProjectData.SetProjectError(ex);
-				Exception ex2 = ex;
-				printError(ex2, "TryDeleteFileHandle", "");
+				printError(ex, "TryDeleteFileHandle", "");
 				ProjectData.ClearProjectError();
 			}
 		}
@@ -2157,8 +2112,7 @@ namespace LibM5
 			catch (Exception ex)
 			{
 				ProjectData.SetProjectError(ex);
-				Exception ex2 = ex;
-				printError(ex2, "disposeConn", ConnectionName);
+				printError(ex, "disposeConn", ConnectionName);
 				ProjectData.ClearProjectError();
 			}
 		}
@@ -2201,8 +2155,7 @@ namespace LibM5
 			catch (Exception ex)
 			{
 				ProjectData.SetProjectError(ex);
-				Exception ex2 = ex;
-				printError(ex2, "CallDisconnectConn", ConnectionName);
+				printError(ex, "CallDisconnectConn", ConnectionName);
 				ProjectData.ClearProjectError();
 			}
 		}
@@ -2221,8 +2174,7 @@ namespace LibM5
 			catch (Exception ex)
 			{
 				ProjectData.SetProjectError(ex);
-				Exception ex2 = ex;
-				printError(ex2, "_disconnecThread", ConnectionName);
+				printError(ex, "_disconnecThread", ConnectionName);
 				ProjectData.ClearProjectError();
 			}
 			finally
@@ -2247,8 +2199,7 @@ namespace LibM5
 			catch (Exception ex)
 			{
 				ProjectData.SetProjectError(ex);
-				Exception ex2 = ex;
-				printError(ex2, "_setRasIsConnected", "");
+				printError(ex, "_setRasIsConnected", "");
 				ProjectData.ClearProjectError();
 			}
 		}
@@ -2278,8 +2229,7 @@ namespace LibM5
 			catch (Exception ex)
 			{
 				ProjectData.SetProjectError(ex);
-				Exception ex2 = ex;
-				printError(ex2, "GetEntryNames", ConnectionName);
+				printError(ex, "GetEntryNames", ConnectionName);
 				ProjectData.ClearProjectError();
 			}
 		}
@@ -2301,8 +2251,7 @@ namespace LibM5
 			catch (Exception ex)
 			{
 				ProjectData.SetProjectError(ex);
-				Exception ex2 = ex;
-				printError(ex2, "getInfo", "");
+				printError(ex, "getInfo", "");
 				ProjectData.ClearProjectError();
 			}
 		}
@@ -2359,8 +2308,7 @@ namespace LibM5
 			catch (Exception ex)
 			{
 				ProjectData.SetProjectError(ex);
-				Exception ex2 = ex;
-				printError(ex2, "HangUp", EntryName);
+				printError(ex, "HangUp", EntryName);
 				ProjectData.ClearProjectError();
 			}
 			finally
@@ -2393,7 +2341,6 @@ namespace LibM5
 						catch (Exception ex)
 						{
 							ProjectData.SetProjectError(ex);
-							Exception ex2 = ex;
 							ProjectData.ClearProjectError();
 						}
 						_listHandles[i] = null;
@@ -2405,8 +2352,7 @@ namespace LibM5
 			catch (Exception ex3)
 			{
 				ProjectData.SetProjectError(ex3);
-				Exception ex4 = ex3;
-				printError(ex4, "ReleaseHandles", "");
+				printError(ex3, "ReleaseHandles", "");
 				ProjectData.ClearProjectError();
 			}
 		}
@@ -2421,8 +2367,7 @@ namespace LibM5
 			catch (Exception ex)
 			{
 				ProjectData.SetProjectError(ex);
-				Exception ex2 = ex;
-				printError(ex2, "thMsgStHangUp", "");
+				printError(ex, "thMsgStHangUp", "");
 				ProjectData.ClearProjectError();
 			}
 		}
@@ -2437,8 +2382,7 @@ namespace LibM5
 			catch (Exception ex)
 			{
 				ProjectData.SetProjectError(ex);
-				Exception ex2 = ex;
-				printError(ex2, "SetEntry", "");
+				printError(ex, "SetEntry", "");
 				ProjectData.ClearProjectError();
 			}
 		}
@@ -2499,8 +2443,7 @@ namespace LibM5
 			catch (Exception ex)
 			{
 				ProjectData.SetProjectError(ex);
-				Exception ex2 = ex;
-				printError(ex2, "New", ConnectionName);
+				printError(ex, "New", ConnectionName);
 				ProjectData.ClearProjectError();
 			}
 		}
@@ -2514,8 +2457,7 @@ namespace LibM5
 			catch (Exception ex)
 			{
 				ProjectData.SetProjectError(ex);
-				Exception ex2 = ex;
-				printError(ex2, "thSignalConnect", "");
+				printError(ex, "thSignalConnect", "");
 				ProjectData.ClearProjectError();
 			}
 		}
@@ -2535,8 +2477,7 @@ namespace LibM5
 			catch (Exception ex)
 			{
 				ProjectData.SetProjectError(ex);
-				Exception ex2 = ex;
-				printError(ex2, "watcher_BandwidthAdded", "");
+				printError(ex, "watcher_BandwidthAdded", "");
 				ProjectData.ClearProjectError();
 			}
 		}
@@ -2556,8 +2497,7 @@ namespace LibM5
 			catch (Exception ex)
 			{
 				ProjectData.SetProjectError(ex);
-				Exception ex2 = ex;
-				printError(ex2, "BandwidthRemoved", "");
+				printError(ex, "BandwidthRemoved", "");
 				ProjectData.ClearProjectError();
 			}
 		}
@@ -2577,8 +2517,7 @@ namespace LibM5
 			catch (Exception ex)
 			{
 				ProjectData.SetProjectError(ex);
-				Exception ex2 = ex;
-				printError(ex2, "watcher_Connected", "");
+				printError(ex, "watcher_Connected", "");
 				ProjectData.ClearProjectError();
 			}
 		}
@@ -2603,8 +2542,7 @@ namespace LibM5
 			catch (Exception ex)
 			{
 				ProjectData.SetProjectError(ex);
-				Exception ex2 = ex;
-				printError(ex2, "watcher_Disconnected", "");
+				printError(ex, "watcher_Disconnected", "");
 				ProjectData.ClearProjectError();
 			}
 		}
@@ -2624,8 +2562,7 @@ namespace LibM5
 			catch (Exception ex)
 			{
 				ProjectData.SetProjectError(ex);
-				Exception ex2 = ex;
-				printError(ex2, "watcher_Disposed", "");
+				printError(ex, "watcher_Disposed", "");
 				ProjectData.ClearProjectError();
 			}
 		}
@@ -2644,8 +2581,7 @@ namespace LibM5
 			catch (Exception ex)
 			{
 				ProjectData.SetProjectError(ex);
-				Exception ex2 = ex;
-				printError(ex2, "watcher_Error", e.GetException().Message);
+				printError(ex, "watcher_Error", e.GetException().Message);
 				ProjectData.ClearProjectError();
 			}
 		}
@@ -2664,8 +2600,7 @@ namespace LibM5
 			catch (Exception ex)
 			{
 				ProjectData.SetProjectError(ex);
-				Exception ex2 = ex;
-				printError(ex2, "dialer_DialCompleted", "");
+				printError(ex, "dialer_DialCompleted", "");
 				ProjectData.ClearProjectError();
 			}
 		}
@@ -2684,8 +2619,7 @@ namespace LibM5
 			catch (Exception ex)
 			{
 				ProjectData.SetProjectError(ex);
-				Exception ex2 = ex;
-				printError(ex2, "dialer_Disposed", "");
+				printError(ex, "dialer_Disposed", "");
 				ProjectData.ClearProjectError();
 			}
 		}
@@ -2705,8 +2639,7 @@ namespace LibM5
 			catch (Exception ex)
 			{
 				ProjectData.SetProjectError(ex);
-				Exception ex2 = ex;
-				printError(ex2, "dialer_Error", "");
+				printError(ex, "dialer_Error", "");
 				ProjectData.ClearProjectError();
 			}
 		}
@@ -2725,8 +2658,7 @@ namespace LibM5
 			catch (Exception ex)
 			{
 				ProjectData.SetProjectError(ex);
-				Exception ex2 = ex;
-				printError(ex2, "dialer_StateChanged", "");
+				printError(ex, "dialer_StateChanged", "");
 				ProjectData.ClearProjectError();
 			}
 		}
@@ -2740,8 +2672,7 @@ namespace LibM5
 			catch (Exception ex)
 			{
 				ProjectData.SetProjectError(ex);
-				Exception ex2 = ex;
-				printError(ex2, "_displayM5_DisplayLogRas", "");
+				printError(ex, "_displayM5_DisplayLogRas", "");
 				ProjectData.ClearProjectError();
 			}
 		}
@@ -2764,8 +2695,7 @@ namespace LibM5
 			catch (Exception ex)
 			{
 				ProjectData.SetProjectError(ex);
-				Exception ex2 = ex;
-				printError(ex2, "_displayM5_TimeoutUdpDisplay", "");
+				printError(ex, "_displayM5_TimeoutUdpDisplay", "");
 				ProjectData.ClearProjectError();
 			}
 		}

@@ -33,7 +33,6 @@ namespace LibM5 {
                }
                catch (Exception ex) {
                     Microsoft.VisualBasic.CompilerServices.ProjectData.SetProjectError(ex);
-                    Exception ex2 = ex;
 
                     Microsoft.VisualBasic.CompilerServices.ProjectData.ClearProjectError();
                }
@@ -77,7 +76,6 @@ namespace LibM5 {
                }
                catch (Exception ex) {
                     Microsoft.VisualBasic.CompilerServices.ProjectData.SetProjectError(ex);
-                    Exception ex2 = ex;
                     string ret = "";
                     Microsoft.VisualBasic.CompilerServices.ProjectData.ClearProjectError();
                     return ret;

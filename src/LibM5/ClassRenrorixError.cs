@@ -55,7 +55,6 @@ namespace LibM5 {
                }
                catch (Exception ex) {
                     Microsoft.VisualBasic.CompilerServices.ProjectData.SetProjectError(ex);
-                    Exception ex2 = ex;
                     System.Drawing.Color ret = System.Drawing.Color.Black;
                     Microsoft.VisualBasic.CompilerServices.ProjectData.ClearProjectError();
                     return ret;
@@ -105,7 +104,6 @@ namespace LibM5 {
                }
                catch (Exception ex) {
                     Microsoft.VisualBasic.CompilerServices.ProjectData.SetProjectError(ex);
-                    Exception ex2 = ex;
                     ret = System.Drawing.Color.Empty;
                     Microsoft.VisualBasic.CompilerServices.ProjectData.ClearProjectError();
                     return ret;
@@ -159,7 +157,6 @@ namespace LibM5 {
                }
                catch (Exception ex) {
                     Microsoft.VisualBasic.CompilerServices.ProjectData.SetProjectError(ex);
-                    Exception ex2 = ex;
                     Microsoft.VisualBasic.CompilerServices.ProjectData.ClearProjectError();
                     return true;
 

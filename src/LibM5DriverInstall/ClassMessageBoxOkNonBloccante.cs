@@ -42,7 +42,6 @@ namespace LibM5DriverInstall
             catch (Exception ex)
             {
                 ProjectData.SetProjectError(ex);
-                var ex2 = ex;
                 ProjectData.ClearProjectError();
             }
         }
@@ -59,7 +58,6 @@ namespace LibM5DriverInstall
             catch (Exception ex)
             {
                 ProjectData.SetProjectError(ex);
-                var ex2 = ex;
                 ProjectData.ClearProjectError();
             }
         }

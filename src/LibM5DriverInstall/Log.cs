@@ -34,7 +34,6 @@ namespace LibM5DriverInstall
             {
                 // Any failure is swallowed so logging can never stop the installer.
                 ProjectData.SetProjectError(ex);
-                var ex2 = ex;
                 ProjectData.ClearProjectError();
             }
         }
@@ -50,7 +49,6 @@ namespace LibM5DriverInstall
             catch (Exception ex)
             {
                 ProjectData.SetProjectError(ex);
-                var ex2 = ex;
                 ProjectData.ClearProjectError();
             }
 
@@ -70,7 +68,6 @@ namespace LibM5DriverInstall
             catch (Exception ex)
             {
                 ProjectData.SetProjectError(ex);
-                var ex2 = ex;
                 ProjectData.ClearProjectError();
             }
         }

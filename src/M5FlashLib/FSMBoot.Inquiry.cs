@@ -137,8 +137,7 @@ namespace M5FlashLib
             catch (Exception exception)
             {
                 ProjectData.SetProjectError(exception);
-                Exception ex = exception;
-                vfStrErrorString = "Class name: FSMBoot\r\n\r\nError source: " + ex.Source + "\r\n" + "\r\nError StackTrace: " + ex.StackTrace + "\r\n" + "\r\nError Message: " + ex.Message;
+                vfStrErrorString = "Class name: FSMBoot\r\n\r\nError source: " + exception.Source + "\r\n" + "\r\nError StackTrace: " + exception.StackTrace + "\r\n" + "\r\nError Message: " + exception.Message;
                 Module1.MsgErr(vfStrErrorString);
                 result = 128;
                 ProjectData.ClearProjectError();
@@ -171,8 +170,7 @@ namespace M5FlashLib
             catch (Exception exception)
             {
                 ProjectData.SetProjectError(exception);
-                Exception ex = exception;
-                vfStrErrorString = "Class name: FSMBoot\r\n\r\nError source: " + ex.Source + "\r\n" + "\r\nError StackTrace: " + ex.StackTrace + "\r\n" + "\r\nError Message: " + ex.Message;
+                vfStrErrorString = "Class name: FSMBoot\r\n\r\nError source: " + exception.Source + "\r\n" + "\r\nError StackTrace: " + exception.StackTrace + "\r\n" + "\r\nError Message: " + exception.Message;
                 Module1.MsgErr(vfStrErrorString);
                 result = 128;
                 ProjectData.ClearProjectError();
@@ -233,8 +231,7 @@ namespace M5FlashLib
             catch (Exception exception)
             {
                 ProjectData.SetProjectError(exception);
-                Exception ex = exception;
-                vfStrErrorString = "Class name: FSMBoot\r\n\r\nError source: " + ex.Source + "\r\n" + "\r\nError StackTrace: " + ex.StackTrace + "\r\n" + "\r\nError Message: " + ex.Message;
+                vfStrErrorString = "Class name: FSMBoot\r\n\r\nError source: " + exception.Source + "\r\n" + "\r\nError StackTrace: " + exception.StackTrace + "\r\n" + "\r\nError Message: " + exception.Message;
                 Module1.MsgErr(vfStrErrorString);
                 result = 128;
                 ProjectData.ClearProjectError();
@@ -267,8 +264,7 @@ namespace M5FlashLib
             catch (Exception exception)
             {
                 ProjectData.SetProjectError(exception);
-                Exception ex = exception;
-                vfStrErrorString = "Class name: FSMBoot\r\n\r\nError source: " + ex.Source + "\r\n" + "\r\nError StackTrace: " + ex.StackTrace + "\r\n" + "\r\nError Message: " + ex.Message;
+                vfStrErrorString = "Class name: FSMBoot\r\n\r\nError source: " + exception.Source + "\r\n" + "\r\nError StackTrace: " + exception.StackTrace + "\r\n" + "\r\nError Message: " + exception.Message;
                 Module1.MsgErr(vfStrErrorString);
                 result = 128;
                 ProjectData.ClearProjectError();
@@ -336,8 +332,7 @@ namespace M5FlashLib
             catch (Exception exception)
             {
                 ProjectData.SetProjectError(exception);
-                Exception ex = exception;
-                vfStrErrorString = "Class name: FSMBoot\r\n\r\nError source: " + ex.Source + "\r\n" + "\r\nError StackTrace: " + ex.StackTrace + "\r\n" + "\r\nError Message: " + ex.Message;
+                vfStrErrorString = "Class name: FSMBoot\r\n\r\nError source: " + exception.Source + "\r\n" + "\r\nError StackTrace: " + exception.StackTrace + "\r\n" + "\r\nError Message: " + exception.Message;
                 Module1.MsgErr(vfStrErrorString);
                 result = 128;
                 ProjectData.ClearProjectError();
@@ -399,8 +394,7 @@ namespace M5FlashLib
             catch (Exception exception)
             {
                 ProjectData.SetProjectError(exception);
-                Exception ex = exception;
-                vfStrErrorString = "Class name: FSMBoot\r\n\r\nError source: " + ex.Source + "\r\n" + "\r\nError StackTrace: " + ex.StackTrace + "\r\n" + "\r\nError Message: " + ex.Message;
+                vfStrErrorString = "Class name: FSMBoot\r\n\r\nError source: " + exception.Source + "\r\n" + "\r\nError StackTrace: " + exception.StackTrace + "\r\n" + "\r\nError Message: " + exception.Message;
                 Module1.MsgErr(vfStrErrorString);
                 result = 128;
                 ProjectData.ClearProjectError();
@@ -487,8 +481,7 @@ namespace M5FlashLib
             catch (Exception exception)
             {
                 ProjectData.SetProjectError(exception);
-                Exception ex = exception;
-                vfStrErrorString = "Class name: FSMBoot\r\n\r\nError source: " + ex.Source + "\r\n" + "\r\nError StackTrace: " + ex.StackTrace + "\r\n" + "\r\nError Message: " + ex.Message;
+                vfStrErrorString = "Class name: FSMBoot\r\n\r\nError source: " + exception.Source + "\r\n" + "\r\nError StackTrace: " + exception.StackTrace + "\r\n" + "\r\nError Message: " + exception.Message;
                 Module1.MsgErr(vfStrErrorString);
                 result = 128;
                 ProjectData.ClearProjectError();
@@ -537,8 +530,7 @@ namespace M5FlashLib
             catch (Exception exception)
             {
                 ProjectData.SetProjectError(exception);
-                Exception ex = exception;
-                vfStrErrorString = "Class name: FSMBoot\r\n\r\nError source: " + ex.Source + "\r\n" + "\r\nError StackTrace: " + ex.StackTrace + "\r\n" + "\r\nError Message: " + ex.Message;
+                vfStrErrorString = "Class name: FSMBoot\r\n\r\nError source: " + exception.Source + "\r\n" + "\r\nError StackTrace: " + exception.StackTrace + "\r\n" + "\r\nError Message: " + exception.Message;
                 Module1.MsgErr(vfStrErrorString);
                 result = 128;
                 ProjectData.ClearProjectError();
@@ -581,8 +573,7 @@ namespace M5FlashLib
             catch (Exception exception)
             {
                 ProjectData.SetProjectError(exception);
-                Exception ex = exception;
-                vfStrErrorString = "Class name: FSMBoot\r\n\r\nError source: " + ex.Source + "\r\n" + "\r\nError StackTrace: " + ex.StackTrace + "\r\n" + "\r\nError Message: " + ex.Message;
+                vfStrErrorString = "Class name: FSMBoot\r\n\r\nError source: " + exception.Source + "\r\n" + "\r\nError StackTrace: " + exception.StackTrace + "\r\n" + "\r\nError Message: " + exception.Message;
                 Module1.MsgErr(vfStrErrorString);
                 result = 128;
                 ProjectData.ClearProjectError();
@@ -612,8 +603,7 @@ namespace M5FlashLib
             catch (Exception exception)
             {
                 ProjectData.SetProjectError(exception);
-                Exception ex = exception;
-                vfStrErrorString = "Class name: FSMBoot\r\n\r\nError source: " + ex.Source + "\r\n" + "\r\nError StackTrace: " + ex.StackTrace + "\r\n" + "\r\nError Message: " + ex.Message;
+                vfStrErrorString = "Class name: FSMBoot\r\n\r\nError source: " + exception.Source + "\r\n" + "\r\nError StackTrace: " + exception.StackTrace + "\r\n" + "\r\nError Message: " + exception.Message;
                 Module1.MsgErr(vfStrErrorString);
                 result = 128;
                 ProjectData.ClearProjectError();
@@ -647,8 +637,7 @@ namespace M5FlashLib
             catch (Exception exception)
             {
                 ProjectData.SetProjectError(exception);
-                Exception ex = exception;
-                vfStrErrorString = "Class name: FSMBoot\r\n\r\nError source: " + ex.Source + "\r\n" + "\r\nError StackTrace: " + ex.StackTrace + "\r\n" + "\r\nError Message: " + ex.Message;
+                vfStrErrorString = "Class name: FSMBoot\r\n\r\nError source: " + exception.Source + "\r\n" + "\r\nError StackTrace: " + exception.StackTrace + "\r\n" + "\r\nError Message: " + exception.Message;
                 Module1.MsgErr(vfStrErrorString);
                 result = 128;
                 ProjectData.ClearProjectError();
@@ -695,8 +684,7 @@ namespace M5FlashLib
             catch (Exception exception)
             {
                 ProjectData.SetProjectError(exception);
-                Exception ex = exception;
-                vfStrErrorString = "Class name: FSMBoot\r\n\r\nError source: " + ex.Source + "\r\n" + "\r\nError StackTrace: " + ex.StackTrace + "\r\n" + "\r\nError Message: " + ex.Message;
+                vfStrErrorString = "Class name: FSMBoot\r\n\r\nError source: " + exception.Source + "\r\n" + "\r\nError StackTrace: " + exception.StackTrace + "\r\n" + "\r\nError Message: " + exception.Message;
                 Module1.MsgErr(vfStrErrorString);
                 result = 128;
                 ProjectData.ClearProjectError();

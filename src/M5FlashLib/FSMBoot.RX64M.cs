@@ -265,8 +265,7 @@ namespace M5FlashLib
             catch (Exception ex)
             {
                 ProjectData.SetProjectError(ex);
-                Exception exception = ex;
-                this.vfStrErrorString = "Class name: FSMBoot\r\n\r\nError source: " + exception.Source + "\r\n" + "\r\nError StackTrace: " + exception.StackTrace + "\r\n" + "\r\nError Message: " + exception.Message;
+                this.vfStrErrorString = "Class name: FSMBoot\r\n\r\nError source: " + ex.Source + "\r\n" + "\r\nError StackTrace: " + ex.StackTrace + "\r\n" + "\r\nError Message: " + ex.Message;
                 Module1.MsgErr(this.vfStrErrorString);
                 num2 = this.vfActualState;
                 ProjectData.ClearProjectError();
@@ -483,8 +482,7 @@ namespace M5FlashLib
             catch (Exception ex)
             {
                 ProjectData.SetProjectError(ex);
-                Exception exception = ex;
-                this.vfStrErrorString = "Class name: FSMBoot\r\n\r\nError source: " + exception.Source + "\r\n" + "\r\nError StackTrace: " + exception.StackTrace + "\r\n" + "\r\nError Message: " + exception.Message;
+                this.vfStrErrorString = "Class name: FSMBoot\r\n\r\nError source: " + ex.Source + "\r\n" + "\r\nError StackTrace: " + ex.StackTrace + "\r\n" + "\r\nError Message: " + ex.Message;
                 Module1.MsgErr(this.vfStrErrorString);
                 num1 = (ushort)128;
                 ProjectData.ClearProjectError();
@@ -616,8 +614,7 @@ namespace M5FlashLib
             catch (Exception ex)
             {
                 ProjectData.SetProjectError(ex);
-                Exception exception = ex;
-                this.vfStrErrorString = "Class name: FSMBoot\r\n\r\nError source: " + exception.Source + "\r\n" + "\r\nError StackTrace: " + exception.StackTrace + "\r\n" + "\r\nError Message: " + exception.Message;
+                this.vfStrErrorString = "Class name: FSMBoot\r\n\r\nError source: " + ex.Source + "\r\n" + "\r\nError StackTrace: " + ex.StackTrace + "\r\n" + "\r\nError Message: " + ex.Message;
                 Module1.MsgErr(this.vfStrErrorString);
                 num1 = (ushort)128;
                 ProjectData.ClearProjectError();
@@ -849,8 +846,7 @@ namespace M5FlashLib
             catch (Exception ex)
             {
                 ProjectData.SetProjectError(ex);
-                Exception exception = ex;
-                this.vfStrErrorString = "Class name: FSMBoot\r\n\r\nError source: " + exception.Source + "\r\n" + "\r\nError StackTrace: " + exception.StackTrace + "\r\n" + "\r\nError Message: " + exception.Message;
+                this.vfStrErrorString = "Class name: FSMBoot\r\n\r\nError source: " + ex.Source + "\r\n" + "\r\nError StackTrace: " + ex.StackTrace + "\r\n" + "\r\nError Message: " + ex.Message;
                 Module1.MsgErr(this.vfStrErrorString);
                 num1 = (ushort)128;
                 ProjectData.ClearProjectError();
@@ -1001,8 +997,7 @@ namespace M5FlashLib
             catch (Exception ex)
             {
                 ProjectData.SetProjectError(ex);
-                Exception exception = ex;
-                this.vfStrErrorString = "Class name: FSMBoot\r\n\r\nError source: " + exception.Source + "\r\n" + "\r\nError StackTrace: " + exception.StackTrace + "\r\n" + "\r\nError Message: " + exception.Message;
+                this.vfStrErrorString = "Class name: FSMBoot\r\n\r\nError source: " + ex.Source + "\r\n" + "\r\nError StackTrace: " + ex.StackTrace + "\r\n" + "\r\nError Message: " + ex.Message;
                 Module1.MsgErr(this.vfStrErrorString);
                 num1 = (ushort)128;
                 ProjectData.ClearProjectError();

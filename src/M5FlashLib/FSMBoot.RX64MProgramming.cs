@@ -204,8 +204,7 @@ namespace M5FlashLib
             {
                 // ProjectData calls keep the Visual Basic Err object in step with this handler.
                 ProjectData.SetProjectError(ex);
-                var e = ex;
-                vfStrErrorString = "Class name: FSMBoot" + "\r\n\r\nError source: " + e.Source + "\r\n" + "\r\nError StackTrace: " + e.StackTrace + "\r\n" + "\r\nError Message: " + e.Message;
+                vfStrErrorString = "Class name: FSMBoot" + "\r\n\r\nError source: " + ex.Source + "\r\n" + "\r\nError StackTrace: " + ex.StackTrace + "\r\n" + "\r\nError Message: " + ex.Message;
                 Module1.MsgErr(vfStrErrorString);
                 function_return_value = 128;
                 ProjectData.ClearProjectError();
@@ -500,8 +499,7 @@ namespace M5FlashLib
             catch (Exception ex)
             {
                 ProjectData.SetProjectError(ex);
-                var e = ex;
-                vfStrErrorString = "Class name: FSMBoot" + "\r\n\r\nError source: " + e.Source + "\r\n" + "\r\nError StackTrace: " + e.StackTrace + "\r\n" + "\r\nError Message: " + e.Message;
+                vfStrErrorString = "Class name: FSMBoot" + "\r\n\r\nError source: " + ex.Source + "\r\n" + "\r\nError StackTrace: " + ex.StackTrace + "\r\n" + "\r\nError Message: " + ex.Message;
                 Module1.MsgErr(vfStrErrorString);
                 function_return_value = 128;
                 ProjectData.ClearProjectError();
@@ -619,8 +617,7 @@ namespace M5FlashLib
             catch (Exception ex)
             {
                 ProjectData.SetProjectError(ex);
-                var e = ex;
-                vfStrErrorString = "Class name: FSMBoot" + "\r\n\r\nError source: " + e.Source + "\r\n" + "\r\nError StackTrace: " + e.StackTrace + "\r\n" + "\r\nError Message: " + e.Message;
+                vfStrErrorString = "Class name: FSMBoot" + "\r\n\r\nError source: " + ex.Source + "\r\n" + "\r\nError StackTrace: " + ex.StackTrace + "\r\n" + "\r\nError Message: " + ex.Message;
                 Module1.MsgErr(vfStrErrorString);
                 function_return_value = 128;
                 ProjectData.ClearProjectError();
@@ -644,8 +641,7 @@ namespace M5FlashLib
             catch (Exception ex)
             {
                 ProjectData.SetProjectError(ex);
-                var e = ex;
-                vfStrErrorString = "Class name: FSMBoot" + "\r\n\r\nError source: " + e.Source + "\r\n" + "\r\nError StackTrace: " + e.StackTrace + "\r\n" + "\r\nError Message: " + e.Message;
+                vfStrErrorString = "Class name: FSMBoot" + "\r\n\r\nError source: " + ex.Source + "\r\n" + "\r\nError StackTrace: " + ex.StackTrace + "\r\n" + "\r\nError Message: " + ex.Message;
                 Module1.MsgErr(vfStrErrorString);
                 ProjectData.ClearProjectError();
             }
@@ -984,8 +980,7 @@ namespace M5FlashLib
             catch (Exception ex)
             {
                 ProjectData.SetProjectError(ex);
-                var e = ex;
-                vfStrErrorString = "Class name: FSMBoot" + "\r\n\r\nError source: " + e.Source + "\r\n" + "\r\nError StackTrace: " + e.StackTrace + "\r\n" + "\r\nError Message: " + e.Message;
+                vfStrErrorString = "Class name: FSMBoot" + "\r\n\r\nError source: " + ex.Source + "\r\n" + "\r\nError StackTrace: " + ex.StackTrace + "\r\n" + "\r\nError Message: " + ex.Message;
                 Module1.MsgErr(vfStrErrorString);
                 function_return_value = 128;
                 ProjectData.ClearProjectError();
@@ -1191,8 +1186,7 @@ namespace M5FlashLib
             catch (Exception ex)
             {
                 ProjectData.SetProjectError(ex);
-                var e = ex;
-                vfStrErrorString = "Class name: FSMBoot" + "\r\n\r\nError source: " + e.Source + "\r\n" + "\r\nError StackTrace: " + e.StackTrace + "\r\n" + "\r\nError Message: " + e.Message;
+                vfStrErrorString = "Class name: FSMBoot" + "\r\n\r\nError source: " + ex.Source + "\r\n" + "\r\nError StackTrace: " + ex.StackTrace + "\r\n" + "\r\nError Message: " + ex.Message;
                 Module1.MsgErr(vfStrErrorString);
                 function_return_value = 128;
                 ProjectData.ClearProjectError();

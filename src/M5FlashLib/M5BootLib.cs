@@ -98,8 +98,7 @@ namespace M5FlashLib
         catch (Exception ex)
         {
           ProjectData.SetProjectError(ex);
-          Exception exception = ex;
-          this.vfStrErrorString = "Error source: " + exception.Source + "\r\n" + ("\r\nError StackTrace: " + exception.StackTrace + "\r\n") + "\r\nError Message: " + exception.Message;
+          this.vfStrErrorString = "Error source: " + ex.Source + "\r\n" + ("\r\nError StackTrace: " + ex.StackTrace + "\r\n") + "\r\nError Message: " + ex.Message;
           Module1.MsgErr(this.vfStrErrorString);
           this.vfProgressSts = 2U;
           ProjectData.ClearProjectError();
@@ -143,10 +142,9 @@ namespace M5FlashLib
       catch (Exception ex)
       {
         ProjectData.SetProjectError(ex);
-        Exception exception = ex;
-        this.vfStrErrorString = "Class name: FSMBoot\r\n\r\nError source: " + exception.Source + "\r\n" + ("\r\nError StackTrace: " + exception.StackTrace + "\r\n") + "\r\nError Message: " + exception.Message;
+        this.vfStrErrorString = "Class name: FSMBoot\r\n\r\nError source: " + ex.Source + "\r\n" + ("\r\nError StackTrace: " + ex.StackTrace + "\r\n") + "\r\nError Message: " + ex.Message;
         Module1.MsgErr(this.vfStrErrorString);
-        this.vfErrorDesc = exception.Message;
+        this.vfErrorDesc = ex.Message;
         uint num = 2;
         ProjectData.ClearProjectError();
         return num;
@@ -201,8 +199,7 @@ namespace M5FlashLib
         catch (Exception ex)
         {
             ProjectData.SetProjectError(ex);
-            Exception exception = ex;
-            this.vfStrErrorString = "Class name: FSMBoot\r\n\r\nError source: " + exception.Source + "\r\n" + ("\r\nError StackTrace: " + exception.StackTrace + "\r\n") + "\r\nError Message: " + exception.Message;
+            this.vfStrErrorString = "Class name: FSMBoot\r\n\r\nError source: " + ex.Source + "\r\n" + ("\r\nError StackTrace: " + ex.StackTrace + "\r\n") + "\r\nError Message: " + ex.Message;
             Module1.MsgErr(this.vfStrErrorString);
             ProjectData.ClearProjectError();
         }
@@ -232,8 +229,7 @@ namespace M5FlashLib
       catch (Exception ex)
       {
         ProjectData.SetProjectError(ex);
-        Exception exception = ex;
-        this.vfStrErrorString = "Class name: FSMBoot\r\n\r\nError source: " + exception.Source + "\r\n" + ("\r\nError StackTrace: " + exception.StackTrace + "\r\n") + "\r\nError Message: " + exception.Message;
+        this.vfStrErrorString = "Class name: FSMBoot\r\n\r\nError source: " + ex.Source + "\r\n" + ("\r\nError StackTrace: " + ex.StackTrace + "\r\n") + "\r\nError Message: " + ex.Message;
         Module1.MsgErr(this.vfStrErrorString);
         num4 = 0U;
         ProjectData.ClearProjectError();
@@ -250,8 +246,7 @@ namespace M5FlashLib
       catch (Exception ex)
       {
         ProjectData.SetProjectError(ex);
-        Exception exception = ex;
-        this.vfStrErrorString = "Class name: FSMBoot\r\n\r\nError source: " + exception.Source + "\r\n" + ("\r\nError StackTrace: " + exception.StackTrace + "\r\n") + "\r\nError Message: " + exception.Message;
+        this.vfStrErrorString = "Class name: FSMBoot\r\n\r\nError source: " + ex.Source + "\r\n" + ("\r\nError StackTrace: " + ex.StackTrace + "\r\n") + "\r\nError Message: " + ex.Message;
         Module1.MsgErr(this.vfStrErrorString);
         ProjectData.ClearProjectError();
       }

@@ -59,8 +59,7 @@ namespace M5FlashLib
         catch (Exception ex)
         {
           ProjectData.SetProjectError(ex);
-          Exception exception = ex;
-          this.vfStrErrorString = "Error source: " + exception.Source + "\r\n" + ("\r\nError StackTrace: " + exception.StackTrace + "\r\n") + "\r\nError Message: " + exception.Message;
+          this.vfStrErrorString = "Error source: " + ex.Source + "\r\n" + ("\r\nError StackTrace: " + ex.StackTrace + "\r\n") + "\r\nError Message: " + ex.Message;
           bool flag = false;
           ProjectData.ClearProjectError();
           return flag;

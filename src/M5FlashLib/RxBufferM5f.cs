@@ -40,8 +40,7 @@ namespace M5FlashLib
         catch (Exception ex)
         {
           ProjectData.SetProjectError(ex);
-          Exception exception = ex;
-          this.vfStrErrorString = "Class name: FSMFlash\r\n\r\nError source: " + exception.Source + "\r\n" + ("\r\nError StackTrace: " + exception.StackTrace + "\r\n") + "\r\nError Message: " + exception.Message;
+          this.vfStrErrorString = "Class name: FSMFlash\r\n\r\nError source: " + ex.Source + "\r\n" + ("\r\nError StackTrace: " + ex.StackTrace + "\r\n") + "\r\nError Message: " + ex.Message;
           Module1.MsgErr(this.vfStrErrorString);
           ProjectData.ClearProjectError();
         }

@@ -72,7 +72,6 @@ namespace Renrorix
 			catch (Exception ex)
 			{
 				ProjectData.SetProjectError(ex);
-				Exception ex2 = ex;
 				ProjectData.ClearProjectError();
 				return text;
 			}
@@ -99,7 +98,6 @@ namespace Renrorix
 			catch (Exception ex)
 			{
 				ProjectData.SetProjectError(ex);
-				Exception ex2 = ex;
 				ProjectData.ClearProjectError();
 			}
 		}
@@ -123,7 +121,6 @@ namespace Renrorix
 			catch (Exception ex)
 			{
 				ProjectData.SetProjectError(ex);
-				Exception ex2 = ex;
 				ProjectData.ClearProjectError();
 			}
 		}
@@ -143,7 +140,6 @@ namespace Renrorix
 			catch (Exception ex)
 			{
 				ProjectData.SetProjectError(ex);
-				Exception ex2 = ex;
 				ProjectData.ClearProjectError();
 			}
 		}
@@ -163,7 +159,6 @@ namespace Renrorix
 			catch (Exception ex)
 			{
 				ProjectData.SetProjectError(ex);
-				Exception ex2 = ex;
 				ProjectData.ClearProjectError();
 			}
 		}
@@ -186,7 +181,6 @@ namespace Renrorix
 			catch (Exception ex)
 			{
 				ProjectData.SetProjectError(ex);
-				Exception ex2 = ex;
 				ProjectData.ClearProjectError();
 			}
 		}
@@ -232,8 +226,7 @@ namespace Renrorix
 			catch (Exception ex)
 			{
 				ProjectData.SetProjectError(ex);
-				Exception ex2 = ex;
-				MessageBox.Show(ex2.Message + "\r\n" + ex2.StackTrace, "readcflstyh", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+				MessageBox.Show(ex.Message + "\r\n" + ex.StackTrace, "readcflstyh", MessageBoxButtons.OK, MessageBoxIcon.Hand);
 				ProjectData.ClearProjectError();
 			}
 		}
@@ -319,8 +312,7 @@ namespace Renrorix
 				catch (Exception ex)
 				{
 					ProjectData.SetProjectError(ex);
-					Exception ex2 = ex;
-					MessageBox.Show(ex2.Message + "\r\nFile: " + text, "Save", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+					MessageBox.Show(ex.Message + "\r\nFile: " + text, "Save", MessageBoxButtons.OK, MessageBoxIcon.Hand);
 					ProjectData.ClearProjectError();
 				}
 			}
@@ -358,8 +350,7 @@ namespace Renrorix
 				catch (Exception ex)
 				{
 					ProjectData.SetProjectError(ex);
-					Exception ex2 = ex;
-					MessageBox.Show(ex2.Message + "\r\n" + modsv, "Save", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+					MessageBox.Show(ex.Message + "\r\n" + modsv, "Save", MessageBoxButtons.OK, MessageBoxIcon.Hand);
 					ProjectData.ClearProjectError();
 				}
 			}
@@ -400,7 +391,6 @@ namespace Renrorix
 			catch (Exception ex)
 			{
 				ProjectData.SetProjectError(ex);
-				Exception ex2 = ex;
 				ProjectData.ClearProjectError();
 				return result;
 			}
@@ -435,7 +425,6 @@ namespace Renrorix
 			catch (Exception ex)
 			{
 				ProjectData.SetProjectError(ex);
-				Exception ex2 = ex;
 				ProjectData.ClearProjectError();
 			}
 			return result;
@@ -682,8 +671,7 @@ namespace Renrorix
 			catch (Exception ex)
 			{
 				ProjectData.SetProjectError(ex);
-				Exception ex2 = ex;
-				MessageBox.Show(ex2.Message + "\r\n" + ex2.StackTrace, "loadFileTh", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+				MessageBox.Show(ex.Message + "\r\n" + ex.StackTrace, "loadFileTh", MessageBoxButtons.OK, MessageBoxIcon.Hand);
 				ProjectData.ClearProjectError();
 			}
 			finally
@@ -714,7 +702,6 @@ namespace Renrorix
 			catch (Exception ex)
 			{
 				ProjectData.SetProjectError(ex);
-				Exception ex2 = ex;
 				ProjectData.ClearProjectError();
 			}
 		}
@@ -790,8 +777,7 @@ namespace Renrorix
 			catch (Exception ex)
 			{
 				ProjectData.SetProjectError(ex);
-				Exception ex2 = ex;
-				MessageBox.Show(ex2.Message + "\r\n" + ex2.StackTrace, "ControllaTxRx", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+				MessageBox.Show(ex.Message + "\r\n" + ex.StackTrace, "ControllaTxRx", MessageBoxButtons.OK, MessageBoxIcon.Hand);
 				ProjectData.ClearProjectError();
 			}
 			return default(bool);
@@ -903,8 +889,7 @@ namespace Renrorix
 			catch (Exception ex)
 			{
 				ProjectData.SetProjectError(ex);
-				Exception ex2 = ex;
-				MessageBox.Show(ex2.Message, "ClassConfigFiles.EsitoInvio", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+				MessageBox.Show(ex.Message, "ClassConfigFiles.EsitoInvio", MessageBoxButtons.OK, MessageBoxIcon.Hand);
 				ProjectData.ClearProjectError();
 			}
 		}
@@ -966,8 +951,7 @@ namespace Renrorix
 			catch (Exception ex)
 			{
 				ProjectData.SetProjectError(ex);
-				Exception ex2 = ex;
-				MessageBox.Show(ex2.Message, "Load file", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+				MessageBox.Show(ex.Message, "Load file", MessageBoxButtons.OK, MessageBoxIcon.Hand);
 				ProjectData.ClearProjectError();
 			}
 			return result;

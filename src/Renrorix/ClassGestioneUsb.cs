@@ -72,7 +72,6 @@ namespace Renrorix
                 catch (Exception ex)
                 {
                     ProjectData.SetProjectError(ex);
-                    var ex2 = ex;
                     ProjectData.ClearProjectError();
                 }
 
@@ -129,7 +128,6 @@ namespace Renrorix
                 catch (Exception ex)
                 {
                     ProjectData.SetProjectError(ex);
-                    var ex2 = ex;
                     ProjectData.ClearProjectError();
                 }
 
@@ -151,7 +149,6 @@ namespace Renrorix
                 catch (Exception ex)
                 {
                     ProjectData.SetProjectError(ex);
-                    var ex2 = ex;
                     ProjectData.ClearProjectError();
                 }
 
@@ -239,7 +236,6 @@ namespace Renrorix
             catch (Exception ex)
             {
                 ProjectData.SetProjectError(ex);
-                var ex2 = ex;
                 ProjectData.ClearProjectError();
             }
         }
@@ -258,7 +254,6 @@ namespace Renrorix
             catch (Exception ex)
             {
                 ProjectData.SetProjectError(ex);
-                var ex2 = ex;
                 ProjectData.ClearProjectError();
             }
         }
@@ -278,7 +273,6 @@ namespace Renrorix
             catch (Exception ex)
             {
                 ProjectData.SetProjectError(ex);
-                var ex2 = ex;
                 ProjectData.ClearProjectError();
             }
         }
@@ -295,7 +289,6 @@ namespace Renrorix
             catch (Exception ex)
             {
                 ProjectData.SetProjectError(ex);
-                var ex2 = ex;
                 ProjectData.ClearProjectError();
             }
         }
@@ -370,7 +363,6 @@ namespace Renrorix
             catch (Exception ex)
             {
                 ProjectData.SetProjectError(ex);
-                var ex2 = ex;
                 ProjectData.ClearProjectError();
             }
 
@@ -439,7 +431,6 @@ namespace Renrorix
             catch (Exception ex)
             {
                 ProjectData.SetProjectError(ex);
-                var ex2 = ex;
                 ProjectData.ClearProjectError();
             }
 
@@ -727,8 +718,7 @@ namespace Renrorix
             catch (Exception ex)
             {
                 ProjectData.SetProjectError(ex);
-                var ex2 = ex;
-                MessageBox.Show(ex2.Message + "\r\n" + ex2.StackTrace, "ClassGestioneUsb.AggiornaComAttive", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                MessageBox.Show(ex.Message + "\r\n" + ex.StackTrace, "ClassGestioneUsb.AggiornaComAttive", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 ProjectData.ClearProjectError();
             }
         }
@@ -759,8 +749,7 @@ namespace Renrorix
             catch (Exception ex)
             {
                 ProjectData.SetProjectError(ex);
-                var ex2 = ex;
-                MessageBox.Show(ex2.Message + "\r\n" + ex2.StackTrace, "ClassGestioneUsb.VisualizzaCheckUsbMenu", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                MessageBox.Show(ex.Message + "\r\n" + ex.StackTrace, "ClassGestioneUsb.VisualizzaCheckUsbMenu", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 ProjectData.ClearProjectError();
 
             }
@@ -782,7 +771,6 @@ namespace Renrorix
             catch (Exception ex)
             {
                 ProjectData.SetProjectError(ex);
-                var ex2 = ex;
                 ProjectData.ClearProjectError();
             }
 
@@ -804,7 +792,6 @@ namespace Renrorix
             catch (Exception ex)
             {
                 ProjectData.SetProjectError(ex);
-                var ex2 = ex;
                 ProjectData.ClearProjectError();
             }
         }
@@ -853,7 +840,6 @@ namespace Renrorix
             catch (Exception ex)
             {
                 ProjectData.SetProjectError(ex);
-                var ex2 = ex;
                 ProjectData.ClearProjectError();
             }
         }
@@ -1030,8 +1016,7 @@ namespace Renrorix
             catch (Exception ex)
             {
                 ProjectData.SetProjectError(ex);
-                var ex2 = ex;
-                MessageBox.Show(ex2.Message + "\r\n" + ex2.StackTrace, "FormRenrorix.GetValidEntryName", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                MessageBox.Show(ex.Message + "\r\n" + ex.StackTrace, "FormRenrorix.GetValidEntryName", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 ProjectData.ClearProjectError();
             }
             finally
@@ -1170,8 +1155,7 @@ namespace Renrorix
             catch (Exception ex)
             {
                 ProjectData.SetProjectError(ex);
-                var ex2 = ex;
-                MessageBox.Show(ex2.Message + "\r\n" + ex2.StackTrace, "FormRenrorix.GetEntryComActive", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                MessageBox.Show(ex.Message + "\r\n" + ex.StackTrace, "FormRenrorix.GetEntryComActive", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 ProjectData.ClearProjectError();
             }
 
@@ -1282,8 +1266,7 @@ namespace Renrorix
             catch (Exception ex)
             {
                 ProjectData.SetProjectError(ex);
-                var ex2 = ex;
-                MessageBox.Show(ex2.Message + "\r\n" + ex2.StackTrace, "SelezionaUsbAttiva", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                MessageBox.Show(ex.Message + "\r\n" + ex.StackTrace, "SelezionaUsbAttiva", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 ProjectData.ClearProjectError();
             }
 

@@ -104,7 +104,6 @@ namespace Renrorix
             catch (Exception ex)
             {
                 ProjectData.SetProjectError(ex);
-                var ex2 = ex;
                 ProjectData.ClearProjectError();
             }
         }
@@ -118,7 +117,6 @@ namespace Renrorix
             catch (Exception ex)
             {
                 ProjectData.SetProjectError(ex);
-                var ex2 = ex;
                 ProjectData.ClearProjectError();
                 return "";
             }
@@ -134,7 +132,6 @@ namespace Renrorix
             catch (Exception ex)
             {
                 ProjectData.SetProjectError(ex);
-                var ex3 = ex;
                 ProjectData.ClearProjectError();
                 return "";
             }
@@ -162,8 +159,7 @@ namespace Renrorix
             catch (Exception ex)
             {
                 ProjectData.SetProjectError(ex);
-                var ex2 = ex;
-                LibM5.Safe.Control.TextAdd(ex2.Message, lblWin);
+                LibM5.Safe.Control.TextAdd(ex.Message, lblWin);
                 ProjectData.ClearProjectError();
             }
         }
@@ -182,7 +178,6 @@ namespace Renrorix
             catch (Exception ex)
             {
                 ProjectData.SetProjectError(ex);
-                var ex2 = ex;
                 ProjectData.ClearProjectError();
                 return null;
             }
@@ -212,7 +207,6 @@ namespace Renrorix
             catch (Exception ex)
             {
                 ProjectData.SetProjectError(ex);
-                var ex2 = ex;
                 ProjectData.ClearProjectError();
             }
         }
@@ -243,7 +237,6 @@ namespace Renrorix
             catch (Exception ex)
             {
                 ProjectData.SetProjectError(ex);
-                var ex2 = ex;
                 ProjectData.ClearProjectError();
             }
 

@@ -31,7 +31,6 @@ namespace Renrorix
                 num = ListView1.SelectedIndices[0];
             } catch (Exception ex) {
                 ProjectData.SetProjectError(ex);
-                Exception ex2 = ex;
                 num = -1;
                 ProjectData.ClearProjectError();
             }
@@ -70,7 +69,6 @@ namespace Renrorix
                 ThreadPool.QueueUserWorkItem(_scanUsbTh);
             } catch (Exception ex) {
                 ProjectData.SetProjectError(ex);
-                Exception ex2 = ex;
                 ProjectData.ClearProjectError();
             }
         }
@@ -120,8 +118,7 @@ namespace Renrorix
                 }
             } catch (Exception ex) {
                 ProjectData.SetProjectError(ex);
-                Exception ex2 = ex;
-                MessageBox.Show(ex2.Message, "_scanUsbTh", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                MessageBox.Show(ex.Message, "_scanUsbTh", MessageBoxButtons.OK, MessageBoxIcon.Hand);
                 ProjectData.ClearProjectError();
             } finally {
                 LibM5.Safe.Control.Enabled(true, ListView1);
@@ -152,8 +149,7 @@ namespace Renrorix
                 result = false;
             } catch (Exception ex) {
                 ProjectData.SetProjectError(ex);
-                Exception ex2 = ex;
-                LibM5DriverInstall.ClassMsgErr.LogErr("ClassM5Installer", "GetUsbRaw", ex2, true);
+                LibM5DriverInstall.ClassMsgErr.LogErr("ClassM5Installer", "GetUsbRaw", ex, true);
                 ProjectData.ClearProjectError();
             }
             return result;
@@ -180,7 +176,6 @@ namespace Renrorix
                 }
             } catch (Exception ex) {
                 ProjectData.SetProjectError(ex);
-                Exception ex2 = ex;
                 ProjectData.ClearProjectError();
             }
             return result;
@@ -207,7 +202,6 @@ namespace Renrorix
                 result = -1;
             } catch (Exception ex) {
                 ProjectData.SetProjectError(ex);
-                Exception ex2 = ex;
                 ProjectData.ClearProjectError();
             }
             return result;
@@ -234,7 +228,6 @@ namespace Renrorix
             }
             catch (Exception ex) {
                 ProjectData.SetProjectError(ex);
-                Exception ex2 = ex;
                 ProjectData.ClearProjectError();
             }
             return result;
@@ -248,7 +241,6 @@ namespace Renrorix
                 OK_Button.Enabled = true;
             } catch (Exception ex) {
                 ProjectData.SetProjectError(ex);
-                Exception ex2 = ex;
                 ProjectData.ClearProjectError();
             }
         }
