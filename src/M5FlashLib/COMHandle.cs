@@ -192,8 +192,8 @@ namespace M5FlashLib
 		public COMHandle(StampaDel Stampa)
 		{
 			vfObjSerial = new System.IO.Ports.SerialPort();
-			vfIntBufferStart = (int)0;
-			vfIntBufferEnd = (int)0;
+			vfIntBufferStart = 0;
+			vfIntBufferEnd = 0;
 			vfStrCOMport = "";
 			NewBaudRateValue = cfINQ_BR_19200;
 			vfComPort = null;

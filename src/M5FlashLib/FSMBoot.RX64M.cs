@@ -28,11 +28,11 @@ namespace M5FlashLib
                         switch (this.RX64M_Device_Type_Acquisition_Cmd())
                         {
                             case 1:
-                                num1 = (byte)1;
+                                num1 = 1;
                                 this.RX64M_change_sts(ref num1);
                                 break;
                             case 128:
-                                num1 = (byte)0;
+                                num1 = 0;
                                 // A result of 128 always hands state 0 to sTransitionFSM. The
                                 // message for the user has already been put in vfFSMErrorHandle by
                                 // the failing command.
@@ -41,15 +41,15 @@ namespace M5FlashLib
                         }
                         break;
                     case 1:
-                        num1 = (byte)0;
+                        num1 = 0;
                         switch (this.RX64M_Endian_Notification_Cmd(ref num1))
                         {
                             case 1:
-                                num1 = (byte)2;
+                                num1 = 2;
                                 this.RX64M_change_sts(ref num1);
                                 break;
                             case 128:
-                                num1 = (byte)0;
+                                num1 = 0;
                                 this.sTransitionFSM(ref num1);
                                 break;
                         }
@@ -58,11 +58,11 @@ namespace M5FlashLib
                         switch (this.RX64M_Frequency_Setting_Cmd())
                         {
                             case 1:
-                                num1 = (byte)3;
+                                num1 = 3;
                                 this.RX64M_change_sts(ref num1);
                                 break;
                             case 128:
-                                num1 = (byte)0;
+                                num1 = 0;
                                 this.sTransitionFSM(ref num1);
                                 break;
                         }
@@ -74,11 +74,11 @@ namespace M5FlashLib
                         switch (this.RX64M_Bit_Rate_Setting_Cmd(ref this.vfProgrammingBaudRate))
                         {
                             case 1:
-                                num1 = (byte)4;
+                                num1 = 4;
                                 this.RX64M_change_sts(ref num1);
                                 break;
                             case 128:
-                                num1 = (byte)0;
+                                num1 = 0;
                                 this.sTransitionFSM(ref num1);
                                 break;
                         }
@@ -87,11 +87,11 @@ namespace M5FlashLib
                         switch (this.RX64M_Synchronization_Cmd())
                         {
                             case 1:
-                                num1 = (byte)5;
+                                num1 = 5;
                                 this.RX64M_change_sts(ref num1);
                                 break;
                             case 128:
-                                num1 = (byte)0;
+                                num1 = 0;
                                 this.sTransitionFSM(ref num1);
                                 break;
                         }
@@ -100,11 +100,11 @@ namespace M5FlashLib
                         switch (this.RX64M_ID_Authentication_Mode_Acquisition_Cmd())
                         {
                             case 1:
-                                num1 = (byte)6;
+                                num1 = 6;
                                 this.RX64M_change_sts(ref num1);
                                 break;
                             case 128:
-                                num1 = (byte)0;
+                                num1 = 0;
                                 this.sTransitionFSM(ref num1);
                                 break;
                         }
@@ -115,11 +115,11 @@ namespace M5FlashLib
                         switch (this.RX64M_Area_Erase_Cmd((byte)16))
                         {
                             case 1:
-                                num1 = (byte)7;
+                                num1 = 7;
                                 this.RX64M_change_sts(ref num1);
                                 break;
                             case 128:
-                                num1 = (byte)0;
+                                num1 = 0;
                                 this.sTransitionFSM(ref num1);
                                 break;
                         }
@@ -128,11 +128,11 @@ namespace M5FlashLib
                         switch (this.RX64M_Area_Erase_Cmd((byte)32))
                         {
                             case 1:
-                                num1 = (byte)8;
+                                num1 = 8;
                                 this.RX64M_change_sts(ref num1);
                                 break;
                             case 128:
-                                num1 = (byte)0;
+                                num1 = 0;
                                 this.sTransitionFSM(ref num1);
                                 break;
                         }
@@ -146,15 +146,15 @@ namespace M5FlashLib
                                 // settings.
                                 if (this.vfBootModeActive == FSMBoot.eBootModes.cfERASE_ONLY)
                                 {
-                                    num1 = (byte)101;
+                                    num1 = 101;
                                     this.sTransitionFSM(ref num1);
                                     break;
                                 }
-                                num1 = (byte)9;
+                                num1 = 9;
                                 this.RX64M_change_sts(ref num1);
                                 break;
                             case 128:
-                                num1 = (byte)0;
+                                num1 = 0;
                                 this.sTransitionFSM(ref num1);
                                 break;
                         }
@@ -163,11 +163,11 @@ namespace M5FlashLib
                         switch (this.RX64M_configuration_clearing_Cmd())
                         {
                             case 1:
-                                num1 = (byte)10;
+                                num1 = 10;
                                 this.RX64M_change_sts(ref num1);
                                 break;
                             case 128:
-                                num1 = (byte)0;
+                                num1 = 0;
                                 this.sTransitionFSM(ref num1);
                                 break;
                         }
@@ -176,11 +176,11 @@ namespace M5FlashLib
                         switch (this.RX64M_Programming_Cmd())
                         {
                             case 1:
-                                num1 = (byte)11;
+                                num1 = 11;
                                 this.RX64M_change_sts(ref num1);
                                 break;
                             case 128:
-                                num1 = (byte)0;
+                                num1 = 0;
                                 this.sTransitionFSM(ref num1);
                                 break;
                         }
@@ -189,11 +189,11 @@ namespace M5FlashLib
                         switch (this.RX64M_OFS_Setting_Cmd())
                         {
                             case 1:
-                                num1 = (byte)12;
+                                num1 = 12;
                                 this.RX64M_change_sts(ref num1);
                                 break;
                             case 128:
-                                num1 = (byte)0;
+                                num1 = 0;
                                 this.sTransitionFSM(ref num1);
                                 break;
                         }
@@ -202,11 +202,11 @@ namespace M5FlashLib
                         switch (this.RX64M_Endian_Setting_Cmd())
                         {
                             case 1:
-                                num1 = (byte)13;
+                                num1 = 13;
                                 this.RX64M_change_sts(ref num1);
                                 break;
                             case 128:
-                                num1 = (byte)0;
+                                num1 = 0;
                                 this.sTransitionFSM(ref num1);
                                 break;
                         }
@@ -215,11 +215,11 @@ namespace M5FlashLib
                         switch (this.RX64M_ID_code_setting_Cmd())
                         {
                             case 1:
-                                num1 = (byte)14;
+                                num1 = 14;
                                 this.RX64M_change_sts(ref num1);
                                 break;
                             case 128:
-                                num1 = (byte)0;
+                                num1 = 0;
                                 this.sTransitionFSM(ref num1);
                                 break;
                         }
@@ -228,11 +228,11 @@ namespace M5FlashLib
                         switch (this.RX64M_ID_code_acquisition_Cmd())
                         {
                             case 1:
-                                num1 = (byte)15;
+                                num1 = 15;
                                 this.RX64M_change_sts(ref num1);
                                 break;
                             case 128:
-                                num1 = (byte)0;
+                                num1 = 0;
                                 this.sTransitionFSM(ref num1);
                                 break;
                         }
@@ -243,11 +243,11 @@ namespace M5FlashLib
                             case 1:
                                 // Last step of a full run. Success goes to state 101, the same end
                                 // state used by erase-only mode.
-                                num1 = (byte)101;
+                                num1 = 101;
                                 this.sTransitionFSM(ref num1);
                                 break;
                             case 128:
-                                num1 = (byte)0;
+                                num1 = 0;
                                 this.sTransitionFSM(ref num1);
                                 break;
                         }
@@ -256,7 +256,7 @@ namespace M5FlashLib
                         // An unknown step value is treated as a failure, not skipped, so the
                         // sequence cannot stall in an unhandled state.
                         this.vfFSMErrorHandle = "FSM Status Unknow";
-                        num1 = (byte)0;
+                        num1 = 0;
                         this.sTransitionFSM(ref num1);
                         break;
                 }
@@ -290,12 +290,12 @@ namespace M5FlashLib
                         // byte 3. The checksum makes the sum of bytes 1..4 zero modulo 256: 0+1+56
                         // = 57, and 256-57 = 199.
                         this.RX64M_TX_Buf = new byte[6];
-                        this.RX64M_TX_Buf[0] = (byte)1;
-                        this.RX64M_TX_Buf[1] = (byte)0;
-                        this.RX64M_TX_Buf[2] = (byte)1;
-                        this.RX64M_TX_Buf[3] = (byte)56;
-                        this.RX64M_TX_Buf[4] = (byte)199;
-                        this.RX64M_TX_Buf[5] = (byte)3;
+                        this.RX64M_TX_Buf[0] = 1;
+                        this.RX64M_TX_Buf[1] = 0;
+                        this.RX64M_TX_Buf[2] = 1;
+                        this.RX64M_TX_Buf[3] = 56;
+                        this.RX64M_TX_Buf[4] = 199;
+                        this.RX64M_TX_Buf[5] = 3;
                         this.vfCOMHandle.sSerialWrite(ref this.RX64M_TX_Buf);
                         byte num2 = 1;
                         this.RX64M_command_change_status(ref num2);
@@ -317,7 +317,7 @@ namespace M5FlashLib
                         if (num4 < 0)
                         {
                             this.vfFSMErrorHandle = "RX64M Device Type Acquisition Command\r\nSerial - General error";
-                            num1 = (ushort)128;
+                            num1 = 128;
                             break;
                         }
                         else if (num4 >= 6)
@@ -345,7 +345,7 @@ namespace M5FlashLib
                         if (this.WaitTimer(ref ms2))
                         {
                             this.vfFSMErrorHandle = "RX64M Device Type Acquisition Command\r\nSerial - Timeout error";
-                            num1 = (ushort)128;
+                            num1 = 128;
                         }
                         break;
                     case 3:
@@ -385,7 +385,7 @@ namespace M5FlashLib
                             }
                             else
                                 this.vfFSMErrorHandle = "RX64M Device Type Acquisition Command\r\nSerial Data Error";
-                            num1 = (ushort)128;
+                            num1 = 128;
                             break;
                         }
                     case 4:
@@ -402,7 +402,7 @@ namespace M5FlashLib
                         if (num8 < 0)
                         {
                             this.vfFSMErrorHandle = "RX64M Device Type Acquisition Command\r\nSerial - General error";
-                            num1 = (ushort)128;
+                            num1 = 128;
                             break;
                         }
                         else
@@ -426,7 +426,7 @@ namespace M5FlashLib
                             if (this.WaitTimer(ref ms4))
                             {
                                 this.vfFSMErrorHandle = "RX64M Device Type Acquisition Command\r\nSerial - Timeout error";
-                                num1 = (ushort)128;
+                                num1 = 128;
                             }
                             break;
                         }
@@ -442,7 +442,7 @@ namespace M5FlashLib
                             // Verbose is set after ProgressStr, presumably so the message text is
                             // in place when it is shown.
                             this.vfFSMProgressHandle.Verbose = num11 != 0;
-                            num1 = (ushort)1;
+                            num1 = 1;
                             break;
                         }
                         else
@@ -468,14 +468,14 @@ namespace M5FlashLib
                             }
                             else
                                 this.vfFSMErrorHandle = "RX64M Device Type Acquisition Command\r\nSerial Data Error";
-                            num1 = (ushort)128;
+                            num1 = 128;
                             break;
                         }
                     default:
                         byte num13 = 0;
                         this.RX64M_command_change_status(ref num13);
                         this.vfFSMErrorHandle = "RX64M Device Type Acquisition Command\r\nProgramming send command - Software error";
-                        num1 = (ushort)128;
+                        num1 = 128;
                         break;
                 }
             }
@@ -484,7 +484,7 @@ namespace M5FlashLib
                 ProjectData.SetProjectError(ex);
                 this.vfStrErrorString = "Class name: FSMBoot\r\n\r\nError source: " + ex.Source + "\r\n" + "\r\nError StackTrace: " + ex.StackTrace + "\r\n" + "\r\nError Message: " + ex.Message;
                 Module1.MsgErr(this.vfStrErrorString);
-                num1 = (ushort)128;
+                num1 = 128;
                 ProjectData.ClearProjectError();
             }
             return num1;
@@ -504,15 +504,15 @@ namespace M5FlashLib
                 {
                     case 0:
                         this.RX64M_TX_Buf = new byte[7];
-                        this.RX64M_TX_Buf[0] = (byte)1;
-                        this.RX64M_TX_Buf[1] = (byte)0;
-                        this.RX64M_TX_Buf[2] = (byte)2;
-                        this.RX64M_TX_Buf[3] = (byte)54;
+                        this.RX64M_TX_Buf[0] = 1;
+                        this.RX64M_TX_Buf[1] = 0;
+                        this.RX64M_TX_Buf[2] = 2;
+                        this.RX64M_TX_Buf[3] = 54;
                         this.RX64M_TX_Buf[4] = endianess;
                         // The checksum covers bytes 1..4: 0+2+54 = 56, plus the endian byte. With
                         // endianess 0, the result is (256-56) & 255 = 200.
                         this.RX64M_TX_Buf[5] = (byte)(-(byte)(56 + endianess) & (int)byte.MaxValue);
-                        this.RX64M_TX_Buf[6] = (byte)3;
+                        this.RX64M_TX_Buf[6] = 3;
                         this.vfCOMHandle.sSerialWrite(ref this.RX64M_TX_Buf);
                         byte num3 = 1;
                         this.RX64M_command_change_status(ref num3);
@@ -531,7 +531,7 @@ namespace M5FlashLib
                         if (num2 < 0)
                         {
                             this.vfFSMErrorHandle = "RX64M Endian Notification Command\r\nSerial - General error";
-                            num1 = (ushort)128;
+                            num1 = 128;
                             break;
                         }
                         else
@@ -555,7 +555,7 @@ namespace M5FlashLib
                             if (this.WaitTimer(ref ms2))
                             {
                                 this.vfFSMErrorHandle = "RX64M Endian Notification Command\r\nSerial - Timeout error";
-                                num1 = (ushort)128;
+                                num1 = 128;
                             }
                             break;
                         }
@@ -568,7 +568,7 @@ namespace M5FlashLib
                             this.vfFSMProgressHandle.ProgressStr = "Endian Notification     --> OK";
                             int num7 = 1;
                             this.vfFSMProgressHandle.Verbose = num7 != 0;
-                            num1 = (ushort)1;
+                            num1 = 1;
                             break;
                         }
                         else
@@ -600,14 +600,14 @@ namespace M5FlashLib
                             }
                             else
                                 this.vfFSMErrorHandle = "RX64M Endian Notification Command\r\nSerial data error";
-                            num1 = (ushort)128;
+                            num1 = 128;
                             break;
                         }
                     default:
                         byte num10 = 0;
                         this.RX64M_command_change_status(ref num10);
                         this.vfFSMErrorHandle = "RX64M Endian Notification Command\r\nProgramming send command - Software error";
-                        num1 = (ushort)128;
+                        num1 = 128;
                         break;
                 }
             }
@@ -616,7 +616,7 @@ namespace M5FlashLib
                 ProjectData.SetProjectError(ex);
                 this.vfStrErrorString = "Class name: FSMBoot\r\n\r\nError source: " + ex.Source + "\r\n" + "\r\nError StackTrace: " + ex.StackTrace + "\r\n" + "\r\nError Message: " + ex.Message;
                 Module1.MsgErr(this.vfStrErrorString);
-                num1 = (ushort)128;
+                num1 = 128;
                 ProjectData.ClearProjectError();
             }
             return num1;
@@ -635,18 +635,18 @@ namespace M5FlashLib
                 {
                     case 0:
                         this.RX64M_TX_Buf = new byte[14];
-                        this.RX64M_TX_Buf[0] = (byte)1;
-                        this.RX64M_TX_Buf[1] = (byte)0;
-                        this.RX64M_TX_Buf[2] = (byte)9;
-                        this.RX64M_TX_Buf[3] = (byte)50;
-                        this.RX64M_TX_Buf[4] = (byte)0;
-                        this.RX64M_TX_Buf[5] = (byte)244;
-                        this.RX64M_TX_Buf[6] = (byte)36;
-                        this.RX64M_TX_Buf[7] = (byte)0;
-                        this.RX64M_TX_Buf[8] = (byte)7;
-                        this.RX64M_TX_Buf[9] = (byte)39;
-                        this.RX64M_TX_Buf[10] = (byte)14;
-                        this.RX64M_TX_Buf[11] = (byte)0;
+                        this.RX64M_TX_Buf[0] = 1;
+                        this.RX64M_TX_Buf[1] = 0;
+                        this.RX64M_TX_Buf[2] = 9;
+                        this.RX64M_TX_Buf[3] = 50;
+                        this.RX64M_TX_Buf[4] = 0;
+                        this.RX64M_TX_Buf[5] = 244;
+                        this.RX64M_TX_Buf[6] = 36;
+                        this.RX64M_TX_Buf[7] = 0;
+                        this.RX64M_TX_Buf[8] = 7;
+                        this.RX64M_TX_Buf[9] = 39;
+                        this.RX64M_TX_Buf[10] = 14;
+                        this.RX64M_TX_Buf[11] = 0;
                         int num2 = 0;
                         // Sums length and data bytes 1..11, which is eleven bytes, so byte 12
                         // makes the total zero modulo 256. Changing any of bytes 1..11 updates the
@@ -662,7 +662,7 @@ namespace M5FlashLib
                         // sum of 300 gives -300 & 255 = 212, and 300+212 = 512, which is 0 modulo
                         // 256.
                         this.RX64M_TX_Buf[12] = (byte)(-checksum & (int)byte.MaxValue);
-                        this.RX64M_TX_Buf[13] = (byte)3;
+                        this.RX64M_TX_Buf[13] = 3;
                         this.vfCOMHandle.sSerialWrite(ref this.RX64M_TX_Buf);
                         byte num3 = 1;
                         this.RX64M_command_change_status(ref num3);
@@ -681,7 +681,7 @@ namespace M5FlashLib
                         if (num5 < 0)
                         {
                             this.vfFSMErrorHandle = "RX64M Frequency Setting Command\r\nSerial - General error";
-                            num1 = (ushort)128;
+                            num1 = 128;
                             break;
                         }
                         else if (num5 >= 6)
@@ -705,7 +705,7 @@ namespace M5FlashLib
                         if (this.WaitTimer(ref ms2))
                         {
                             this.vfFSMErrorHandle = "RX64M Frequency Setting Command\r\nSerial - Timeout error";
-                            num1 = (ushort)128;
+                            num1 = 128;
                         }
                         break;
                     case 3:
@@ -740,7 +740,7 @@ namespace M5FlashLib
                             }
                             else
                                 this.vfFSMErrorHandle = "RX64M Frequency Setting Command\r\nSerial Data Error";
-                            num1 = (ushort)128;
+                            num1 = 128;
                             break;
                         }
                     case 4:
@@ -757,7 +757,7 @@ namespace M5FlashLib
                         if (num9 < 0)
                         {
                             this.vfFSMErrorHandle = "RX64M Frequency Setting Command\r\nSerial - General error";
-                            num1 = (ushort)128;
+                            num1 = 128;
                             break;
                         }
                         else
@@ -780,7 +780,7 @@ namespace M5FlashLib
                             if (this.WaitTimer(ref ms4))
                             {
                                 this.vfFSMErrorHandle = "RX64M Frequency Setting Command\r\nSerial - Timeout error";
-                                num1 = (ushort)128;
+                                num1 = 128;
                             }
                             break;
                         }
@@ -792,7 +792,7 @@ namespace M5FlashLib
                             this.vfFSMProgressHandle.ProgressStr = "Frequency Setting       --> OK";
                             int num12 = 1;
                             this.vfFSMProgressHandle.Verbose = num12 != 0;
-                            num1 = (ushort)1;
+                            num1 = 1;
                             break;
                         }
                         else
@@ -832,14 +832,14 @@ namespace M5FlashLib
                             }
                             else
                                 this.vfFSMErrorHandle = "RX64M Frequency Setting Command\r\nSerial Data Error";
-                            num1 = (ushort)128;
+                            num1 = 128;
                             break;
                         }
                     default:
                         byte num16 = 0;
                         this.RX64M_command_change_status(ref num16);
                         this.vfFSMErrorHandle = "RX64M Frequency Setting Command\r\nProgramming send command - Software error";
-                        num1 = (ushort)128;
+                        num1 = 128;
                         break;
                 }
             }
@@ -848,7 +848,7 @@ namespace M5FlashLib
                 ProjectData.SetProjectError(ex);
                 this.vfStrErrorString = "Class name: FSMBoot\r\n\r\nError source: " + ex.Source + "\r\n" + "\r\nError StackTrace: " + ex.StackTrace + "\r\n" + "\r\nError Message: " + ex.Message;
                 Module1.MsgErr(this.vfStrErrorString);
-                num1 = (ushort)128;
+                num1 = 128;
                 ProjectData.ClearProjectError();
             }
             return num1;
@@ -868,10 +868,10 @@ namespace M5FlashLib
                 {
                     case 0:
                         this.RX64M_TX_Buf = new byte[10];
-                        this.RX64M_TX_Buf[0] = (byte)1;
-                        this.RX64M_TX_Buf[1] = (byte)0;
-                        this.RX64M_TX_Buf[2] = (byte)5;
-                        this.RX64M_TX_Buf[3] = (byte)52;
+                        this.RX64M_TX_Buf[0] = 1;
+                        this.RX64M_TX_Buf[1] = 0;
+                        this.RX64M_TX_Buf[2] = 5;
+                        this.RX64M_TX_Buf[3] = 52;
                         // The ushort maximum 65535 times 100 is 6553500, which fits in an int, so
                         // this checked multiply cannot overflow.
                         int num3 = checked((int)bitrate * 100);
@@ -881,11 +881,11 @@ namespace M5FlashLib
                         this.RX64M_TX_Buf[4] = checked((byte)(((long)num3 & -16777216L) >> 24));
                         this.RX64M_TX_Buf[5] = checked((byte)(((long)num3 & 16711680L) >> 16));
                         this.RX64M_TX_Buf[6] = checked((byte)(((long)num3 & 65280L) >> 8));
-                        this.RX64M_TX_Buf[7] = (byte)0;
+                        this.RX64M_TX_Buf[7] = 0;
                         // 57 = 0+5+52 for bytes 1..3. In the 1152 example the sum is 57+0+1+194+0
                         // = 252, so the checksum is 4.
                         this.RX64M_TX_Buf[8] = (byte)(-(57 + (int)this.RX64M_TX_Buf[4] + (int)this.RX64M_TX_Buf[5] + (int)this.RX64M_TX_Buf[6] + (int)this.RX64M_TX_Buf[7]) & (int)byte.MaxValue);
-                        this.RX64M_TX_Buf[9] = (byte)3;
+                        this.RX64M_TX_Buf[9] = 3;
                         this.vfCOMHandle.sSerialWrite(ref this.RX64M_TX_Buf);
                         byte num4 = 1;
                         this.RX64M_command_change_status(ref num4);
@@ -904,7 +904,7 @@ namespace M5FlashLib
                         if (num2 < 0)
                         {
                             this.vfFSMErrorHandle = "RX64M Bit-Rate Setting Command\r\nSerial - General error";
-                            num1 = (ushort)128;
+                            num1 = 128;
                             break;
                         }
                         else
@@ -926,7 +926,7 @@ namespace M5FlashLib
                             if (this.WaitTimer(ref ms2))
                             {
                                 this.vfFSMErrorHandle = "RX64M Bit-Rate Setting Command\r\nSerial - Timeout error";
-                                num1 = (ushort)128;
+                                num1 = 128;
                             }
                             break;
                         }
@@ -946,12 +946,12 @@ namespace M5FlashLib
                             this.vfCOMHandle.NewBaudRateValue = this.vfProgrammingBaudRate;
                             if (this.vfCOMHandle.NewBaudRateCom())
                             {
-                                num1 = (ushort)1;
+                                num1 = 1;
                             }
                             else
                             {
                                 this.vfFSMErrorHandle = "Bit rate setting error - COM problem error";
-                                num1 = (ushort)128;
+                                num1 = 128;
                             }
                             break;
                         }
@@ -983,14 +983,14 @@ namespace M5FlashLib
                             }
                             else
                                 this.vfFSMErrorHandle = "RX64M Bit Rate Setting Command\r\nSerial data error";
-                            num1 = (ushort)128;
+                            num1 = 128;
                             break;
                         }
                     default:
                         byte num11 = 0;
                         this.RX64M_command_change_status(ref num11);
                         this.vfFSMErrorHandle = "RX64M Bit-Rate Setting Command\r\nProgramming send command - Software error";
-                        num1 = (ushort)128;
+                        num1 = 128;
                         break;
                 }
             }
@@ -999,7 +999,7 @@ namespace M5FlashLib
                 ProjectData.SetProjectError(ex);
                 this.vfStrErrorString = "Class name: FSMBoot\r\n\r\nError source: " + ex.Source + "\r\n" + "\r\nError StackTrace: " + ex.StackTrace + "\r\n" + "\r\nError Message: " + ex.Message;
                 Module1.MsgErr(this.vfStrErrorString);
-                num1 = (ushort)128;
+                num1 = 128;
                 ProjectData.ClearProjectError();
             }
             return num1;

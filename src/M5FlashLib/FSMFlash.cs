@@ -1106,7 +1106,7 @@ namespace M5FlashLib
                 }
 
                 // FTDI GPIO
-                byte lvBusCtrl = (byte)0x00;
+                byte lvBusCtrl = 0x00;
                 // OR combines the four mask bytes, so the result does not depend on the order of
                 // these lines.
                 lvBusCtrl = (byte)(lvBusCtrl
@@ -1166,7 +1166,7 @@ namespace M5FlashLib
                 }
 
                 // FTDI GPIO
-                byte lvBusCtrl = (byte)0x00;
+                byte lvBusCtrl = 0x00;
 
                 switch (Board.Check_micro_board(ref board_current))
                 {
@@ -1507,7 +1507,7 @@ namespace M5FlashLib
                 }
 
                 // FTDI GPIO
-                byte lvBusCtrl = (byte)0x00;
+                byte lvBusCtrl = 0x00;
                 lvBusCtrl = (byte)(lvBusCtrl
                                    | vfCOMHandle.fReset_1_Mask(true));
                 lvBusCtrl = (byte)(lvBusCtrl
@@ -1563,7 +1563,7 @@ namespace M5FlashLib
                 }
 
                 // FTDI GPIO
-                byte lvBusCtrl = (byte)0x00;
+                byte lvBusCtrl = 0x00;
                 lvBusCtrl = (byte)(lvBusCtrl
                                    | vfCOMHandle.fReset_1_Mask(false));
                 lvBusCtrl = (byte)(lvBusCtrl
