@@ -313,7 +313,7 @@ namespace M5FlashLib
                     case 2:
                         // A negative count means a port error. A count below 6 means the reply is
                         // not complete yet, so the state stays at 2 until the 2000 ms timeout.
-                        int num4 = (int)this.vfCOMHandle.fSerialRead();
+                        int num4 = this.vfCOMHandle.fSerialRead();
                         if (num4 < 0)
                         {
                             this.vfFSMErrorHandle = "RX64M Device Type Acquisition Command\r\nSerial - General error";
@@ -352,7 +352,7 @@ namespace M5FlashLib
                         // Byte 3 holds the echoed command code for success. 184 is 56+128, the
                         // command code with the top bit set, which marks an error reply whose byte
                         // 4 carries the error code.
-                        if ((int)this.RX64M_RX_Buf[3] == 56)
+                        if (this.RX64M_RX_Buf[3] == 56)
                         {
                             this.vfCOMHandle.sSerialWrite(ref this.RX64M_TX_Buf);
                             byte num3 = 4;
@@ -361,7 +361,7 @@ namespace M5FlashLib
                         }
                         else
                         {
-                            if ((int)this.RX64M_RX_Buf[3] == 184)
+                            if (this.RX64M_RX_Buf[3] == 184)
                             {
                                 byte num7 = this.RX64M_RX_Buf[4];
                                 // Subtracting 193 maps error codes 193, 194 and 195 to cases 0, 1
@@ -398,7 +398,7 @@ namespace M5FlashLib
                         }
                         break;
                     case 5:
-                        int num8 = (int)this.vfCOMHandle.fSerialRead();
+                        int num8 = this.vfCOMHandle.fSerialRead();
                         if (num8 < 0)
                         {
                             this.vfFSMErrorHandle = "RX64M Device Type Acquisition Command\r\nSerial - General error";
@@ -435,7 +435,7 @@ namespace M5FlashLib
                         // always starts at sub-step 0 whether this one passed or failed.
                         byte num12 = 0;
                         this.RX64M_command_change_status(ref num12);
-                        if ((int)this.RX64M_RX_Buf[3] == 56)
+                        if (this.RX64M_RX_Buf[3] == 56)
                         {
                             this.vfFSMProgressHandle.ProgressStr = "Device Type Acquisition --> OK";
                             int num11 = 1;
@@ -447,7 +447,7 @@ namespace M5FlashLib
                         }
                         else
                         {
-                            if ((int)this.RX64M_RX_Buf[3] == 184)
+                            if (this.RX64M_RX_Buf[3] == 184)
                             {
                                 byte num7 = this.RX64M_RX_Buf[4];
                                 switch ((uint)num7 - 193U)
@@ -527,7 +527,7 @@ namespace M5FlashLib
                         }
                         break;
                     case 2:
-                        num2 = (int)this.vfCOMHandle.fSerialRead();
+                        num2 = this.vfCOMHandle.fSerialRead();
                         if (num2 < 0)
                         {
                             this.vfFSMErrorHandle = "RX64M Endian Notification Command\r\nSerial - General error";
@@ -563,7 +563,7 @@ namespace M5FlashLib
                         byte num9 = 0;
                         this.RX64M_command_change_status(ref num9);
                         // 54 means accepted. 182 is 54+128, the error form of the reply.
-                        if ((int)this.RX64M_RX_Buf[3] == 54)
+                        if (this.RX64M_RX_Buf[3] == 54)
                         {
                             this.vfFSMProgressHandle.ProgressStr = "Endian Notification     --> OK";
                             int num7 = 1;
@@ -573,7 +573,7 @@ namespace M5FlashLib
                         }
                         else
                         {
-                            if ((int)this.RX64M_RX_Buf[3] == 182)
+                            if (this.RX64M_RX_Buf[3] == 182)
                             {
                                 byte num8 = this.RX64M_RX_Buf[4];
                                 switch ((uint)num8 - 193U)
@@ -591,7 +591,7 @@ namespace M5FlashLib
                                         // 215 is the only command-specific error code recognised
                                         // here. Other codes outside 193..195 are reported as a
                                         // data error.
-                                        if ((int)num8 == 215)
+                                        if (num8 == 215)
                                             this.vfFSMErrorHandle = "RX64M Endian Notification Command\r\nEndian Error";
                                         else
                                             this.vfFSMErrorHandle = "RX64M Endian Notification Command\r\nSerial data error";
@@ -677,7 +677,7 @@ namespace M5FlashLib
                         }
                         break;
                     case 2:
-                        int num5 = (int)this.vfCOMHandle.fSerialRead();
+                        int num5 = this.vfCOMHandle.fSerialRead();
                         if (num5 < 0)
                         {
                             this.vfFSMErrorHandle = "RX64M Frequency Setting Command\r\nSerial - General error";
@@ -710,7 +710,7 @@ namespace M5FlashLib
                         break;
                     case 3:
                         // 50 is the command code. 178 is 50+128, its error form.
-                        if ((int)this.RX64M_RX_Buf[3] == 50)
+                        if (this.RX64M_RX_Buf[3] == 50)
                         {
                             this.vfCOMHandle.sSerialWrite(ref this.RX64M_TX_Buf);
                             byte num13 = 4;
@@ -719,7 +719,7 @@ namespace M5FlashLib
                         }
                         else
                         {
-                            if ((int)this.RX64M_RX_Buf[3] == 178)
+                            if (this.RX64M_RX_Buf[3] == 178)
                             {
                                 byte num8 = this.RX64M_RX_Buf[4];
                                 switch ((uint)num8 - 193U)
@@ -753,7 +753,7 @@ namespace M5FlashLib
                         }
                         break;
                     case 5:
-                        int num9 = (int)this.vfCOMHandle.fSerialRead();
+                        int num9 = this.vfCOMHandle.fSerialRead();
                         if (num9 < 0)
                         {
                             this.vfFSMErrorHandle = "RX64M Frequency Setting Command\r\nSerial - General error";
@@ -787,7 +787,7 @@ namespace M5FlashLib
                     case 6:
                         byte num15 = 0;
                         this.RX64M_command_change_status(ref num15);
-                        if ((int)this.RX64M_RX_Buf[3] == 50)
+                        if (this.RX64M_RX_Buf[3] == 50)
                         {
                             this.vfFSMProgressHandle.ProgressStr = "Frequency Setting       --> OK";
                             int num12 = 1;
@@ -797,7 +797,7 @@ namespace M5FlashLib
                         }
                         else
                         {
-                            if ((int)this.RX64M_RX_Buf[3] == 178)
+                            if (this.RX64M_RX_Buf[3] == 178)
                             {
                                 byte num8 = this.RX64M_RX_Buf[4];
                                 switch ((uint)num8 - 193U)
@@ -900,7 +900,7 @@ namespace M5FlashLib
                         }
                         break;
                     case 2:
-                        num2 = (int)this.vfCOMHandle.fSerialRead();
+                        num2 = this.vfCOMHandle.fSerialRead();
                         if (num2 < 0)
                         {
                             this.vfFSMErrorHandle = "RX64M Bit-Rate Setting Command\r\nSerial - General error";
@@ -934,7 +934,7 @@ namespace M5FlashLib
                         byte num10 = 0;
                         this.RX64M_command_change_status(ref num10);
                         // 52 means accepted. 180 is 52+128, its error form.
-                        if ((int)this.RX64M_RX_Buf[3] == 52)
+                        if (this.RX64M_RX_Buf[3] == 52)
                         {
                             this.vfFSMProgressHandle.ProgressStr = "Bit-Rate Setting        --> OK";
                             int num8 = 1;
@@ -957,7 +957,7 @@ namespace M5FlashLib
                         }
                         else
                         {
-                            if ((int)this.RX64M_RX_Buf[3] == 180)
+                            if (this.RX64M_RX_Buf[3] == 180)
                             {
                                 byte num9 = this.RX64M_RX_Buf[4];
                                 switch ((uint)num9 - 193U)
@@ -974,7 +974,7 @@ namespace M5FlashLib
                                     default:
                                         // 212 is the only bit-rate-specific error code recognised.
                                         // Other codes are reported as a data error.
-                                        if ((int)num9 == 212)
+                                        if (num9 == 212)
                                             this.vfFSMErrorHandle = "RX64M Bit Rate Setting Command\r\nBit Rate Error";
                                         else
                                             this.vfFSMErrorHandle = "RX64M Bit Rate Setting Command\r\nSerial data error";
