@@ -33,10 +33,9 @@ public partial class usrM5Display : UserControl
 			cmd[2] = 0;
 			cmd[3] = 0;
 		}
-		catch (Exception projectError)
+		catch (Exception ex)
 		{
-			ProjectData.SetProjectError(projectError);
-			Exception ex = projectError;
+			ProjectData.SetProjectError(ex);
 			MsgErr(ex);
 			ProjectData.ClearProjectError();
 		}
@@ -78,10 +77,9 @@ public partial class usrM5Display : UserControl
 			}
 			ControlText(stringBuilder.ToString() + "\r\n key:" + hex_view(keyBytes, ViewPrintableACII: false) + " tim:" + hex_view(timingBytes, ViewPrintableACII: false), lblBuffTx);
 		}
-		catch (Exception projectError)
+		catch (Exception ex)
 		{
-			ProjectData.SetProjectError(projectError);
-			Exception ex = projectError;
+			ProjectData.SetProjectError(ex);
 			MsgErr(ex);
 			ProjectData.ClearProjectError();
 		}
@@ -319,10 +317,9 @@ public partial class usrM5Display : UserControl
 							}
 						}
 					}
-					catch (Exception projectError)
+					catch (Exception ex)
 					{
-						ProjectData.SetProjectError(projectError);
-						Exception ex = projectError;
+						ProjectData.SetProjectError(ex);
 						MsgErr(ex);
 						ProjectData.ClearProjectError();
 					}
@@ -336,10 +333,9 @@ public partial class usrM5Display : UserControl
 					}
 				}
 			}
-			catch (Exception projectError2)
+			catch (Exception ex)
 			{
-				ProjectData.SetProjectError(projectError2);
-				Exception ex = projectError2;
+				ProjectData.SetProjectError(ex);
 				MsgErr(ex);
 				ProjectData.ClearProjectError();
 			}
@@ -421,10 +417,9 @@ public partial class usrM5Display : UserControl
 					My.MyProject.Computer.FileSystem.WriteAllText(fileName, prompt + report, append: false);
 				}
 			}
-			catch (Exception projectError)
+			catch (Exception ex)
 			{
-				ProjectData.SetProjectError(projectError);
-				Exception ex = projectError;
+				ProjectData.SetProjectError(ex);
 				MsgErr(ex);
 				ProjectData.ClearProjectError();
 			}
@@ -460,10 +455,9 @@ public partial class usrM5Display : UserControl
 				}
 				result = checkFrame.Rx.Allframe_V_K_T;
 			}
-			catch (Exception projectError)
+			catch (Exception ex)
 			{
-				ProjectData.SetProjectError(projectError);
-				Exception ex = projectError;
+				ProjectData.SetProjectError(ex);
 				MsgErr(ex);
 				ProjectData.ClearProjectError();
 			}
@@ -612,10 +606,9 @@ public partial class usrM5Display : UserControl
 				stopwatch.Stop();
 				result = errorPack;
 			}
-			catch (Exception projectError)
+			catch (Exception ex)
 			{
-				ProjectData.SetProjectError(projectError);
-				Exception ex = projectError;
+				ProjectData.SetProjectError(ex);
 				MsgErr(ex);
 				ProjectData.ClearProjectError();
 			}
@@ -679,10 +672,9 @@ public partial class usrM5Display : UserControl
 				}
 				classSafe.ControlText(stringBuilder.ToString(), lblBuffRx);
 			}
-			catch (Exception projectError)
+			catch (Exception ex)
 			{
-				ProjectData.SetProjectError(projectError);
-				Exception ex = projectError;
+				ProjectData.SetProjectError(ex);
 				MsgErr(ex);
 				ProjectData.ClearProjectError();
 			}
@@ -718,10 +710,9 @@ public partial class usrM5Display : UserControl
 					result = false;
 				}
 			}
-			catch (Exception projectError)
+			catch (Exception ex)
 			{
-				ProjectData.SetProjectError(projectError);
-				Exception ex = projectError;
+				ProjectData.SetProjectError(ex);
 				MsgErr(ex);
 				ProjectData.ClearProjectError();
 			}
