@@ -109,9 +109,9 @@ namespace LibM5
 						Monitor.Exit(lockobj);
 					}
 				}
-				catch (Exception ex3)
+				catch (Exception ex)
 				{
-					ProjectData.SetProjectError(ex3);
+					ProjectData.SetProjectError(ex);
 					ProjectData.ClearProjectError();
 				}
 			}
@@ -194,9 +194,9 @@ namespace LibM5
 						Thread.Sleep(millisecondsTimeout);
 					}
 				}
-				catch (Exception ex3)
+				catch (Exception ex)
 				{
-					ProjectData.SetProjectError(ex3);
+					ProjectData.SetProjectError(ex);
 					ProjectData.ClearProjectError();
 				}
 			}
@@ -1748,7 +1748,6 @@ namespace LibM5
 			catch (RasException ex)
 			{
 				ProjectData.SetProjectError(ex);
-				RasException ex2 = ex;
 				if (_RasIsConnected)
 				{
 					DisconnectedEventHandler disconnectedEvent3 = DisconnectedEvent;
@@ -1762,13 +1761,13 @@ namespace LibM5
 				{
 					ledppp.Stato = false;
 				}
-				printError(ex2, "printStatistics", "");
+				printError(ex, "printStatistics", "");
 				ProjectData.ClearProjectError();
 			}
-			catch (Exception ex3)
+			catch (Exception ex)
 			{
-				ProjectData.SetProjectError(ex3);
-				printError(ex3, "printStatistics", "");
+				ProjectData.SetProjectError(ex);
+				printError(ex, "printStatistics", "");
 				if (_RasIsConnected)
 				{
 					DisconnectedEventHandler disconnectedEvent4 = DisconnectedEvent;
@@ -1918,27 +1917,24 @@ namespace LibM5
 			catch (RasDialException ex)
 			{
 				ProjectData.SetProjectError(ex);
-				RasDialException ex2 = ex;
-				PrintLog("Connetti " + EntryName + " RasDialException " + ex2.Message);
+				PrintLog("Connetti " + EntryName + " RasDialException " + ex.Message);
 				ProjectData.ClearProjectError();
 			}
-			catch (RasException ex3)
+			catch (RasException ex)
 			{
-				ProjectData.SetProjectError(ex3);
-				RasException ex4 = ex3;
-				PrintLog("Connetti " + EntryName + " RasException " + ex4.Message);
+				ProjectData.SetProjectError(ex);
+				PrintLog("Connetti " + EntryName + " RasException " + ex.Message);
 				ProjectData.ClearProjectError();
 			}
-			catch (InvalidHandleException ex5)
+			catch (InvalidHandleException ex)
 			{
-				ProjectData.SetProjectError(ex5);
-				InvalidHandleException ex6 = ex5;
-				PrintLog("Connetti " + EntryName + " InvalidHandleException " + ex6.Message);
+				ProjectData.SetProjectError(ex);
+				PrintLog("Connetti " + EntryName + " InvalidHandleException " + ex.Message);
 				ProjectData.ClearProjectError();
 			}
-			catch (Exception ex7)
+			catch (Exception ex)
 			{
-				ProjectData.SetProjectError(ex7);
+				ProjectData.SetProjectError(ex);
 				// Only the other exceptions are counted. On the 10th, auto-restart is turned off,
 				// the counter goes back to 0 and a disconnect is requested.
 				_ntentConnect = checked(_ntentConnect + 1);
@@ -1965,10 +1961,10 @@ namespace LibM5
 				{
 					_ledStatusRas.ColoreOn = Color.Red;
 				}
-				printError(ex7, "Connetti ntent: " + _ntentConnect, ConnectionName + ". \"" + NomeRasPhoneByPcName() + "\"");
+				printError(ex, "Connetti ntent: " + _ntentConnect, ConnectionName + ". \"" + NomeRasPhoneByPcName() + "\"");
 				if (descErr != null)
 				{
-					descErr = ex7.Message;
+					descErr = ex.Message;
 				}
 				// Throttles retries when Connecting loops on errors.
 				Thread.Sleep(1000);
@@ -2349,10 +2345,10 @@ namespace LibM5
 				_listHandles.Clear();
 				Safe.ListBox.Clear(listboxHandles);
 			}
-			catch (Exception ex3)
+			catch (Exception ex)
 			{
-				ProjectData.SetProjectError(ex3);
-				printError(ex3, "ReleaseHandles", "");
+				ProjectData.SetProjectError(ex);
+				printError(ex, "ReleaseHandles", "");
 				ProjectData.ClearProjectError();
 			}
 		}
