@@ -1075,8 +1075,7 @@ namespace LibM5
 				{
 					while (true)
 					{
-						Stopwatch stopwatch2 = stopwatch;
-						TimeSpan elapsed = stopwatch2.Elapsed;
+						TimeSpan elapsed = stopwatch.Elapsed;
 						if (!(elapsed.TotalMilliseconds >= (double)num))
 						{
 							if (!IsConnected)
@@ -1131,8 +1130,7 @@ namespace LibM5
 					}
 					while (true)
 					{
-						Stopwatch stopwatch2 = stopwatch;
-						TimeSpan elapsed = stopwatch2.Elapsed;
+						TimeSpan elapsed = stopwatch.Elapsed;
 						// Polls every 100 ms, so detection can lag by up to about 100 ms plus the
 						// state machine's own polling period.
 						if (!(elapsed.TotalMilliseconds >= (double)timeoutMs))
@@ -1182,8 +1180,7 @@ namespace LibM5
 				CambiaStato(Stati.Dispose, "_waitDisposeThread");
 				while (true)
 				{
-					Stopwatch stopwatch2 = stopwatch;
-					TimeSpan elapsed = stopwatch2.Elapsed;
+					TimeSpan elapsed = stopwatch.Elapsed;
 					if (!(elapsed.TotalMilliseconds >= (double)datadisp.timeoutMs))
 					{
 						if (Status == Stati.CLOSED)
@@ -1804,8 +1801,7 @@ namespace LibM5
 				stopwatch.Start();
 				while (true)
 				{
-					Stopwatch stopwatch2 = stopwatch;
-					TimeSpan elapsed = stopwatch2.Elapsed ;
+					TimeSpan elapsed = stopwatch.Elapsed ;
 					if (elapsed.TotalSeconds >= num)
 					{
 						PrintLog("threadRestartAuto: Connect");
@@ -2052,9 +2048,8 @@ namespace LibM5
 				string path = ClassPATH.CreaDirAppdataRenrorix();
 				string path2 = My.MyProject.Computer.FileSystem.CombinePath(path, "RasHandle.ini");
 				string text = "";
-				string text2 = text;
 				IntPtr num = h.DangerousGetHandle();
-				text = text2 + "handle=" + num + "\r\n";
+				text = text + "handle=" + num + "\r\n";
 				DateTime date = DateAndTime.Now ;
 				text = text + Strings.Format(date.Year, "0000") + "/" + Strings.Format(date.Month, "00") + "/" + Strings.Format(date.Day, "00") + " " + Strings.Format(date.Hour, "00") + ":" + Strings.Format(date.Minute, "00") + ":" + Strings.Format(date.Second, "00");
 				if (!My.MyProject.Computer.FileSystem.DirectoryExists(path))
