@@ -156,21 +156,21 @@ namespace LibM5
 				try
 				{
 					int millisecondsTimeout = 100;
-					int num = 0;
+					int pendingCount = 0;
 					int index = 0;
 					while (true)
 					{
 						Monitor.Enter(lockobj);
 						try
 						{
-							num = lst.Count;
-							if (num > 0)
+							pendingCount = lst.Count;
+							if (pendingCount > 0)
 							{
 								// With a backlog it drains about one line every 16 ms. With a
 								// single pending line it waits 100 ms, which gives a late _add
 								// time to insert an earlier-stamped line first.
-								millisecondsTimeout = ((num == 1) ? 100 : 16);
-								// This is only reached when num > 0, so idxmin never sees an empty
+								millisecondsTimeout = ((pendingCount == 1) ? 100 : 16);
+								// This is only reached when pendingCount > 0, so idxmin never sees an empty
 								// list here.
 								index = idxmin(lstsw);
 								Safe.Textbox.AppendText(lst[index] + "\r\n", txtLogRas);
@@ -857,22 +857,22 @@ namespace LibM5
 				// and that file itself is not checked for existence.
 				case EnumImpianto.CurrentDirOrLocalPC:
 				{
-					string text = "";
+					string phoneBookPath = "";
 					string path = My.MyProject.Computer.FileSystem.CombinePath(My.MyProject.Application.Info.DirectoryPath, "M5.pbk");
-					string text3 = CreaPathPhonebook();
+					string pathUser = CreaPathPhonebook();
 					PrintLog("GetPhoneBookPath CurrentDirOrLocalPC -> pathlocal=\"" + path + "\"");
-					PrintLog("GetPhoneBookPath CurrentDirOrLocalPC -> pathUser=\"" + text3 + "\"");
+					PrintLog("GetPhoneBookPath CurrentDirOrLocalPC -> pathUser=\"" + pathUser + "\"");
 					if (My.MyProject.Computer.FileSystem.FileExists(path))
 					{
-						text = path;
+						phoneBookPath = path;
 						PrintLog("GetPhoneBookPath File: \"" + path + "\" exist => use pathlocal");
 					}
 					else
 					{
-						text = text3;
+						phoneBookPath = pathUser;
 						PrintLog("GetPhoneBookPath File: \"" + path + "\" NOT exist => use pathUser");
 					}
-					return text;
+					return phoneBookPath;
 				}
 				case EnumImpianto.CustomPath:
 					PrintLog("GetPhoneBookPath CustomPath=\"" + _connType.PhoneBookFile + "\"");
@@ -1014,12 +1014,12 @@ namespace LibM5
 			try
 			{
 				PrintLog("disposeTh");
-				int num = ((dataDispose)o).timeoutms;
+				int timeoutMs = ((dataDispose)o).timeoutms;
 				Stopwatch stopwatch = new Stopwatch();
 				stopwatch.Reset();
 				stopwatch.Start();
 				datadisp datadisp = new datadisp();
-				datadisp.timeoutMs = num;
+				datadisp.timeoutMs = timeoutMs;
 				string text = datadisp.timeoutMs.ToString();
 				PrintLog("ClassConnRas.Dispose: wait " + text + " ms");
 				_displayM5.StopTh();
@@ -1039,7 +1039,7 @@ namespace LibM5
 						PrintLog( "ClassConnRas.Dispose: ok ");
 						break;
 					}
-					if (stopwatch.Elapsed.TotalMilliseconds >= (double)num && !IsConnected)
+					if (stopwatch.Elapsed.TotalMilliseconds >= (double)timeoutMs && !IsConnected)
 					{
 						stopwatch.Stop();
 						PrintLog("ClassConnRas.Dispose: timeout " + Strings.Format(stopwatch.Elapsed.TotalMilliseconds, "0") + " ms");
@@ -1062,21 +1062,21 @@ namespace LibM5
 		/// </summary>
 		private void _thWaitRestart(object o)
 		{
-			int num = Conversions.ToInteger(o);
+			int timeoutMs = Conversions.ToInteger(o);
 			try
 			{
 				PrintLog("_thWaitRestart");
 				Stopwatch stopwatch = new Stopwatch();
 				stopwatch.Reset();
 				stopwatch.Start();
-				PrintLog("ClassConnRas._thWaitRestart: in " + num + " ms");
+				PrintLog("ClassConnRas._thWaitRestart: in " + timeoutMs + " ms");
 				CambiaStato(Stati.Restart, "_thWaitRestart");
-				if (num > 0)
+				if (timeoutMs > 0)
 				{
 					while (true)
 					{
 						TimeSpan elapsed = stopwatch.Elapsed;
-						if (!(elapsed.TotalMilliseconds >= (double)num))
+						if (!(elapsed.TotalMilliseconds >= (double)timeoutMs))
 						{
 							if (!IsConnected)
 							{
@@ -1094,17 +1094,17 @@ namespace LibM5
 			catch (Exception ex)
 			{
 				ProjectData.SetProjectError(ex);
-				printError(ex, "_waitRestartThread", num.ToString());
+				printError(ex, "_waitRestartThread", timeoutMs.ToString());
 				ProjectData.ClearProjectError();
 			}
 		}
 
 		public void _waitDisconnectThread(object o)
 		{
-			int num = Conversions.ToInteger(o);
-			PrintLog("_waitDisconnectThread: " + num + " ms, Inizio ...");
-			_waitDisconnectFunc(num);
-			PrintLog("_waitDisconnectThread: " + num + " ms, Fine");
+			int timeoutMs = Conversions.ToInteger(o);
+			PrintLog("_waitDisconnectThread: " + timeoutMs + " ms, Inizio ...");
+			_waitDisconnectFunc(timeoutMs);
+			PrintLog("_waitDisconnectThread: " + timeoutMs + " ms, Fine");
 		}
 
 		/// <summary>
@@ -1796,13 +1796,13 @@ namespace LibM5
 			{
 				PrintLog("threadRestartAuto ...");
 				Stopwatch stopwatch = new Stopwatch();
-				double num = Conversions.ToDouble(o);
+				double delaySec = Conversions.ToDouble(o);
 				stopwatch.Reset();
 				stopwatch.Start();
 				while (true)
 				{
 					TimeSpan elapsed = stopwatch.Elapsed ;
-					if (elapsed.TotalSeconds >= num)
+					if (elapsed.TotalSeconds >= delaySec)
 					{
 						PrintLog("threadRestartAuto: Connect");
 						CambiaStato(Stati.Connecting, "threadRestartAuto", dolog: false);
@@ -1889,8 +1889,8 @@ namespace LibM5
 					{
 						// Every handle is kept so that ReleaseHandles can close it later.
 						_listHandles.Add(handle);
-						IntPtr num = handle.DangerousGetHandle();
-						Safe.ListBox.AddListboxsafe(num.ToString(), listboxHandles);
+						IntPtr handlePtr = handle.DangerousGetHandle();
+						Safe.ListBox.AddListboxsafe(handlePtr.ToString(), listboxHandles);
 					}
 					// Reads the server IP through the new handle and passes it to the display and
 					// client.
@@ -1950,8 +1950,8 @@ namespace LibM5
 				if (handle != null)
 				{
 					_listHandles.Add(handle);
-					IntPtr num3 = handle.DangerousGetHandle();
-					Safe.ListBox.AddListboxsafe(num3.ToString(), listboxHandles);
+					IntPtr handlePtr = handle.DangerousGetHandle();
+					Safe.ListBox.AddListboxsafe(handlePtr.ToString(), listboxHandles);
 				}
 				if (_ledStatusRas != null)
 				{
@@ -2048,8 +2048,8 @@ namespace LibM5
 				string path = ClassPATH.CreaDirAppdataRenrorix();
 				string path2 = My.MyProject.Computer.FileSystem.CombinePath(path, "RasHandle.ini");
 				string text = "";
-				IntPtr num = h.DangerousGetHandle();
-				text = text + "handle=" + num + "\r\n";
+				IntPtr handlePtr = h.DangerousGetHandle();
+				text = text + "handle=" + handlePtr + "\r\n";
 				DateTime date = DateAndTime.Now ;
 				text = text + Strings.Format(date.Year, "0000") + "/" + Strings.Format(date.Month, "00") + "/" + Strings.Format(date.Day, "00") + " " + Strings.Format(date.Hour, "00") + ":" + Strings.Format(date.Minute, "00") + ":" + Strings.Format(date.Second, "00");
 				if (!My.MyProject.Computer.FileSystem.DirectoryExists(path))
@@ -2202,15 +2202,15 @@ namespace LibM5
 				RasPhoneBook rasPhoneBook = new RasPhoneBook();
 				try
 				{
-					int num = 0;
+					int nEntries = 0;
 					rasPhoneBook.Open(NomeRasPhoneByPcName());
 					Safe.ListBox.Clear(lst);
 					foreach (RasEntry entry in rasPhoneBook.Entries)
 					{
 						Safe.ListBox.AddListboxsafe(entry.Name, lst);
-						num = checked(num + 1);
+						nEntries = checked(nEntries + 1);
 					}
-					PrintLog("GetEntryNames:  " + num);
+					PrintLog("GetEntryNames:  " + nEntries);
 				}
 				finally
 				{
@@ -2259,16 +2259,16 @@ namespace LibM5
 				PrintLog("HangUp ...");
 				foreach (RasConnection activeConnection in RasConnection.GetActiveConnections())
 				{
-					bool flag = false;
+					bool match = false;
 					if (Operators.CompareString(EntryName, "", TextCompare: false) == 0)
 					{
-						flag = true;
+						match = true;
 					}
 					else if (Operators.CompareString(EntryName, activeConnection.EntryName, TextCompare: false) == 0)
 					{
-						flag = true;
+						match = true;
 					}
-					if (flag)
+					if (match)
 					{
 						dialer.DialAsyncCancel();
 						RasConnectionState connectionState = activeConnection.GetConnectionStatus().ConnectionState;
@@ -2322,8 +2322,8 @@ namespace LibM5
 				{
 					if (_listHandles[i] != null)
 					{
-						IntPtr num = _listHandles[i].DangerousGetHandle();
-						text = text + checked(i + 1) + ": " + num + "\r\n";
+						IntPtr handlePtr = _listHandles[i].DangerousGetHandle();
+						text = text + checked(i + 1) + ": " + handlePtr + "\r\n";
 						try
 						{
 							_listHandles[i].Close();
