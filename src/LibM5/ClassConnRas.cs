@@ -783,9 +783,9 @@ namespace LibM5
 			string result = default(string);
 			try
 			{
-				string text = "";
-				text = "M5_L" + nLinea + ".pbk";
-				return My.MyProject.Computer.FileSystem.CombinePath("\\\\plantsrv.example\\Libra\\Configurazione\\Configurations\\Impostazioni Sistema\\", text);
+				string fileName = "";
+				fileName = "M5_L" + nLinea + ".pbk";
+				return My.MyProject.Computer.FileSystem.CombinePath("\\\\plantsrv.example\\Libra\\Configurazione\\Configurations\\Impostazioni Sistema\\", fileName);
 			}
 			catch (Exception ex)
 			{
@@ -902,23 +902,23 @@ namespace LibM5
 			string result = default(string);
 			try
 			{
-				string text = "";
-				text = My.MyProject.Computer.Name;
-				PrintLog("PC: " + text);
+				string pcName = "";
+				pcName = My.MyProject.Computer.Name;
+				PrintLog("PC: " + pcName);
 				// The comparison is binary and case-sensitive, so "rd-linea-12" does not match.
-				if (Operators.CompareString(text, "RD-LINEA-12", TextCompare: false) == 0)
+				if (Operators.CompareString(pcName, "RD-LINEA-12", TextCompare: false) == 0)
 				{
 					return GetPhoneBookPath(EnumImpianto.RD_L12);
 				}
-				if (Operators.CompareString(text, "RD-LINEA-34", TextCompare: false) == 0)
+				if (Operators.CompareString(pcName, "RD-LINEA-34", TextCompare: false) == 0)
 				{
 					return GetPhoneBookPath(EnumImpianto.RD_L34);
 				}
-				if (Operators.CompareString(text, "RD-LINEA-5", TextCompare: false) == 0)
+				if (Operators.CompareString(pcName, "RD-LINEA-5", TextCompare: false) == 0)
 				{
 					return GetPhoneBookPath(EnumImpianto.RD_L5);
 				}
-				if (text.StartsWith("LINEA0"))
+				if (pcName.StartsWith("LINEA0"))
 				{
 					return GetPhoneBookPath(EnumImpianto.Libra);
 				}
@@ -1648,21 +1648,21 @@ namespace LibM5
 				stopwatch.Reset();
 				stopwatch.Start();
 				StringBuilder stringBuilder = new StringBuilder();
-				List<RasConnection> list = new List<RasConnection>();
+				List<RasConnection> connections = new List<RasConnection>();
 				foreach (RasConnection activeConnection in RasConnection.GetActiveConnections())
 				{
 					// Matches by entry name with a case-sensitive comparison. If several
 					// connections match, only the first is reported.
 					if (dialer != null && Operators.CompareString(activeConnection.EntryName, dialer.EntryName, TextCompare: false) == 0)
 					{
-						list.Add(activeConnection);
+						connections.Add(activeConnection);
 					}
 				}
-				if (list.Count > 0)
+				if (connections.Count > 0)
 				{
-					RasLinkStatistics linkStatistics = list[0].GetLinkStatistics();
-					RasConnectionStatus connectionStatus = list[0].GetConnectionStatus();
-					stringBuilder.Append(list[0].EntryName + "\r\n");
+					RasLinkStatistics linkStatistics = connections[0].GetLinkStatistics();
+					RasConnectionStatus connectionStatus = connections[0].GetConnectionStatus();
+					stringBuilder.Append(connections[0].EntryName + "\r\n");
 					stringBuilder.Append("Alignment Error: " + linkStatistics.AlignmentError + "\r\n");
 					stringBuilder.Append("Buffer OverrunError: " + linkStatistics.BufferOverrunError + "\r\n");
 					stringBuilder.Append("Bytes Received: " + linkStatistics.BytesReceived + "\r\n");
@@ -1844,7 +1844,7 @@ namespace LibM5
 			bool result = default(bool);
 			try
 			{
-				string text = "";
+				string caption = "";
 				_ISconnecting = true;
 				// When connecting is disabled it returns false without dialing. With auto-restart
 				// on, the state machine keeps looping through Connecting.
@@ -1856,7 +1856,7 @@ namespace LibM5
 					}
 					return result = false;
 				}
-				text = ClassLingua.GetTraduction("#ClassConnRas.StateMachineThread", "Connecting");
+				caption = ClassLingua.GetTraduction("#ClassConnRas.StateMachineThread", "Connecting");
 				if (!_usbPlugged)
 				{
 					LogCons("...");
@@ -1865,7 +1865,7 @@ namespace LibM5
 				else
 				{
 					LogCons("Connect ...");
-					_printLedStatusRas(Color.Yellow, text);
+					_printLedStatusRas(Color.Yellow, caption);
 				}
 				if (dialer == null)
 				{
@@ -2155,8 +2155,8 @@ namespace LibM5
 		{
 			try
 			{
-				string text = (string)o;
-				PrintLog("_disconnecThread ... (" + text + ")");
+				string desc = (string)o;
+				PrintLog("_disconnecThread ... (" + desc + ")");
 				_isHangingUp = true;
 				string dtms = "";
 				HangUp(ConnectionName, ref dtms);
