@@ -66,16 +66,16 @@ namespace LibM5
 				bool result;
 				try
 				{
-					int num = 0;
+					int nFrameMin = 0;
 					string text = this.iniObj.IniReadValue("StartAfter", "nFrameDisplayMin");
 					if (text != null && Operators.CompareString(text.Trim(), "", false) != 0)
 					{
 						// A stored value such as "abc" sets the out value to 10 but leaves the
 						// file unchanged, so every later call also returns false until the key is
 						// fixed.
-						if (int.TryParse(text, out num))
+						if (int.TryParse(text, out nFrameMin))
 						{
-							nFrameReadMin = num;
+							nFrameReadMin = nFrameMin;
 							result = true;
 							return result;
 						}
@@ -149,19 +149,19 @@ namespace LibM5
 			/// </summary>
 			private DateTime ToDate(string dstr)
 			{
-				string[] array = null;
+				string[] parts = null;
 				DateTime result;
 				try
 				{
-					array = dstr.Split(new char[]
+					parts = dstr.Split(new char[]
 					{
 						'/'
 					});
 					// Parts past the third are ignored, so "2024/03/07/x" still parses as 7 March
 					// 2024.
-					if (array != null && array.Length >= 3)
+					if (parts != null && parts.Length >= 3)
 					{
-						result = new DateTime(Conversions.ToInteger(array[0]), Conversions.ToInteger(array[1]), Conversions.ToInteger(array[2]));
+						result = new DateTime(Conversions.ToInteger(parts[0]), Conversions.ToInteger(parts[1]), Conversions.ToInteger(parts[2]));
 					}
 					else
 					{
@@ -204,16 +204,16 @@ namespace LibM5
 				bool result = false;
 				try
 				{
-					string text = this.iniObj.IniReadValue("Date", "From");
-					string text2 = this.iniObj.IniReadValue("Date", "To");
-					if (text != null && Operators.CompareString(text.Trim(), "", false) != 0 && text2 != null && Operators.CompareString(text2.Trim(), "", false) != 0)
+					string strFrom = this.iniObj.IniReadValue("Date", "From");
+					string strTo = this.iniObj.IniReadValue("Date", "To");
+					if (strFrom != null && Operators.CompareString(strFrom.Trim(), "", false) != 0 && strTo != null && Operators.CompareString(strTo.Trim(), "", false) != 0)
 					{
 						// ToDate never throws because it catches its own errors, so the values
 						// assigned here are overwritten at once on the next lines.
 						datefrom = DateAndTime.Now;
 						dateto = DateAndTime.Now;
-						datefrom = this.ToDate(text);
-						dateto = this.ToDate(text2);
+						datefrom = this.ToDate(strFrom);
+						dateto = this.ToDate(strTo);
 						result = true;
 						return result;
 					}
@@ -776,12 +776,12 @@ namespace LibM5
 				bool result = false;
 				try
 				{
-					string text = this.iniObj.IniReadValue("FormSize", "Width");
-					string text2 = this.iniObj.IniReadValue("FormSize", "Height");
-					if (text != null && text2 != null && Operators.CompareString(text.Trim(), "", false) != 0 && Operators.CompareString(text2.Trim(), "", false) != 0)
+					string strWidth = this.iniObj.IniReadValue("FormSize", "Width");
+					string strHeight = this.iniObj.IniReadValue("FormSize", "Height");
+					if (strWidth != null && strHeight != null && Operators.CompareString(strWidth.Trim(), "", false) != 0 && Operators.CompareString(strHeight.Trim(), "", false) != 0)
 					{
-						size.Width = Conversions.ToInteger(text);
-						size.Height = Conversions.ToInteger(text2);
+						size.Width = Conversions.ToInteger(strWidth);
+						size.Height = Conversions.ToInteger(strHeight);
 						result = true;
 						return result;
 					}
@@ -804,12 +804,12 @@ namespace LibM5
 				bool result = false;
 				try
 				{
-					string text = this.iniObj.IniReadValue("FormLocation", "x");
-					string text2 = this.iniObj.IniReadValue("FormLocation", "y");
-					if (text != null && text2 != null && Operators.CompareString(text.Trim(), "", false) != 0 && Operators.CompareString(text2.Trim(), "", false) != 0)
+					string strX = this.iniObj.IniReadValue("FormLocation", "x");
+					string strY = this.iniObj.IniReadValue("FormLocation", "y");
+					if (strX != null && strY != null && Operators.CompareString(strX.Trim(), "", false) != 0 && Operators.CompareString(strY.Trim(), "", false) != 0)
 					{
-						loc.X = Conversions.ToInteger(text);
-						loc.Y = Conversions.ToInteger(text2);
+						loc.X = Conversions.ToInteger(strX);
+						loc.Y = Conversions.ToInteger(strY);
 						result = true;
 						return result;
 					}
@@ -937,12 +937,12 @@ namespace LibM5
 				bool result = false;
 				try
 				{
-					string text = this.iniObj.IniReadValue("Split", "Vertical");
-					string text2 = this.iniObj.IniReadValue("Split", "Horizontal");
-					if (text != null && text2 != null && Operators.CompareString(text.Trim(), "", false) != 0 && Operators.CompareString(text2.Trim(), "", false) != 0)
+					string strVertical = this.iniObj.IniReadValue("Split", "Vertical");
+					string strHorizontal = this.iniObj.IniReadValue("Split", "Horizontal");
+					if (strVertical != null && strHorizontal != null && Operators.CompareString(strVertical.Trim(), "", false) != 0 && Operators.CompareString(strHorizontal.Trim(), "", false) != 0)
 					{
-						vertical = Conversions.ToInteger(text);
-						horizontal = Conversions.ToInteger(text2);
+						vertical = Conversions.ToInteger(strVertical);
+						horizontal = Conversions.ToInteger(strHorizontal);
 						result = true;
 						return result;
 					}
