@@ -148,7 +148,7 @@ namespace LibM5
             bool bOk = false;
             try
             {
-                string pwd = "";
+                string dtms = "";
                 string rx = "";
                 
                 string frcve = "FRCVE=" + MyProject.Computer.FileSystem.GetName(Nomefile);
@@ -190,7 +190,7 @@ namespace LibM5
                 string cmd = ClassAcode.AccodaPwdIfNoL0(frcve);
 
 
-                bool bOk2 = M5Dut.SendAsyncWait(cmd, ref rx, ledCmdAsync, ref pwd);
+                bool bOk2 = M5Dut.SendAsyncWait(cmd, ref rx, ledCmdAsync, ref dtms);
 
                 // The echo and acknowledgement are stripped before the reply text is matched.
                 rx = ClassAcode.TogliRxOkAcode(cmd, rx);
@@ -453,7 +453,7 @@ namespace LibM5
             try
             {
                 string rx = "";
-                string pwd = "";
+                string dtms = "";
                 string cmd = "FTSTA";
 
                 Stopwatch SwMs = new Stopwatch();
@@ -481,7 +481,7 @@ namespace LibM5
                     Thread.Sleep(50);
                 }
 
-                if (M5Dut.SendAsyncWait(ClassAcode.AccodaPwdIfNoL0(cmd), ref rx, ledCmdAsync, ref pwd))
+                if (M5Dut.SendAsyncWait(ClassAcode.AccodaPwdIfNoL0(cmd), ref rx, ledCmdAsync, ref dtms))
                 {
                     ledCmdAsync.Stato = true;
                     ledCmdAsync.ColoreOn = Color.Lime;
@@ -674,14 +674,14 @@ namespace LibM5
             bool bOk = false;
             try
             {
-                string pwd = "";
+                string dtms = "";
                 string cmd = ClassAcode.AccodaPwdIfNoL0(cmdRenrorix);
 
                 while (true)
                 {
                     LogStatus("waitDownloadready: " + cmdRenrorix + " ...");
 
-                    bool bOk2 = M5Dut.SendAsyncWait(cmd, ref rx, ledCmdAsync, ref pwd);
+                    bool bOk2 = M5Dut.SendAsyncWait(cmd, ref rx, ledCmdAsync, ref dtms);
 
                     LogStatus("waitDownloadready: " + rx);
 
@@ -928,7 +928,7 @@ namespace LibM5
                 classDataUpDn data = (classDataUpDn)o;
 
                 string rx = "";
-                string pwd = "";
+                string dtms = "";
                 string cmd = "FTSTA";
 
                 cmd = ClassAcode.AccodaPwdIfNoL0(cmd);
@@ -943,7 +943,7 @@ namespace LibM5
                         break;
                     }
 
-                    M5Dut.SendAsyncWait(cmd, ref rx, data.ledCmdAsync, ref pwd);
+                    M5Dut.SendAsyncWait(cmd, ref rx, data.ledCmdAsync, ref dtms);
 
                     data.ledCmdAsync.ColoreOn = Color.Yellow;
                     rx = ClassAcode.TogliRxOkAcode(cmd, rx);
@@ -993,7 +993,7 @@ namespace LibM5
                 classDataUpDn data = (classDataUpDn)o;
 
                 string rx = "";
-                string pwd = "";
+                string dtms = "";
                 string cmd = "FTSTA";
 
                 cmd = ClassAcode.AccodaPwdIfNoL0(cmd);
@@ -1008,7 +1008,7 @@ namespace LibM5
                         break;
                     }
 
-                    M5Dut.SendAsyncWait(cmd, ref rx, data.ledCmdAsync, ref pwd);
+                    M5Dut.SendAsyncWait(cmd, ref rx, data.ledCmdAsync, ref dtms);
 
                     data.ledCmdAsync.ColoreOn = Color.Yellow;
                     rx = ClassAcode.TogliRxOkAcode(cmd, rx);
