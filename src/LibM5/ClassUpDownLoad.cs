@@ -273,9 +273,8 @@ namespace LibM5
         {
             try
             {
-                classDataDownloadMulti data = (classDataDownloadMulti)o;
+                classDataDownloadMulti d = (classDataDownloadMulti)o;
                 int nFilesok = 0;
-                classDataDownloadMulti d = data;
                 string rx = "";
                 int nbytesToDownload = 0;
 
@@ -510,9 +509,8 @@ namespace LibM5
 
             try
             {
-                classDataDownloadMulti data = (classDataDownloadMulti)o;
+                classDataDownloadMulti d = (classDataDownloadMulti)o;
                 int nFilesok = 0;
-                classDataDownloadMulti d = data;
                 string rx = "";
                 int nbytesToDownload = 0;
 
