@@ -190,14 +190,14 @@ namespace LibM5
                 string cmd = ClassAcode.AccodaPwdIfNoL0(frcve);
 
 
-                bool bOk2 = M5Dut.SendAsyncWait(cmd, ref rx, ledCmdAsync, ref dtms);
+                bool bOkSend = M5Dut.SendAsyncWait(cmd, ref rx, ledCmdAsync, ref dtms);
 
                 // The echo and acknowledgement are stripped before the reply text is matched.
                 rx = ClassAcode.TogliRxOkAcode(cmd, rx);
 
                 // The upload starts only if the device answered that it is ready. Any other reply
                 // re-enables the buttons and returns false.
-                if ((bOk2) & (rx.ToUpper().IndexOf("FT UPLOAD READY") >= 0))
+                if ((bOkSend) & (rx.ToUpper().IndexOf("FT UPLOAD READY") >= 0))
                 {
                     long nbytesToRead = MyProject.Computer.FileSystem.GetFileInfo(Nomefile).Length;
 
@@ -679,11 +679,11 @@ namespace LibM5
                 {
                     LogStatus("waitDownloadready: " + cmdRenrorix + " ...");
 
-                    bool bOk2 = M5Dut.SendAsyncWait(cmd, ref rx, ledCmdAsync, ref dtms);
+                    bool bOkSend = M5Dut.SendAsyncWait(cmd, ref rx, ledCmdAsync, ref dtms);
 
                     LogStatus("waitDownloadready: " + rx);
 
-                    if (bOk2)
+                    if (bOkSend)
                     {
                         rx = ClassAcode.TogliRxOkAcode(cmd, rx);
 
