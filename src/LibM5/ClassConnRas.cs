@@ -1341,11 +1341,11 @@ namespace LibM5
 			{
 				if (Small)
 				{
-					Thread.Sleep(150);
+					Thread.Sleep(waitSmallms);
 				}
 				else
 				{
-					Thread.Sleep(200);
+					Thread.Sleep(waitBigms);
 				}
 			}
 			catch (Exception ex)
@@ -1538,7 +1538,7 @@ namespace LibM5
 							{
 								// Auto-restart is scheduled off this thread. After 2 s it sets
 								// Connecting, whatever state is current by then.
-								ThreadPool.QueueUserWorkItem(threadRestartAuto, 2.0);
+								ThreadPool.QueueUserWorkItem(threadRestartAuto, AutorestartConnSec);
 							}
 							break;
 						}
