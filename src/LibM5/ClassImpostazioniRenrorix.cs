@@ -79,13 +79,13 @@ namespace LibM5
 							result = true;
 							return result;
 						}
-						nFrameReadMin = 10;
+						nFrameReadMin = nFrameMinDefault;
 						result = false;
 						return result;
 					}
 					else
 					{
-						nFrameReadMin = 10;
+						nFrameReadMin = nFrameMinDefault;
 						this.iniObj.IniWriteValue("StartAfter", "nFrameDisplayMin", nFrameReadMin.ToString());
 					}
 				}
