@@ -31,9 +31,9 @@ namespace LibM5Display
 
 					if (!(vByteSFDcount == 0 && vSFDbyteTransCmp == 0))
 					{
-						int vSFDbyteNotUsed = checked((int)(vSFDbyteTransCmp - vByteSFDcount));
+						int vSFDbyteNotUsed = checked(vSFDbyteTransCmp - vByteSFDcount);
 
-						if (checked((int)(vSFDbyteNotUsed % 8)) > 0)
+						if (checked(vSFDbyteNotUsed % 8) > 0)
 						{
 							vStrError = "SFD Integrity error";
 							fBolDecompressioneSFD = false;
@@ -47,7 +47,7 @@ namespace LibM5Display
 
 						do
 						{
-							byte vSFDvalue = afByteDisplayBuffer[vByteSFDindex, checked((int)(4 + vSFDbyteNotUsed + vSFDindex))];
+							byte vSFDvalue = afByteDisplayBuffer[vByteSFDindex, checked(4 + vSFDbyteNotUsed + vSFDindex)];
 
 							if ((vSFDvalue & 128) == 0)
 							{
@@ -56,7 +56,7 @@ namespace LibM5Display
 							}
 							else
 							{
-								byte vSFDtimesTmp = (byte)(checked((byte)(vSFDvalue & 96)) >> (int)5);
+								byte vSFDtimesTmp = (byte)(checked((byte)(vSFDvalue & 96)) >> 5);
 								byte vSFDtimes = 0;
 
 								do
@@ -114,7 +114,7 @@ namespace LibM5Display
 						do
 						{
 							afByteFvid[vByteFVIDindex, vSFDindex * 8 + vByteLoopFvid] = afByteDisplayBuffer[vByteFVIDindex, vSintFvid1 + vByteLoopFvid];
-							vIndexFvid = checked((int)(vIndexFvid + 1));
+							vIndexFvid = checked(vIndexFvid + 1);
 							vByteLoopFvid = checked((byte)(vByteLoopFvid + 1));
 						} while (!(vByteLoopFvid > 7));
 					}
@@ -188,9 +188,9 @@ namespace LibM5Display
 					IntPtr scan0 = bmpData.Scan0;
 
 					// Declare an array to hold the bytes of the bitmap.
-					int vIntcountBytesBitmap = checked((int)(Math.Abs(bmpData.Stride) * bmp.Height));
+					int vIntcountBytesBitmap = checked(Math.Abs(bmpData.Stride) * bmp.Height);
 
-					var byteRGB = new byte[checked((int)(vIntcountBytesBitmap - 1 + 1))];
+					var byteRGB = new byte[checked(vIntcountBytesBitmap - 1 + 1)];
 
 					// Copy the RGB values into the array.
 					System.Runtime.InteropServices.Marshal.Copy(scan0, byteRGB, 0, vIntcountBytesBitmap);
@@ -230,7 +230,7 @@ namespace LibM5Display
 										{
 											vIntcolorRGB = afObjColorForeground[afByteSFD[VFVIDindex, vByteSFDindex] & 15].ToArgb();
 											vIntBackgroundRGB = afObjColorBackground[(afByteSFD[VFVIDindex, vByteSFDindex] & 112) >> 4].ToArgb();
-											vIntInvalidFVIDcounter = checked((int)(vIntInvalidFVIDcounter + 1));
+											vIntInvalidFVIDcounter = checked(vIntInvalidFVIDcounter + 1);
 										}
 
 										j = checked((byte)(j + vByteSFDstep));
@@ -244,7 +244,7 @@ namespace LibM5Display
 							byte vByteMascPix2 = 0;
 							do
 							{
-								vIntPixel = checked((int)(_indexa[VFVIDindex, vByteMascPix] + _idx768[vByteMascPix2]));
+								vIntPixel = checked(_indexa[VFVIDindex, vByteMascPix] + _idx768[vByteMascPix2]);
 
 								if ((vByteValue & _exp2[vByteMascPix2]) == _exp2[vByteMascPix2])
 								{
@@ -279,14 +279,14 @@ namespace LibM5Display
 								vByteMascPix2 = checked((byte)(vByteMascPix2 + 1));
 							} while (!(vByteMascPix2 > 7));
 
-							vIntRowCount = checked((int)(vIntRowCount + 1));
+							vIntRowCount = checked(vIntRowCount + 1);
 							if (vIntRowCount == 8)
 							{
 								vFVIDgroupIndex = checked((byte)(vFVIDgroupIndex + vByteSFDstep));
 								vIntRowCount = 0;
 							}
 
-							vByteMascPix = checked((int)(vByteMascPix + 1));
+							vByteMascPix = checked(vByteMascPix + 1);
 						} while (!(vByteMascPix > 255));  // Colonne
 
 						sw.Stop();
@@ -302,7 +302,7 @@ namespace LibM5Display
 							_timeMaxDrawMs = _timeDraw[vIntTimeIndex];
 							_timeMaxDrawIndex = vIntTimeIndex;
 						}
-						vIntTimeIndex = checked((int)(vIntTimeIndex + 1));
+						vIntTimeIndex = checked(vIntTimeIndex + 1);
 					} while (!(vIntTimeIndex > 15));
 
 					__swDisplay = "Print FVID 0 to 15: max=" + Strings.Format(_timeMaxDrawMs, "0.000") + " ms, [FVD " + Strings.Format(_timeMaxDrawIndex, "00") + "]";
