@@ -610,7 +610,7 @@ public partial class usrM5Display : System.Windows.Forms.UserControl
 		Bitmap tempImageB;
 		Bitmap tempImageC;
 		Bitmap tempImageD;
-		Bitmap Bitmap3;
+		Bitmap fullImage;
 
 		Bitmap borderedA;
 		Bitmap borderedB;
@@ -657,12 +657,12 @@ public partial class usrM5Display : System.Windows.Forms.UserControl
 			tempImageB = new Bitmap(w, h);
 			tempImageC = new Bitmap(w, h);
 			tempImageD = new Bitmap(w, h);
-			Bitmap3 = new Bitmap(256, 128);
+			fullImage = new Bitmap(256, 128);
 
 			// Overwrites the blank 256×128 bitmap from the line above with a clone of the current
 			// screen. The clone is a separate image, so the border step below reads a fixed copy
 			// even if the display image is replaced meanwhile.
-			Bitmap3 = (Bitmap)PictureBoxDisplay1.Image.Clone();
+			fullImage = (Bitmap)PictureBoxDisplay1.Image.Clone();
 
 			CropImage((Bitmap)PictureBoxDisplay1.Image.Clone(), ref tempImageA, ref tempImageB, ref tempImageC, ref tempImageD);
 
@@ -682,7 +682,7 @@ public partial class usrM5Display : System.Windows.Forms.UserControl
 			bordoImage(ref tempImageB, ref borderedB, w, h, bordox, bordoy);
 			bordoImage(ref tempImageC, ref borderedC, w, h, bordox, bordoy);
 			bordoImage(ref tempImageD, ref borderedD, w, h, bordox, bordoy);
-			bordoImage(ref Bitmap3, ref bordered, 256, 128, bordox, bordoy);
+			bordoImage(ref fullImage, ref bordered, 256, 128, bordox, bordoy);
 
 			tempImageA.Save(progCond1ImgA_png, ImageFormat.Png);
 			tempImageB.Save(progCond1ImgB_png, ImageFormat.Png);
@@ -711,20 +711,20 @@ public partial class usrM5Display : System.Windows.Forms.UserControl
 	{
 		try
 		{
-			var tempR10 = new Rectangle(0, 0, w, h);
-			var G2 = Graphics.FromImage(dest);
+			var srcRect = new Rectangle(0, 0, w, h);
+			var g = Graphics.FromImage(dest);
 			try
 			{
 				// The source is drawn at its own size, offset by the border. With a 128×64
 				// quadrant and bordox=10, bordoy=5, it lands at (10,5) inside a 148×74 bitmap. The
 				// margin is never drawn on, so it stays transparent.
-				G2.DrawImage(src, new Rectangle(bordox, bordoy, src.Width, src.Height), tempR10, GraphicsUnit.Pixel);
+				g.DrawImage(src, new Rectangle(bordox, bordoy, src.Width, src.Height), srcRect, GraphicsUnit.Pixel);
 			}
 			finally
 			{
-				if (G2 is not null)
+				if (g is not null)
 				{
-					((IDisposable)G2).Dispose();
+					((IDisposable)g).Dispose();
 				}
 			}
 		}
