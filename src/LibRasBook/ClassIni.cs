@@ -13,26 +13,26 @@ namespace LibRasBook
 			bool result = default(bool);
 			try
 			{
-				string text = "";
-				bool flag = false;
+				string line = "";
+				bool inGruppo = false;
 				using (StreamReader streamReader = new StreamReader(_path))
 				{
 					while (!streamReader.EndOfStream)
 					{
-						text = streamReader.ReadLine();
-						if (text.IndexOf('[') >= 0 && text.IndexOf(']') >= 0)
+						line = streamReader.ReadLine();
+						if (line.IndexOf('[') >= 0 && line.IndexOf(']') >= 0)
 						{
 							// A header counts as the wanted section only when its name equals
-							// Gruppo. Any bracketed line sets the flag again, which ends the
+							// Gruppo. Any bracketed line sets inGruppo again, which ends the
 							// previous section.
-							flag = text.Replace("[", "").Replace("]", "").Trim() == Gruppo;
+							inGruppo = line.Replace("[", "").Replace("]", "").Trim() == Gruppo;
 						}
 						// The key must equal the name before the first '=' on the line.
-						if (flag && text.IndexOf('[') < 0 && text.IndexOf(']') < 0 && text.IndexOf('=') >= 0 && text.Substring(0, text.IndexOf('=')).Trim() == key)
+						if (inGruppo && line.IndexOf('[') < 0 && line.IndexOf(']') < 0 && line.IndexOf('=') >= 0 && line.Substring(0, line.IndexOf('=')).Trim() == key)
 						{
 							// Everything after the first '=' is returned, so
 							// "a=b=c" yields "b=c".
-							value = text.Substring(text.IndexOf('=') + 1).Trim();
+							value = line.Substring(line.IndexOf('=') + 1).Trim();
 							return true;
 						}
 					}
@@ -51,19 +51,19 @@ namespace LibRasBook
 			List<string> entries = default(List<string>);
 			try
 			{
-				string text = "";
+				string line = "";
 				List<string> list = new List<string>();
-				string text2 = "";
+				string sectionName = "";
 				using (StreamReader streamReader = new StreamReader(_path))
 				{
 					while (!streamReader.EndOfStream)
 					{
-						text = streamReader.ReadLine();
-						if (text.IndexOf('[') >= 0 && text.IndexOf(']') >= 0)
+						line = streamReader.ReadLine();
+						if (line.IndexOf('[') >= 0 && line.IndexOf(']') >= 0)
 						{
-							text2 = text.Replace("[", "");
-							text2 = text2.Replace("]", "");
-							list.Add(text2);
+							sectionName = line.Replace("[", "");
+							sectionName = sectionName.Replace("]", "");
+							list.Add(sectionName);
 						}
 					}
 				}
