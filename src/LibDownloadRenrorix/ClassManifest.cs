@@ -268,10 +268,10 @@ namespace LibDownloadRenrorix
 										//
 										if (ss[0].IndexOf("_v") >= 0) {
 											string s_vers = Path.GetFileNameWithoutExtension(ss[0]);
-											int i1 = -1;
-											i1 = s_vers.IndexOf("_v");
-											if (i1 >= 0) {
-												string vers = s_vers.Substring(i1 + 2);
+											int indexVer = -1;
+											indexVer = s_vers.IndexOf("_v");
+											if (indexVer >= 0) {
+												string vers = s_vers.Substring(indexVer + 2);
 												data_manifest.sourceNomeFileVers = vers;
 											}
 										}
