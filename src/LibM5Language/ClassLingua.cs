@@ -69,20 +69,20 @@ namespace LibM5Language
                 byte[] unicode = Unicode.GetBytes(s2);
                 if (ascii != null  && unicode != null  &&  ascii.Length == unicode.Length)
                 {
-                    bool f;
+                    bool uguali;
 
-                    f = true;
+                    uguali = true;
                     // Stops at the first differing byte. Equal lengths are already checked, so
                     // both arrays are indexed in range.
                     for (int i = 0; i <= ascii.Length - 1; i++)
                     {
                         if (ascii[i] != unicode[i])
                         {
-                            f = false;
+                            uguali = false;
                             break;
                         }
                     }
-                    return f;
+                    return uguali;
                 }
             }
              catch (Exception ex)
