@@ -193,10 +193,7 @@ namespace LibM5Language
         {
             try
             {
-                string s;
-
-                s = _getTraduction(NomeCapitolo, Voce);
-                return s;
+                return _getTraduction(NomeCapitolo, Voce);
             }
             catch (Exception ex)
             {
