@@ -115,17 +115,17 @@ namespace LibDownloadRenrorix
 
 		private string NomeFileToVer(string nomefile)
 		{
-			int num;
-			string text;
+			int indexVer;
+			string nomeSenzaExt;
 			string result;
 			try
 			{
-				num = -1;
-				text = Path.GetFileNameWithoutExtension(nomefile);
-				num = text.IndexOf("_v");
-				if (num >= 0)
+				indexVer = -1;
+				nomeSenzaExt = Path.GetFileNameWithoutExtension(nomefile);
+				indexVer = nomeSenzaExt.IndexOf("_v");
+				if (indexVer >= 0)
 				{
-					result = text.Substring(checked(num + 2));
+					result = nomeSenzaExt.Substring(checked(indexVer + 2));
 					return result;
 				}
 				result = "";
@@ -205,17 +205,17 @@ namespace LibDownloadRenrorix
 
 		public bool CopyFilesFromListManifest(TextBox log, SmoothProgressBar progbar, System.Windows.Forms.Control stato)
 		{
-			string text = "";
-			string text2 = "";
-			int num;
-			double num2;
-			int num3;
-			int num4;
+			string sourceFile = "";
+			string destFile = "";
+			int fileNumber;
+			double percent;
+			int loopTo;
+			int i;
 			bool result;
 			try
 			{
-				num = 0;
-				num2 = 0.0;
+				fileNumber = 0;
+				percent = 0.0;
 				Safe.Control.Text("Copying..\r\n", stato);
 				progbar.Value = 0;
 				progbar.Maximum = ListaFileSourceManifestRenrorix.Count;
@@ -228,26 +228,26 @@ namespace LibDownloadRenrorix
 					{
 						Textbox.AppendText("Destination path: " + ClassPATH.GetLastPathRenrorix() + "\r\n", log);
 					}
-					num3 = checked(ListaFileSourceManifestRenrorix.Count - 1);
-					num4 = 0;
-					while (num4 <= num3)
+					loopTo = checked(ListaFileSourceManifestRenrorix.Count - 1);
+					i = 0;
+					while (i <= loopTo)
 					{
-						num = checked(num + 1);
+						fileNumber = checked(fileNumber + 1);
 						if (ListaFileSourceManifestRenrorix.Count != 0)
 						{
-							num2 = (double)checked(100 * num) / (double)ListaFileSourceManifestRenrorix.Count;
+							percent = (double)checked(100 * fileNumber) / (double)ListaFileSourceManifestRenrorix.Count;
 						}
-						text = FileSystem.GetName(ListaFileSourceManifestRenrorix[num4].nomefile);
-						text2 = FileSystem.CombinePath(ClassPATH.GetLastPathRenrorix(), text);
-						text = FileSystem.CombinePath(ClassPATH.GetPathDownload(), text);
-						Safe.Control.Text(Strings.Format(num2, "0.0") + "% (" + Conversions.ToString(num) + "/" + Conversions.ToString(ListaFileSourceManifestRenrorix.Count) + ")  coping ... " + text, stato);
-						Textbox.AppendText("Copy : (" + Strings.Format(num2, "0.0") + "% : " + Conversions.ToString(num) + "/" + Conversions.ToString(ListaFileSourceManifestRenrorix.Count) + ") " + text + " \"" + FileSystem.GetFileInfo(text).LastWriteTime.ToString() + "\" ... ", log);
-						FileSystem.CopyFile(text, text2, true);
+						sourceFile = FileSystem.GetName(ListaFileSourceManifestRenrorix[i].nomefile);
+						destFile = FileSystem.CombinePath(ClassPATH.GetLastPathRenrorix(), sourceFile);
+						sourceFile = FileSystem.CombinePath(ClassPATH.GetPathDownload(), sourceFile);
+						Safe.Control.Text(Strings.Format(percent, "0.0") + "% (" + Conversions.ToString(fileNumber) + "/" + Conversions.ToString(ListaFileSourceManifestRenrorix.Count) + ")  coping ... " + sourceFile, stato);
+						Textbox.AppendText("Copy : (" + Strings.Format(percent, "0.0") + "% : " + Conversions.ToString(fileNumber) + "/" + Conversions.ToString(ListaFileSourceManifestRenrorix.Count) + ") " + sourceFile + " \"" + FileSystem.GetFileInfo(sourceFile).LastWriteTime.ToString() + "\" ... ", log);
+						FileSystem.CopyFile(sourceFile, destFile, true);
 						Textbox.AppendText("ok \r\n", log);
 						progbar.PerformStep();
 						checked
 						{
-							num4++;
+							i++;
 						}
 					}
 					Safe.Control.Text("Copied " + Conversions.ToString(ListaFileSourceManifestRenrorix.Count) + " files.", stato);
@@ -257,7 +257,7 @@ namespace LibDownloadRenrorix
 			catch (Exception ex)
 			{
 				ProjectData.SetProjectError(ex);
-				string str = "Source: " + text + "\r\nDest. : " + text2 + "\r\n" + ex.Message;
+				string str = "Source: " + sourceFile + "\r\nDest. : " + destFile + "\r\n" + ex.Message;
 				Textbox.AppendText(str + "\r\n", log);
 				MessageBox.Show(str, "CopyFilesFromListManifest", MessageBoxButtons.OK, MessageBoxIcon.Hand);
 				result = false;
@@ -432,26 +432,26 @@ namespace LibDownloadRenrorix
 			bool result = default(bool);
 			try
 			{
-				List<int> arrayVersion = GetArrayVersion(ProductVersionManifestFile.Trim());
-				List<int> arrayVersion2 = GetArrayVersion(ProductVersionDestFile.Trim());
+				List<int> arrayVersionManifest = GetArrayVersion(ProductVersionManifestFile.Trim());
+				List<int> arrayVersionDest = GetArrayVersion(ProductVersionDestFile.Trim());
 
-				if ((arrayVersion.Count == 4) && (arrayVersion2.Count == 4))
+				if ((arrayVersionManifest.Count == 4) && (arrayVersionDest.Count == 4))
 				{
-					if (arrayVersion[0] != arrayVersion2[0])
+					if (arrayVersionManifest[0] != arrayVersionDest[0])
 					{
-						result = arrayVersion[0] > arrayVersion2[0];
+						result = arrayVersionManifest[0] > arrayVersionDest[0];
 					}
-					else if (arrayVersion[1] != arrayVersion2[1])
+					else if (arrayVersionManifest[1] != arrayVersionDest[1])
 					{
-						result = arrayVersion[1] > arrayVersion2[1];
+						result = arrayVersionManifest[1] > arrayVersionDest[1];
 					}
-					else if (arrayVersion[2] != arrayVersion2[2])
+					else if (arrayVersionManifest[2] != arrayVersionDest[2])
 					{
-						result = arrayVersion[2] > arrayVersion2[2];
+						result = arrayVersionManifest[2] > arrayVersionDest[2];
 					}
 					else
 					{
-						result = arrayVersion[3] > arrayVersion2[3];
+						result = arrayVersionManifest[3] > arrayVersionDest[3];
 					}
 				}
 				else
@@ -469,30 +469,30 @@ namespace LibDownloadRenrorix
 
 		public static List<int> GetArrayVersion(string ver)
 		{
-			int num;
+			int partValue;
 			List<int> list;
-			string[] array;
-			int num2;
-			int num3;
+			string[] parts;
+			int loopTo;
+			int i;
 			List<int> result = default(List<int>);
 			try
 			{
-				num = 0;
+				partValue = 0;
 				list = new List<int>();
 				if ((ver != null) && (ver.IndexOf(Conversions.ToChar(".")) >= 0))
 				{
-					array = ver.Split(new char[] { '.' });
-					if ((array != null) && (array.Length == 4))
+					parts = ver.Split(new char[] { '.' });
+					if ((parts != null) && (parts.Length == 4))
 					{
-						num2 = checked(array.Length - 1);
-						num3 = 0;
-						while (num3 <= num2)
+						loopTo = checked(parts.Length - 1);
+						i = 0;
+						while (i <= loopTo)
 						{
-							num = Conversions.ToInteger(array[num3]);
-							list.Add(num);
+							partValue = Conversions.ToInteger(parts[i]);
+							list.Add(partValue);
 							checked
 							{
-								num3++;
+								i++;
 							}
 						}
 					}
