@@ -63,17 +63,17 @@ namespace Renrorix
 		/// </summary>
 		public static string CreatePath()
 		{
-			string text = null;
+			string path = null;
 			try
 			{
-				text = My.MyProject.Computer.FileSystem.CombinePath(ClassPATH.CreaDirAppdataRenrorix(), "ConfigFiles\\");
-				return text;
+				path = My.MyProject.Computer.FileSystem.CombinePath(ClassPATH.CreaDirAppdataRenrorix(), "ConfigFiles\\");
+				return path;
 			}
 			catch (Exception ex)
 			{
 				ProjectData.SetProjectError(ex);
 				ProjectData.ClearProjectError();
-				return text;
+				return path;
 			}
 		}
 
@@ -234,8 +234,8 @@ namespace Renrorix
 		public static bool Save(string path, string modsv, string sn, string rx, enumType tipo, bool show)
 		{
 			bool result = false;
-			string text = "";
-			string text2 = modsv;
+			string filePath = "";
+			string fileName = modsv;
 			// Nothing is saved without a model string, because it forms the start of the file
 			// name.
 			if (modsv == null || Operators.CompareString(modsv.Trim(), "", TextCompare: false) == 0)
@@ -250,17 +250,17 @@ namespace Renrorix
 					string path2 = path;
 					// File name is the first word of modsv, then the serial and the type. For
 					// example, modsv "ABC 1.2", sn "77" and CFLST give "ABC_77_CFLST.txt".
-					text2 = modsv.Split(' ')[0] + "_" + sn + "_" + tipo.ToString() + ".txt";
+					fileName = modsv.Split(' ')[0] + "_" + sn + "_" + tipo.ToString() + ".txt";
 					if (!My.MyProject.Computer.FileSystem.DirectoryExists(path2))
 					{
 						My.MyProject.Computer.FileSystem.CreateDirectory(path2);
 					}
-					text = My.MyProject.Computer.FileSystem.CombinePath(path2, text2);
-					// Overwrite may replace text with a new name chosen by the user. The write and
+					filePath = My.MyProject.Computer.FileSystem.CombinePath(path2, fileName);
+					// Overwrite may replace filePath with a new name chosen by the user. The write and
 					// the dialogs then use that name.
-					if (Overwrite(ref text))
+					if (Overwrite(ref filePath))
 					{
-						My.MyProject.Computer.FileSystem.WriteAllBytes(text, ClassClientM5.StringToByte(rx), append: false);
+						My.MyProject.Computer.FileSystem.WriteAllBytes(filePath, ClassClientM5.StringToByte(rx), append: false);
 						if (show)
 						{
 							switch (tipo)
@@ -268,7 +268,7 @@ namespace Renrorix
 							case enumType.CFLST:
 							{
 								DialogRichtext dialogRichtext = new DialogRichtext();
-								dialogRichtext.Nomefile = text;
+								dialogRichtext.Nomefile = filePath;
 								dialogRichtext.Title = "Configuration list";
 								dialogRichtext.Testo = rx;
 								dialogRichtext.ShowBtnModify = true;
@@ -278,7 +278,7 @@ namespace Renrorix
 							case enumType.FSLST:
 							{
 								DialogRead dialogRead = new DialogRead();
-								dialogRead.nomefile = text;
+								dialogRead.nomefile = filePath;
 								dialogRead.Title = "Enabled Function List";
 								dialogRead.ShowDialog();
 								break;
@@ -286,7 +286,7 @@ namespace Renrorix
 							case enumType.QSLST:
 							{
 								DialogRead dialogRead2 = new DialogRead();
-								dialogRead2.nomefile = text;
+								dialogRead2.nomefile = filePath;
 								dialogRead2.Title = "Quick Start Function List";
 								dialogRead2.ShowDialog();
 								break;
@@ -294,7 +294,7 @@ namespace Renrorix
 							case enumType.HFLST:
 							{
 								DialogRichtext dialogRichtext2 = new DialogRichtext();
-								dialogRichtext2.Nomefile = text;
+								dialogRichtext2.Nomefile = filePath;
 								dialogRichtext2.Title = "Hidden Configuration list";
 								dialogRichtext2.Testo = rx;
 								dialogRichtext2.ShowBtnModify = false;
@@ -305,14 +305,14 @@ namespace Renrorix
 						}
 						else
 						{
-							TopMostMessageBox.ShowNoBlock("File saved:\r\n" + text2, "", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+							TopMostMessageBox.ShowNoBlock("File saved:\r\n" + fileName, "", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
 						}
 					}
 				}
 				catch (Exception ex)
 				{
 					ProjectData.SetProjectError(ex);
-					MessageBox.Show(ex.Message + "\r\nFile: " + text, "Save", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+					MessageBox.Show(ex.Message + "\r\nFile: " + filePath, "Save", MessageBoxButtons.OK, MessageBoxIcon.Hand);
 					ProjectData.ClearProjectError();
 				}
 			}
@@ -690,14 +690,14 @@ namespace Renrorix
 			try
 			{
 				StringBuilder stringBuilder = (StringBuilder)o;
-				string text = ClassPATH.CreaDirAppdataRenrorix();
-				text = My.MyProject.Computer.FileSystem.CombinePath(text, "LastCmdFuncList");
-				if (!My.MyProject.Computer.FileSystem.DirectoryExists(text))
+				string dir = ClassPATH.CreaDirAppdataRenrorix();
+				dir = My.MyProject.Computer.FileSystem.CombinePath(dir, "LastCmdFuncList");
+				if (!My.MyProject.Computer.FileSystem.DirectoryExists(dir))
 				{
-					My.MyProject.Computer.FileSystem.CreateDirectory(text);
+					My.MyProject.Computer.FileSystem.CreateDirectory(dir);
 				}
-				string text2 = My.MyProject.Computer.FileSystem.CombinePath(text, "AllCmds.txt");
-				My.MyProject.Computer.FileSystem.WriteAllText(text2, stringBuilder.ToString(), append: false);
+				string filePath = My.MyProject.Computer.FileSystem.CombinePath(dir, "AllCmds.txt");
+				My.MyProject.Computer.FileSystem.WriteAllText(filePath, stringBuilder.ToString(), append: false);
 			}
 			catch (Exception ex)
 			{
@@ -907,34 +907,34 @@ namespace Renrorix
 				{
 					lines = new List<string>();
 				}
-				byte[] array = My.MyProject.Computer.FileSystem.ReadAllBytes(path);
-				string text = "";
+				byte[] bytes = My.MyProject.Computer.FileSystem.ReadAllBytes(path);
+				string content = "";
 				checked
 				{
-					int num = array.Length - 1;
-					for (int i = 0; i <= num; i++)
+					int lastIndex = bytes.Length - 1;
+					for (int i = 0; i <= lastIndex; i++)
 					{
 						// Each byte becomes one character through Strings.Chr. Text is therefore
 						// not decoded as UTF-8, and multi-byte sequences turn into several
 						// characters.
-						text += Conversions.ToString(Strings.Chr((int)array[i]));
+						content += Conversions.ToString(Strings.Chr((int)bytes[i]));
 					}
-					StringReader stringReader = new StringReader(text);
+					StringReader stringReader = new StringReader(content);
 					try
 					{
-						string text2 = "";
+						string line = "";
 						while (true)
 						{
-							text2 = stringReader.ReadLine();
-							if (text2 == null)
+							line = stringReader.ReadLine();
+							if (line == null)
 							{
 								break;
 							}
 							// Blank and whitespace-only lines are dropped, so they never become
 							// commands.
-							if (Operators.CompareString(text2.Trim(), "", TextCompare: false) != 0)
+							if (Operators.CompareString(line.Trim(), "", TextCompare: false) != 0)
 							{
-								lines.Add(text2);
+								lines.Add(line);
 							}
 						}
 					}
