@@ -247,15 +247,14 @@ namespace Renrorix
 			{
 				try
 				{
-					string path2 = path;
 					// File name is the first word of modsv, then the serial and the type. For
 					// example, modsv "ABC 1.2", sn "77" and CFLST give "ABC_77_CFLST.txt".
 					fileName = modsv.Split(' ')[0] + "_" + sn + "_" + tipo.ToString() + ".txt";
-					if (!My.MyProject.Computer.FileSystem.DirectoryExists(path2))
+					if (!My.MyProject.Computer.FileSystem.DirectoryExists(path))
 					{
-						My.MyProject.Computer.FileSystem.CreateDirectory(path2);
+						My.MyProject.Computer.FileSystem.CreateDirectory(path);
 					}
-					filePath = My.MyProject.Computer.FileSystem.CombinePath(path2, fileName);
+					filePath = My.MyProject.Computer.FileSystem.CombinePath(path, fileName);
 					// Overwrite may replace filePath with a new name chosen by the user. The write and
 					// the dialogs then use that name.
 					if (Overwrite(ref filePath))
@@ -917,7 +916,7 @@ namespace Renrorix
 						// Each byte becomes one character through Strings.Chr. Text is therefore
 						// not decoded as UTF-8, and multi-byte sequences turn into several
 						// characters.
-						content += Conversions.ToString(Strings.Chr((int)bytes[i]));
+						content += Conversions.ToString(Strings.Chr(bytes[i]));
 					}
 					StringReader stringReader = new StringReader(content);
 					try
