@@ -435,12 +435,12 @@ namespace Renrorix
 			string RxPrev = "";
 			Stopwatch stopwatch = new Stopwatch();
 			StringBuilder stringBuilder = new StringBuilder();
-			int num = 0;
+			int sentCmdCount = 0;
 			try
 			{
 				classdata = (classdata)o;
 				List<string> list = new List<string>();
-				List<string> list2 = new List<string>();
+				List<string> rxFrames = new List<string>();
 				// The type is taken from the file name. Names built by Save contain the type
 				// token, so saved files are recognised on reload.
 				classdata.tipo = tryGetTipoa(classdata.path);
@@ -500,7 +500,7 @@ namespace Renrorix
 					if (dialogResult == DialogResult.OK)
 					{
 						StringBuilder stringBuilder3 = new StringBuilder();
-						double num2 = 0.0;
+						double percent = 0.0;
 						stringBuilder.AppendLine("n°tot righe da file=" + list.Count);
 						int num3 = 0;
 						string text = "";
@@ -536,9 +536,9 @@ namespace Renrorix
 						obj2[1] = Strings.Format(elapsed.TotalSeconds, "0.000");
 						obj2[2] = " sec";
 						stringBuilder4.AppendLine(string.Concat(obj2));
-						List<string> list5 = new List<string>();
-						string text2 = "";
-						int num5 = 0;
+						List<string> frames = new List<string>();
+						string frame = "";
+						int cmdIndex = 0;
 						stopwatch.Reset();
 						stopwatch.Start();
 						// Greedy packing into send frames. A command joins the current frame while
@@ -548,29 +548,29 @@ namespace Renrorix
 						// a 10-char prefix and 500-char commands: 10+500+0 fits (frame 501),
 						// 10+500+501=1011 fits (frame 1002), 10+500+1002 does not, so the third
 						// command starts a new frame.
-						while (num5 <= list.Count - 1)
+						while (cmdIndex <= list.Count - 1)
 						{
 							// The prefix is counted here because it is prepended to every frame at
 							// send time. The ';' just appended is already part of the frame
 							// length, but the trailing one is trimmed before storing.
-							if (text.Length + list[num5].Length + text2.Length <= 1022 || Operators.CompareString(text2, "", TextCompare: false) == 0)
+							if (text.Length + list[cmdIndex].Length + frame.Length <= 1022 || Operators.CompareString(frame, "", TextCompare: false) == 0)
 							{
-								text2 = text2 + list[num5] + ";";
-								num5++;
+								frame = frame + list[cmdIndex] + ";";
+								cmdIndex++;
 								continue;
 							}
-							text2 = text2.TrimEnd(';');
-							list5.Add(text2);
-							text2 = "";
+							frame = frame.TrimEnd(';');
+							frames.Add(frame);
+							frame = "";
 						}
 						// Flushes the last partial frame. If the list is empty no frame is
 						// produced and nothing is sent.
-						if (Operators.CompareString(text2, "", TextCompare: false) != 0)
+						if (Operators.CompareString(frame, "", TextCompare: false) != 0)
 						{
-							text2 = text2.TrimEnd(';');
-							list5.Add(text2);
+							frame = frame.TrimEnd(';');
+							frames.Add(frame);
 						}
-						list = list5;
+						list = frames;
 						StringBuilder stringBuilder5 = stringBuilder;
 						string[] obj3 = new string[5]
 						{
@@ -592,33 +592,33 @@ namespace Renrorix
 						{
 							// Percentage of frames sent so far. Example: the second of 4 frames
 							// gives 100*2/4 = 50.
-							num2 = (double)(100 * (j + 1)) / (double)list.Count;
+							percent = (double)(100 * (j + 1)) / (double)list.Count;
 							string text3 = "";
 							text3 = text + list[j];
 							num3 += text3.Length + 1;
-							List<string> list6 = new List<string>();
-							List<string> list7 = new List<string>();
+							List<string> txCmds = new List<string>();
+							List<string> rxCmds = new List<string>();
 							stopwatch.Reset();
 							stopwatch.Start();
-							// Only successful sends add a reply to list2. A failed send makes
-							// list2 shorter than list, which EsitoInvio then reports as a count
+							// Only successful sends add a reply to rxFrames. A failed send makes
+							// rxFrames shorter than list, which EsitoInvio then reports as a count
 							// mismatch.
 							if (classdata.usrRenrorix1.AddTxtCmdFunction(text3, classdata.M5Dut, enter: true, ref RxPrev))
 							{
-								list2.Add(RxPrev);
-								list6 = ClassSplitRenrorix.SplitCmd(text3);
-								list7 = ClassSplitRenrorix.SplitCmd(RxPrev);
-								// num counts the individual commands in frames that were sent
+								rxFrames.Add(RxPrev);
+								txCmds = ClassSplitRenrorix.SplitCmd(text3);
+								rxCmds = ClassSplitRenrorix.SplitCmd(RxPrev);
+								// sentCmdCount counts the individual commands in frames that were sent
 								// successfully. It is shown in the label and passed on as the
 								// number of commands sent.
-								num += list6.Count;
-								int num7 = list7.Count - 1;
+								sentCmdCount += txCmds.Count;
+								int num7 = rxCmds.Count - 1;
 								for (int k = 0; k <= num7; k++)
 								{
-									stringBuilder3.Append(list7[k]);
+									stringBuilder3.Append(rxCmds[k]);
 								}
 							}
-							Safe.Control.Text(Strings.Format(num2, "0") + "%, n°tx:" + (j + 1) + " (" + num + ")", classdata.lblcmdTot);
+							Safe.Control.Text(Strings.Format(percent, "0") + "%, n°tx:" + (j + 1) + " (" + sentCmdCount + ")", classdata.lblcmdTot);
 							stringBuilder.AppendLine("{" + (j + 1) + "} " + ClassAcode.MascheraAcode(text3));
 							stringBuilder.AppendLine();
 							stringBuilder.AppendLine(RxPrev);
@@ -644,21 +644,21 @@ namespace Renrorix
 							obj4[4] = " sec]  -> idcmd=";
 							obj4[5] = j.ToString();
 							obj4[6] = " tx=";
-							num6 = list6.Count;
+							num6 = txCmds.Count;
 							obj4[7] = num6.ToString();
 							obj4[8] = " rx=";
-							num6 = list7.Count;
+							num6 = rxCmds.Count;
 							obj4[9] = num6.ToString();
 							stringBuilder6.AppendLine(string.Concat(obj4));
 							stringBuilder.AppendLine();
-							classdata.pbarTot.Value = (int)Math.Round(num2);
+							classdata.pbarTot.Value = (int)Math.Round(percent);
 							num6 = list.Count - 1;
 						}
 						classdata.pbarTot.Value = 100;
 						// This runs before the log thread is queued. It masks the access code in
 						// list in place, while the log in stringBuilder already holds masked text
 						// from MascheraAcode.
-						ControllaTxRx2(list, list2, classdata.path, classdata.tipo, classdata.show, num);
+						ControllaTxRx2(list, rxFrames, classdata.path, classdata.tipo, classdata.show, sentCmdCount);
 						// The full send log is written on another thread, so the worker does not
 						// wait for the file write.
 						ThreadPool.QueueUserWorkItem(thSaveAllCmd, stringBuilder);
@@ -676,7 +676,7 @@ namespace Renrorix
 			finally
 			{
 				Safe.Control.Visible(value: false, classdata.pbarTot);
-				Safe.Control.Text("Total " + num + " cmds.", classdata.lblcmdTot);
+				Safe.Control.Text("Total " + sentCmdCount + " cmds.", classdata.lblcmdTot);
 				Safe.Control.Enabled(value: true, classdata.btn);
 			}
 		}
