@@ -722,19 +722,19 @@ namespace Renrorix
 					listTxCmd[i] = ClassAcode.AccodaPwdAlways(listTxCmd[i]);
 					listTxCmd[i] = ClassAcode.MascheraAcode(listTxCmd[i]);
 				}
-				int num2 = 0;
-				List<string> list = new List<string>();
-				int num3 = 0;
+				int ntxMax = 0;
+				List<string> frameCounts = new List<string>();
+				int ntxTot = 0;
 				int num4 = listTxCmd.Count - 1;
-				for (int num5 = 0; num5 <= num4; num5++)
+				for (int i = 0; i <= num4; i++)
 				{
-					List<string> list2 = new List<string>();
-					list2 = ClassSplitRenrorix.SplitCmd(listTxCmd[num5]);
-					num3 += list2.Count;
-					list.Add("nRenrorix" + (num5 + 1) + ": " + list2.Count);
-					if (list2.Count > num2)
+					List<string> frameCmds = new List<string>();
+					frameCmds = ClassSplitRenrorix.SplitCmd(listTxCmd[i]);
+					ntxTot += frameCmds.Count;
+					frameCounts.Add("nRenrorix" + (i + 1) + ": " + frameCmds.Count);
+					if (frameCmds.Count > ntxMax)
 					{
-						num2 = list2.Count;
+						ntxMax = frameCmds.Count;
 					}
 				}
 				string text = ClassPATH.CreaDirAppdataRenrorix();
@@ -751,7 +751,7 @@ namespace Renrorix
 				StreamWriter streamWriter = new StreamWriter(text2, append: false);
 				try
 				{
-					streamWriter.WriteLine("listTxCmd=" + listTxCmd.Count + ", listRxCmd=" + listRxCmd.Count + ", ntxMax=" + num2 + " ntxTot=" + num3);
+					streamWriter.WriteLine("listTxCmd=" + listTxCmd.Count + ", listRxCmd=" + listRxCmd.Count + ", ntxMax=" + ntxMax + " ntxTot=" + ntxTot);
 					// Per-frame detail is written only when every frame got a reply. Otherwise
 					// only the header line with both counts is written.
 					if (listTxCmd.Count == listRxCmd.Count)
@@ -759,7 +759,7 @@ namespace Renrorix
 						int num7 = listTxCmd.Count - 1;
 						for (int j = 0; j <= num7; j++)
 						{
-							streamWriter.WriteLine("<<< " + (j + 1) + " >>> tx: " + (listTxCmd[j].Length + 1) + " b -> rx: " + listRxCmd[j].Length + " b. " + list[j]);
+							streamWriter.WriteLine("<<< " + (j + 1) + " >>> tx: " + (listTxCmd[j].Length + 1) + " b -> rx: " + listRxCmd[j].Length + " b. " + frameCounts[j]);
 							streamWriter.WriteLine(listTxCmd[j] + "\r\n" + listRxCmd[j]);
 							streamWriter.WriteLine();
 						}
@@ -792,70 +792,70 @@ namespace Renrorix
 			{
 				if (listTxCmd.Count == listRxCmd.Count)
 				{
-					List<string> list = new List<string>();
-					List<string> list2 = new List<string>();
-					List<string> list3 = new List<string>();
-					List<string> list4 = new List<string>();
+					List<string> errTx = new List<string>();
+					List<string> errRx = new List<string>();
+					List<string> okTx = new List<string>();
+					List<string> okRx = new List<string>();
 					string Nomefile = My.MyProject.Computer.FileSystem.CombinePath(path, "LastCmds.txt");
 					string Nomefile2 = My.MyProject.Computer.FileSystem.CombinePath(path, "LastCmdsErr.txt");
-					int num = 0;
+					int cmdNumber = 0;
 					StringBuilder stringBuilder = new StringBuilder();
 					stringBuilder.Append("[n°tx][n°CMD] N° tx: " + listTxCmd.Count + ", N° rx: " + listTxCmd.Count + "\r\n");
 					int num2 = listTxCmd.Count - 1;
-					for (int num3 = 0; num3 <= num2; num3++)
+					for (int frameIndex = 0; frameIndex <= num2; frameIndex++)
 					{
-						List<string> list5 = new List<string>();
-						list5 = ClassSplitRenrorix.SplitCmd(listTxCmd[num3]);
-						List<string> list6 = new List<string>();
-						list6 = ClassSplitRenrorix.SplitCmd(listRxCmd[num3]);
-						stringBuilder.Append("\r\n{tx" + Strings.Format(num3 + 1, "00") + "}[Renrorix] nRenrorixTx=" + list5.Count + ", nRenrorixRx=" + list6.Count + "\r\n");
-						int num4 = list6.Count - 1;
-						for (int num5 = 0; num5 <= num4; num5++)
+						List<string> txCmds = new List<string>();
+						txCmds = ClassSplitRenrorix.SplitCmd(listTxCmd[frameIndex]);
+						List<string> rxCmds = new List<string>();
+						rxCmds = ClassSplitRenrorix.SplitCmd(listRxCmd[frameIndex]);
+						stringBuilder.Append("\r\n{tx" + Strings.Format(frameIndex + 1, "00") + "}[Renrorix] nRenrorixTx=" + txCmds.Count + ", nRenrorixRx=" + rxCmds.Count + "\r\n");
+						int num4 = rxCmds.Count - 1;
+						for (int cmdIndex = 0; cmdIndex <= num4; cmdIndex++)
 						{
-							num++;
+							cmdNumber++;
 							// Pairs the tx and rx sub-commands by position inside the frame, so
 							// the reply order must match the send order.
-							stringBuilder.Append(" [" + Strings.Format(num3 + 1, "00") + "] [" + Strings.Format(num, "000") + "] [" + Strings.Format(num5 + 1, "000") + "] " + list5[num5] + " -> " + list6[num5] + "\r\n");
+							stringBuilder.Append(" [" + Strings.Format(frameIndex + 1, "00") + "] [" + Strings.Format(cmdNumber, "000") + "] [" + Strings.Format(cmdIndex + 1, "000") + "] " + txCmds[cmdIndex] + " -> " + rxCmds[cmdIndex] + "\r\n");
 							// A reply counts as good only if it is exactly "<n>,0:OK", where n is
 							// the 1-based position of the command within its frame. For example,
 							// the third command of a frame must answer "3,0:OK".
-							if (Operators.CompareString(list6[num5], num5 + 1 + ",0:OK", TextCompare: false) != 0)
+							if (Operators.CompareString(rxCmds[cmdIndex], cmdIndex + 1 + ",0:OK", TextCompare: false) != 0)
 							{
 								// Failed FNESS/QSFNS commands are reported together with the
-								// command before them in the same frame. The num5-1 check keeps
+								// command before them in the same frame. The cmdIndex-1 check keeps
 								// the first command of a frame from reaching back to index -1.
-								if (num5 - 1 >= 0 && (list5[num5].ToUpper().IndexOf("FNESS") >= 0 || list5[num5].ToUpper().IndexOf("QSFNS") >= 0))
+								if (cmdIndex - 1 >= 0 && (txCmds[cmdIndex].ToUpper().IndexOf("FNESS") >= 0 || txCmds[cmdIndex].ToUpper().IndexOf("QSFNS") >= 0))
 								{
-									list.Add(list5[num5 - 1] + ";" + list5[num5]);
+									errTx.Add(txCmds[cmdIndex - 1] + ";" + txCmds[cmdIndex]);
 								}
 								else
 								{
-									list.Add(list5[num5]);
+									errTx.Add(txCmds[cmdIndex]);
 								}
-								list2.Add(list6[num5]);
+								errRx.Add(rxCmds[cmdIndex]);
 							}
 							else
 							{
-								list3.Add(list5[num5]);
-								list4.Add(list6[num5]);
+								okTx.Add(txCmds[cmdIndex]);
+								okRx.Add(rxCmds[cmdIndex]);
 							}
 						}
 					}
-					if (list.Count > 0)
+					if (errTx.Count > 0)
 					{
 						DialogRenrorixErr dialogRenrorixErr = new DialogRenrorixErr();
-						dialogRenrorixErr.listTx = list;
-						dialogRenrorixErr.listRx = list2;
+						dialogRenrorixErr.listTx = errTx;
+						dialogRenrorixErr.listRx = errRx;
 						dialogRenrorixErr.NumCmdSend = sommaRenrorix;
 						dialogRenrorixErr.PassFail = false;
 						dialogRenrorixErr.ShowDialog();
 						StreamWriter streamWriter = new StreamWriter(Nomefile2);
 						try
 						{
-							int num7 = list.Count - 1;
+							int num7 = errTx.Count - 1;
 							for (int i = 0; i <= num7; i++)
 							{
-								streamWriter.WriteLine(list[i] + " " + list2[i]);
+								streamWriter.WriteLine(errTx[i] + " " + errRx[i]);
 							}
 						}
 						finally
@@ -869,8 +869,8 @@ namespace Renrorix
 					else
 					{
 						DialogRenrorixErr dialogRenrorixErr2 = new DialogRenrorixErr();
-						dialogRenrorixErr2.listTx = list3;
-						dialogRenrorixErr2.listRx = list4;
+						dialogRenrorixErr2.listTx = okTx;
+						dialogRenrorixErr2.listRx = okRx;
 						dialogRenrorixErr2.NumCmdSend = sommaRenrorix;
 						dialogRenrorixErr2.PassFail = true;
 						dialogRenrorixErr2.ShowDialog();
