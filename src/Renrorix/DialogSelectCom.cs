@@ -26,18 +26,18 @@ namespace Renrorix
         {
             // SelectedIndices[0] throws when nothing is selected; that case becomes -1 and leaves
             // usbSelected null, while the dialog still closes with OK.
-            int num = -1;
+            int selectedIndex = -1;
             try {
-                num = ListView1.SelectedIndices[0];
+                selectedIndex = ListView1.SelectedIndices[0];
             } catch (Exception ex) {
                 ProjectData.SetProjectError(ex);
-                num = -1;
+                selectedIndex = -1;
                 ProjectData.ClearProjectError();
             }
-            if (num >= 0) {
+            if (selectedIndex >= 0) {
                 // The index is valid only because the ListView holds exactly one row per entry of
                 // listaComRasPluggedEdriverOk, in the same order.
-                usbSelected = listaComRasPluggedEdriverOk[num];
+                usbSelected = listaComRasPluggedEdriverOk[selectedIndex];
             }
             DialogResult = System.Windows.Forms.DialogResult.OK;
             Close();
