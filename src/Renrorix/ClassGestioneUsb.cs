@@ -993,7 +993,7 @@ namespace Renrorix
                 // unchanged.
                 if (Operators.CompareString(_lastUsbActive.EntryName, "", false) == 0)
                 {
-                    if ((int)_connType.TipoCon == (int)ClassConnection.enumTipoConn.Internet)
+                    if (_connType.TipoCon == ClassConnection.enumTipoConn.Internet)
                     {
                         if (_usbar != null)
                             _usbar.SetUsbStatus(false, "USB");
