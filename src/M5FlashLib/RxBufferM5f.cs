@@ -28,9 +28,9 @@ namespace M5FlashLib
     {
         try
         {
-          int num1 = this.buffer.Length - 1;
+          int loopTo = this.buffer.Length - 1;
           int index = 0;
-          while (index <= num1)
+          while (index <= loopTo)
           {
             this.buffer[index] = (byte) 0;
             checked { ++index; }
