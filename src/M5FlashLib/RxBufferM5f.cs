@@ -32,7 +32,7 @@ namespace M5FlashLib
           int index = 0;
           while (index <= loopTo)
           {
-            this.buffer[index] = (byte) 0;
+            this.buffer[index] = 0;
             checked { ++index; }
           }
           this.index = 0;
