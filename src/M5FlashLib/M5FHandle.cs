@@ -42,12 +42,12 @@ namespace M5FlashLib
           }
           // Takes the last four characters, so a name shorter than four characters yields a
           // shorter string and fails the extension test.
-          string UCase = Strings.UCase(Strings.Mid(this.vfPathNameFileName, checked (Strings.Len(this.vfPathNameFileName) - 3), 4));
-          if (Operators.CompareString(UCase, ".M5F", false) == 0 || Operators.CompareString(UCase, ".M5T", false) == 0)
+          string extension = Strings.UCase(Strings.Mid(this.vfPathNameFileName, checked (Strings.Len(this.vfPathNameFileName) - 3), 4));
+          if (Operators.CompareString(extension, ".M5F", false) == 0 || Operators.CompareString(extension, ".M5T", false) == 0)
           {
             // vfFileType is 0 for .M5F and 1 for .M5T; the comparison is case-insensitive only
             // because of the UCase above.
-            if (Operators.CompareString(UCase, ".M5F", false) == 0)
+            if (Operators.CompareString(extension, ".M5F", false) == 0)
               this.vfFileType = (byte) 0;
             else
               this.vfFileType = (byte) 1;
@@ -105,36 +105,36 @@ namespace M5FlashLib
         }
         // Card name is the five characters at offsets 4 to 8.
         this.vfCardM5fChar = new char[5];
-        int index1 = 0;
+        int charIndex = 0;
         do
         {
-          this.vfCardM5fChar[index1] = this.vfFileDataChar[checked (4 + index1)];
-          checked { ++index1; }
+          this.vfCardM5fChar[charIndex] = this.vfFileDataChar[checked (4 + charIndex)];
+          checked { ++charIndex; }
         }
-        while (index1 <= 4);
+        while (charIndex <= 4);
         this.vfCardM5f = "";
         string str = new string(this.vfCardM5fChar);
         this.vfCardM5f = str;
         // Scans the 16 header bytes from offset 4 for "_P1" (family 0) or "_P2" (family 1) ending
         // just before the current position. A later match overwrites an earlier one, and with no
         // match vfProcFamilyM5f keeps its previous value.
-        int index2 = 0;
+        int headerIndex = 0;
         do
         {
-          int num = checked (4 + index2);
-          if (index2 > 2)
+          int dataIndex = checked (4 + headerIndex);
+          if (headerIndex > 2)
           {
-            if (Operators.CompareString(Conversions.ToString(Convert.ToChar(this.vfFileData[checked (num - 3)])), "_", false) == 0 &&
-              (Operators.CompareString(Conversions.ToString(Convert.ToChar(this.vfFileData[checked (num - 2)])), "P", false) == 0 && Operators.CompareString(Conversions.ToString(Convert.ToChar(this.vfFileData[checked (num - 1)])), "1", false) == 0))
+            if (Operators.CompareString(Conversions.ToString(Convert.ToChar(this.vfFileData[checked (dataIndex - 3)])), "_", false) == 0 &&
+              (Operators.CompareString(Conversions.ToString(Convert.ToChar(this.vfFileData[checked (dataIndex - 2)])), "P", false) == 0 && Operators.CompareString(Conversions.ToString(Convert.ToChar(this.vfFileData[checked (dataIndex - 1)])), "1", false) == 0))
               this.vfProcFamilyM5f = (byte) 0;
-            else if (Operators.CompareString(Conversions.ToString(Convert.ToChar(this.vfFileData[checked (num - 3)])), "_", false) == 0 &&
-              Operators.CompareString(Conversions.ToString(Convert.ToChar(this.vfFileData[checked (num - 2)])), "P", false) == 0 &&
-              Operators.CompareString(Conversions.ToString(Convert.ToChar(this.vfFileData[checked (num - 1)])), "2", false) == 0)
+            else if (Operators.CompareString(Conversions.ToString(Convert.ToChar(this.vfFileData[checked (dataIndex - 3)])), "_", false) == 0 &&
+              Operators.CompareString(Conversions.ToString(Convert.ToChar(this.vfFileData[checked (dataIndex - 2)])), "P", false) == 0 &&
+              Operators.CompareString(Conversions.ToString(Convert.ToChar(this.vfFileData[checked (dataIndex - 1)])), "2", false) == 0)
               this.vfProcFamilyM5f = (byte) 1;
           }
-          checked { ++index2; }
+          checked { ++headerIndex; }
         }
-        while (index2 <= 15);
+        while (headerIndex <= 15);
       }
       finally
       {
