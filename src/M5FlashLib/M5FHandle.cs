@@ -60,9 +60,8 @@ namespace M5FlashLib
         {
           ProjectData.SetProjectError(ex);
           this.vfStrErrorString = "Error source: " + ex.Source + "\r\n" + ("\r\nError StackTrace: " + ex.StackTrace + "\r\n") + "\r\nError Message: " + ex.Message;
-          bool flag = false;
           ProjectData.ClearProjectError();
-          return flag;
+          return false;
         }
     }
 
@@ -113,8 +112,7 @@ namespace M5FlashLib
         }
         while (charIndex <= 4);
         this.vfCardM5f = "";
-        string str = new string(this.vfCardM5fChar);
-        this.vfCardM5f = str;
+        this.vfCardM5f = new string(this.vfCardM5fChar);
         // Scans the 16 header bytes from offset 4 for "_P1" (family 0) or "_P2" (family 1) ending
         // just before the current position. A later match overwrites an earlier one, and with no
         // match vfProcFamilyM5f keeps its previous value.
