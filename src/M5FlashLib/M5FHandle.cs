@@ -48,9 +48,9 @@ namespace M5FlashLib
             // vfFileType is 0 for .M5F and 1 for .M5T; the comparison is case-insensitive only
             // because of the UCase above.
             if (Operators.CompareString(extension, ".M5F", false) == 0)
-              this.vfFileType = (byte) 0;
+              this.vfFileType = 0;
             else
-              this.vfFileType = (byte) 1;
+              this.vfFileType = 1;
             return this.fM5FReadFile();
           }
           this.vfM5FErrorHandle = "The file is not a .m5f or .m5t - extension error";
@@ -71,15 +71,15 @@ namespace M5FlashLib
     /// </summary>
     public bool fM5FReadFile()
     {
-      FileStream input = (FileStream) null;
-      BinaryReader binaryReader = (BinaryReader) null;
+      FileStream input = null;
+      BinaryReader binaryReader = null;
       Encoding.GetEncoding(20127);
       try
       {
         // FileShare.None opens the file exclusively, so it fails while another process has it
         // open.
         input = new FileStream(this.vfPathNameFileName, FileMode.Open, FileAccess.Read, FileShare.None);
-        binaryReader = new BinaryReader((Stream) input);
+        binaryReader = new BinaryReader(input);
         this.vfFileLength = binaryReader.BaseStream.Length;
         // Limit is 4096000 bytes, the value of cfALLOCMEMORYSIZEMAX, checked before any array is
         // allocated.
@@ -124,11 +124,11 @@ namespace M5FlashLib
           {
             if (Operators.CompareString(Conversions.ToString(Convert.ToChar(this.vfFileData[checked (dataIndex - 3)])), "_", false) == 0 &&
               (Operators.CompareString(Conversions.ToString(Convert.ToChar(this.vfFileData[checked (dataIndex - 2)])), "P", false) == 0 && Operators.CompareString(Conversions.ToString(Convert.ToChar(this.vfFileData[checked (dataIndex - 1)])), "1", false) == 0))
-              this.vfProcFamilyM5f = (byte) 0;
+              this.vfProcFamilyM5f = 0;
             else if (Operators.CompareString(Conversions.ToString(Convert.ToChar(this.vfFileData[checked (dataIndex - 3)])), "_", false) == 0 &&
               Operators.CompareString(Conversions.ToString(Convert.ToChar(this.vfFileData[checked (dataIndex - 2)])), "P", false) == 0 &&
               Operators.CompareString(Conversions.ToString(Convert.ToChar(this.vfFileData[checked (dataIndex - 1)])), "2", false) == 0)
-              this.vfProcFamilyM5f = (byte) 1;
+              this.vfProcFamilyM5f = 1;
           }
           checked { ++headerIndex; }
         }
@@ -136,9 +136,9 @@ namespace M5FlashLib
       }
       finally
       {
-        if (!Information.IsNothing((object) binaryReader))
+        if (!Information.IsNothing(binaryReader))
           binaryReader.Close();
-        if (!Information.IsNothing((object) input))
+        if (!Information.IsNothing(input))
           input.Close();
       }
       return true;
