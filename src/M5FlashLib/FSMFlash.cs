@@ -466,12 +466,12 @@ namespace M5FlashLib
                         // Only the TESTBENCH caller, which is the constructor default, makes the
                         // close call above before the port is opened.
                         lvRdyState = fOpenComState();
-                        if (lvRdyState == 1)
+                        if (lvRdyState == cf_OK)
                         {
                             inqCmd = (byte)cfFSM_SELMICRO;
                             sTransitionFSM(ref inqCmd);
                         }
-                        else if (lvRdyState == 128)
+                        else if (lvRdyState == cf_ERROR)
                         {
                             inqCmd = (byte)cfFSM_INIT;
                             sTransitionFSM(ref inqCmd);
@@ -479,7 +479,7 @@ namespace M5FlashLib
                         break;
                     case cfFSM_SELMICRO:
                         lvRdyState = fSelMicroState();
-                        if (lvRdyState == 1)
+                        if (lvRdyState == cf_OK)
                         {
                             // Order matters here: drop stale input, transition (which restarts the
                             // timer and clears vfRxBuffer), then send. Sending first could lose
@@ -490,7 +490,7 @@ namespace M5FlashLib
                             lvCmd = cfFSM_LOADERVERSIONCMD;
                             sSendCommand(ref lvCmd);
                         }
-                        else if (lvRdyState == 128)
+                        else if (lvRdyState == cf_ERROR)
                         {
                             inqCmd = (byte)cfFSM_ABORT;
                             sTransitionFSM(ref inqCmd);
@@ -516,7 +516,7 @@ namespace M5FlashLib
                                 break;
                         }
 
-                        if (lvRdyState == 1)
+                        if (lvRdyState == cf_OK)
                         {
                             // cfRESETONLY and unknown modes skip user boot mode and go directly to
                             // the pin states that restart the chips.
@@ -547,7 +547,7 @@ namespace M5FlashLib
                             }
 
                         }
-                        else if (lvRdyState == 128)
+                        else if (lvRdyState == cf_ERROR)
                         {
                             inqCmd = (byte)cfFSM_INIT;
                             sTransitionFSM(ref inqCmd);
@@ -555,13 +555,13 @@ namespace M5FlashLib
                         break;
                     case cfFSM_USERBOOTMODE:
                         lvRdyState = fUserBootModeState(ref board_current);
-                        if (lvRdyState == 1)
+                        if (lvRdyState == cf_OK)
                         {
                             inqCmd = (byte)cfFSM_OPENCOM;
                             sTransitionFSM(ref inqCmd);
                         }
 
-                        else if (lvRdyState == 128)
+                        else if (lvRdyState == cf_ERROR)
                         {
                             inqCmd = (byte)cfFSM_INIT;
                             sTransitionFSM(ref inqCmd);
@@ -570,7 +570,7 @@ namespace M5FlashLib
 
                     case cfFSM_CLOSESERIAL:
                         lvRdyState = fCloseSerialState();
-                        if (lvRdyState == 1)
+                        if (lvRdyState == cf_OK)
                         {
                             // In this class vfBootProgrMcu is set only for cfPROGRAMONLY, which
                             // started without touching the pins, so it skips the hardware reset
@@ -587,7 +587,7 @@ namespace M5FlashLib
                                 sTransitionFSM(ref inqCmd);
                             }
                         }
-                        else if (lvRdyState == 128)
+                        else if (lvRdyState == cf_ERROR)
                         {
                             inqCmd = (byte)cfFSM_ABORT;
                             sTransitionFSM(ref inqCmd);
@@ -598,12 +598,12 @@ namespace M5FlashLib
                     // fMDMask level is already in place when the reset masks change.
                     case cfFSM_RESETHWAFTERPROGRAMMING:
                         lvRdyState = fMicroResetHwAfterProgrState();
-                        if (lvRdyState == 1)
+                        if (lvRdyState == cf_OK)
                         {
                             inqCmd = (byte)cfFSM_SINGLECHIPMODE;
                             sTransitionFSM(ref inqCmd);
                         }
-                        else if (lvRdyState == 128)
+                        else if (lvRdyState == cf_ERROR)
                         {
                             inqCmd = (byte)cfFSM_ABORT;
                             sTransitionFSM(ref inqCmd);
@@ -611,12 +611,12 @@ namespace M5FlashLib
                         break;
                     case cfFSM_SINGLECHIPMODE:
                         lvRdyState = fMicroSingleChipModeState();
-                        if (lvRdyState == 1)
+                        if (lvRdyState == cf_OK)
                         {
                             inqCmd = (byte)cfFSM_WAITRESTART;
                             sTransitionFSM(ref inqCmd);
                         }
-                        else if (lvRdyState == 128)
+                        else if (lvRdyState == cf_ERROR)
                         {
                             inqCmd = (byte)cfFSM_ABORT;
                             sTransitionFSM(ref inqCmd);
@@ -625,7 +625,7 @@ namespace M5FlashLib
                     case cfFSM_WAITRESTART:
                         lvRdyState = fWaitRestartState();
 
-                        if (lvRdyState == 1)
+                        if (lvRdyState == cf_OK)
                         {
 
                             if (vfUserBootModeActive == eFlashModes.cfIDENTIFYONLY)
@@ -665,7 +665,7 @@ namespace M5FlashLib
                             }
 
                         }
-                        else if (lvRdyState == 128)
+                        else if (lvRdyState == cf_ERROR)
                         {
                             inqCmd = (byte)cfFSM_ABORT;
                             sTransitionFSM(ref inqCmd);
@@ -673,7 +673,7 @@ namespace M5FlashLib
                         break;
                     case cfFSM_LOADERVERSION:
                         lvRdyState = fLoaderVersionState();
-                        if (lvRdyState == 1)
+                        if (lvRdyState == cf_OK)
                         {
                             vfCOMHandle.ResetInbuff();
                             inqCmd = (byte)cfFSM_FIRMWAREVERSION;
@@ -689,7 +689,7 @@ namespace M5FlashLib
                             inqCmd = (byte)cfFSM_CLOSESERIAL;
                             sTransitionFSM(ref inqCmd);
                         }
-                        else if (lvRdyState == 128)
+                        else if (lvRdyState == cf_ERROR)
                         {
                             inqCmd = (byte)cfFSM_ABORT;
                             sTransitionFSM(ref inqCmd);
@@ -697,7 +697,7 @@ namespace M5FlashLib
                         break;
                     case cfFSM_FIRMWAREVERSION:
                         lvRdyState = fFirmwareVersionState();
-                        if (lvRdyState == 1)
+                        if (lvRdyState == cf_OK)
                         {
                             // On the first pass in cfCOMPLETE and cfPROGRAMONLY both flags are
                             // false, so programming starts. The pass after programming has
@@ -719,7 +719,7 @@ namespace M5FlashLib
                             }
 
                         }
-                        else if (lvRdyState == 128)
+                        else if (lvRdyState == cf_ERROR)
                         {
                             inqCmd = (byte)cfFSM_ABORT;
                             sTransitionFSM(ref inqCmd);
@@ -728,12 +728,12 @@ namespace M5FlashLib
                     // PROGRAMMING LOops
                     case cfFSM_BOOTMODE:
                         lvRdyState = fMicroBootModeState();
-                        if (lvRdyState == 1)
+                        if (lvRdyState == cf_OK)
                         {
                             inqCmd = (byte)cfFSM_END;
                             sTransitionFSM(ref inqCmd);
                         }
-                        else if (lvRdyState == 128)
+                        else if (lvRdyState == cf_ERROR)
                         {
                             inqCmd = (byte)cfFSM_ABORT;
                             sTransitionFSM(ref inqCmd);
@@ -741,7 +741,7 @@ namespace M5FlashLib
                         break;
                     case cfFSM_PROGRAMMING:
                         lvRdyState = fWaitProgrammingState();
-                        if (lvRdyState == 1)
+                        if (lvRdyState == cf_OK)
                         {
                             // vfBootIdentify is set so that the next FIRMWAREVERSION pass reads
                             // the newly written version and then takes the RD path. It also lets
@@ -753,7 +753,7 @@ namespace M5FlashLib
                             lvCmd = cfFSM_FIRMWAREVERSIONCMD;
                             sSendCommand(ref lvCmd);
                         }
-                        else if (lvRdyState == 128)
+                        else if (lvRdyState == cf_ERROR)
                         {
                             inqCmd = (byte)cfFSM_ABORT;
                             sTransitionFSM(ref inqCmd);
@@ -761,12 +761,12 @@ namespace M5FlashLib
                         break;
                     case cfFSM_RESETSWAFTERPROGRAMMING:
                         lvRdyState = fMicroResetSwAfterProgrState();
-                        if (lvRdyState == 1)
+                        if (lvRdyState == cf_OK)
                         {
                             inqCmd = (byte)cfFSM_CLOSESERIAL;
                             sTransitionFSM(ref inqCmd);
                         }
-                        else if (lvRdyState == 128)
+                        else if (lvRdyState == cf_ERROR)
                         {
                             inqCmd = (byte)cfFSM_ABORT;
                             sTransitionFSM(ref inqCmd);
