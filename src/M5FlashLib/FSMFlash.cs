@@ -1126,7 +1126,7 @@ namespace M5FlashLib
 
                 // Wait cfWAITSTATEINRESET
                 int lvWaitTime = cfWAITSTATEINRESET;
-                if (!WaitTimer(ref lvWaitTime)) { return 0; }
+                if (!WaitTimer(ref lvWaitTime)) { return cf_WAIT; }
 
                 vfFSMProgressHandle.ProgressStr = "Reset MCU       --> OK";
                 vfFSMProgressHandle.ProgressBar = 300;
@@ -1141,7 +1141,7 @@ namespace M5FlashLib
                                  + "\r\n" + "Error Message: " + ex.Message;
 
                 Module1.MsgErr(vfStrErrorString);
-                return 0;
+                return cf_WAIT;
             }
 
         } // end function
@@ -1236,7 +1236,7 @@ namespace M5FlashLib
                                  + "\r\n" + "Error Message: " + ex.Message;
 
                 Module1.MsgErr(vfStrErrorString);
-                return 0;
+                return cf_WAIT;
             }
 
         } // end function
@@ -1366,7 +1366,7 @@ namespace M5FlashLib
                                  + "\r\n" + "Error Message: " + ex.Message;
 
                 Module1.MsgErr(vfStrErrorString);
-                return 0;
+                return cf_WAIT;
             }
 
         } // end function
@@ -1441,7 +1441,7 @@ namespace M5FlashLib
                                  + "\r\n" + "Error Message: " + ex.Message;
 
                 Module1.MsgErr(vfStrErrorString);
-                return 0;
+                return cf_WAIT;
             }
 
         } // end function
@@ -1540,7 +1540,7 @@ namespace M5FlashLib
                                  + "\r\n" + "Error Message: " + ex.Message;
 
                 Module1.MsgErr(vfStrErrorString);
-                return 0;
+                return cf_WAIT;
             }
 
         } // end function
@@ -1596,7 +1596,7 @@ namespace M5FlashLib
                                  + "\r\n" + "Error Message: " + ex.Message;
 
                 Module1.MsgErr(vfStrErrorString);
-                return 0;
+                return cf_WAIT;
             }
 
         } // end function
@@ -1860,7 +1860,7 @@ namespace M5FlashLib
                 lvWaitTime = cfWAITSTATEREADHEAD;
                 // Any nonzero result ends the loop. The result itself is not kept, only the error
                 // text fReceiveData may have set.
-                while (fReceiveData(ref lvCmd, ref lvWaitTime) == 0)
+                while (fReceiveData(ref lvCmd, ref lvWaitTime) == cf_WAIT)
                 {
                     // Contempla Ritardo di risposta in condizioni critiche potrebbero volerci sino a 10s
                     // ad esempio su chiusura foglio di lavoro
