@@ -2314,12 +2314,12 @@ namespace M5FlashLib
                         byte lvErrorInt = fPrg_ReqDataProgramState(ref vfWaitTime);
                         // 0x01 means a BR reply arrived and vfProgramData holds the requested
                         // block.
-                        if (lvErrorInt == 0x01)
+                        if (lvErrorInt == cf_OK)
                         {
                             // Any result other than 0x01 from fCheckTransferEnd goes back to
                             // cfPRG_INIT. fWaitProgrammingState reads that as a failure.
                             if (fCheckTransferEnd(ref vfProgramData.StartDataAddr,
-                                                  ref vfProgramData.LengthData) == 0x01)
+                                                  ref vfProgramData.LengthData) == cf_OK)
                             {
                                 vfWaitTime = cfWAITSTATEREADHEAD;
 
@@ -2356,10 +2356,10 @@ namespace M5FlashLib
                         lvErrorInt = fPrg_ReqDataProgramState(ref vfWaitTime);
                         // Same as the first state, except that here the device may also end the
                         // transfer.
-                        if (lvErrorInt == 0x01)
+                        if (lvErrorInt == cf_OK)
                         {
                             if (fCheckTransferEnd(ref vfProgramData.StartDataAddr,
-                                                 ref vfProgramData.LengthData) == 0x01)
+                                                 ref vfProgramData.LengthData) == cf_OK)
                             {
                                 vfWaitTime = cfWAITSTATEREADHEAD;
                                 lvNextState = cfPRG_REQDATAPROGRAM;
@@ -2447,7 +2447,7 @@ namespace M5FlashLib
             {
                 string lvCmd = cfFSM_RESPPROGRAMMINGCMD;
                 byte lvResult = fReceiveData(ref lvCmd, ref aWaitTime);
-                if (lvResult == 0x01)
+                if (lvResult == cf_OK)
                 {
                     vfProgramData.StartDataAddr = System.BitConverter.ToUInt32(vfRxBuffer.buffer, 4);
                     vfProgramData.LengthData = System.BitConverter.ToUInt32(vfRxBuffer.buffer, 8);
@@ -2458,7 +2458,7 @@ namespace M5FlashLib
                     {
                         vfFSMProgressHandle.ProgressBar = cfBAR_ENDPROGR;
                     }
-                    return 0x01;
+                    return cf_OK;
                 }
                 else if (lvResult == cf_FWINMEM)
                 {
@@ -2471,7 +2471,7 @@ namespace M5FlashLib
                 else if (lvResult == cf_ERROR)
                 {
                     // 0x80 is cf_ERROR.
-                    return 0x80;
+                    return cf_ERROR;
                 }
                 else
                 {
@@ -2652,12 +2652,12 @@ namespace M5FlashLib
                 {
                     aLengthData = (uint)((vfM5FHandle.vfFileLength) - aStartAddress);
 
-                    return 0x01;
+                    return cf_OK;
                 }
                 else
                 {
 
-                    return 0x01;
+                    return cf_OK;
                 }
             }
             catch (Exception ex)
