@@ -1799,12 +1799,12 @@ namespace M5FlashLib
             try
             {
 
-                ushort lvTes = fProgrammingFSM();
-                if (lvTes == 0x0000)
+                ushort lvProgrammingState = fProgrammingFSM();
+                if (lvProgrammingState == 0x0000)
                 {
                     return cf_ERROR;
                 }
-                else if (lvTes == cfPRG_END)
+                else if (lvProgrammingState == cfPRG_END)
                 {
                     return cf_OK;
                 }
