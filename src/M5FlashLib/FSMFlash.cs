@@ -916,8 +916,8 @@ namespace M5FlashLib
                 sPppLoadChecksumTab();
 
                 // Init Variable
-                vfActualState = 0x0000;
-                vfProgrammingState = 0x0000;
+                vfActualState = cfFSM_INIT;
+                vfProgrammingState = cfPRG_INIT;
                 vfTxCounter = 0;
                 vfRxCounter = 0;
 
@@ -1800,7 +1800,7 @@ namespace M5FlashLib
             {
 
                 ushort lvProgrammingState = fProgrammingFSM();
-                if (lvProgrammingState == 0x0000)
+                if (lvProgrammingState == cfPRG_INIT)
                 {
                     return cf_ERROR;
                 }
@@ -3274,14 +3274,14 @@ namespace M5FlashLib
             //* Handle                     *
             //******************************
             afPppChecksumTab = new ushort[256];
-            vfActualState = 0x0000;
+            vfActualState = cfFSM_INIT;
             FSM_status_prev = 0x0000;
-            vfInitState = 0x0000;
+            vfInitState = cfFSM_INIT;
             // vfExitState and vfAbortState equal cfFSM_END and cfFSM_ABORT, so the value returned
             // by sUserloaderFSMStart can be compared against them.
-            vfExitState = 0x00FF;
+            vfExitState = cfFSM_END;
             vfErrorState = 0x0000;
-            vfAbortState = 0x00F0;
+            vfAbortState = cfFSM_ABORT;
 
             // control 
             vfProgrammingBaudRate = 15000;
@@ -3297,7 +3297,7 @@ namespace M5FlashLib
 
 
             // programming Instruction
-            vfProgrammingState = 0x0000;
+            vfProgrammingState = cfPRG_INIT;
             vfProgramAddress = 0;
             vfStartAddress = 0;
             vfMemoryProgrammed = 0;
