@@ -2369,26 +2369,26 @@ namespace M5FlashLib
 		//read process
 		public int fSerialRead()
 		{
-			int iii = 0;
+			int SerialRxByteCount = 0;
 
 			try
 			{
 				Array.Clear(afByteSerialBuffer, 0, afByteSerialBuffer.Length);
-				iii = vfObjSerial.BytesToRead;
+				SerialRxByteCount = vfObjSerial.BytesToRead;
 				// A pending count of 8192 or more returns -1 without reading, because
 				// afByteSerialBuffer holds only 8192 bytes.
-				if (iii >= cfMaxBufferSizeSerialPort)
+				if (SerialRxByteCount >= cfMaxBufferSizeSerialPort)
 				{
 					vfCOMErrorHandle = "Read error: Packet too big";
 					return -1;
 				}
 
-				if (iii > 0)
+				if (SerialRxByteCount > 0)
 				{
-					vfObjSerial.Read(afByteSerialBuffer, 0, iii);
+					vfObjSerial.Read(afByteSerialBuffer, 0, SerialRxByteCount);
 				}
 
-				return iii;
+				return SerialRxByteCount;
 
 			}
 			catch (Exception ex)
@@ -2402,17 +2402,17 @@ namespace M5FlashLib
 		//is a specific char in the serial input FIFO?
 		public bool fSerialFindOneByte(ref byte aOneByte)
 		{
-			int iii;
+			int SerialRxByteCount;
 			byte[] aByteSerialBuffer;
 			try
 			{
-				iii = vfObjSerial.BytesToRead;
+				SerialRxByteCount = vfObjSerial.BytesToRead;
 				// Reads only when exactly one byte is waiting; with zero or several bytes pending
 				// nothing is consumed and false is returned.
-				if (iii == 1)
+				if (SerialRxByteCount == 1)
 				{
-					aByteSerialBuffer = new byte[iii - (Int32)0 + 1];
-					vfObjSerial.Read(aByteSerialBuffer, 0, iii);
+					aByteSerialBuffer = new byte[SerialRxByteCount - (Int32)0 + 1];
+					vfObjSerial.Read(aByteSerialBuffer, 0, SerialRxByteCount);
 					if (aByteSerialBuffer[0] == aOneByte)
 						return true;
 
