@@ -1213,10 +1213,10 @@ namespace M5FlashLib
 				vfEEPromCheckSumPre = fEEPromCheckSumCalc(ref vfEEPromDataBuffer);
 
 				//Read Card pins 
-				ushort dummy = vfEEPromDataBuffer[(cfEE_PerCtrl_Add)];
+				ushort vPerCtrlOld = vfEEPromDataBuffer[(cfEE_PerCtrl_Add)];
 				// fGetModemStatus builds the card bits and a new peripheral-control word. Each
 				// line's invert flag is set so the pin reads as if not inverted.
-				if (!fGetModemStatus(ref vCard_Pin_Read, ref vPerCtrl, (ushort)dummy, ref FTDI_Obj))
+				if (!fGetModemStatus(ref vCard_Pin_Read, ref vPerCtrl, (ushort)vPerCtrlOld, ref FTDI_Obj))
 				{
 					this.FTDI_ObjClose("sFTDIEEPROMConn 3");
 					FTDI_LocID = 0;
