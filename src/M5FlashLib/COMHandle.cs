@@ -1216,7 +1216,7 @@ namespace M5FlashLib
 				ushort vPerCtrlOld = vfEEPromDataBuffer[(cfEE_PerCtrl_Add)];
 				// fGetModemStatus builds the card bits and a new peripheral-control word. Each
 				// line's invert flag is set so the pin reads as if not inverted.
-				if (!fGetModemStatus(ref vCard_Pin_Read, ref vPerCtrl, (ushort)vPerCtrlOld, ref FTDI_Obj))
+				if (!fGetModemStatus(ref vCard_Pin_Read, ref vPerCtrl, vPerCtrlOld, ref FTDI_Obj))
 				{
 					this.FTDI_ObjClose("sFTDIEEPROMConn 3");
 					FTDI_LocID = 0;
