@@ -196,8 +196,6 @@ namespace M5FlashLib
 
         /// <summary>
         /// Results of the state functions. cf_WAIT (0) means try again on the next call.
-        /// sUserloaderFSMStart compares against the literals 1 and 128, so cf_OK and cf_ERROR must
-        /// keep these values.
         /// </summary>
         const byte cf_OK = 0x01;
         const byte cf_END = 0x10;
@@ -2470,7 +2468,6 @@ namespace M5FlashLib
                 }
                 else if (lvResult == cf_ERROR)
                 {
-                    // 0x80 is cf_ERROR.
                     return cf_ERROR;
                 }
                 else
