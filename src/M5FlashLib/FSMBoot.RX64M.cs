@@ -14,8 +14,8 @@ namespace M5FlashLib
         /// </summary>
         public ushort RX64M_FSM()
         {
-            byte num1;
-            ushort num2;
+            byte nextState;
+            ushort function_return_value;
             try
             {
                 // RX64M_Fsm_Status selects the boot step. The steps follow the protocol order:
@@ -28,29 +28,29 @@ namespace M5FlashLib
                         switch (this.RX64M_Device_Type_Acquisition_Cmd())
                         {
                             case 1:
-                                num1 = 1;
-                                this.RX64M_change_sts(ref num1);
+                                nextState = 1;
+                                this.RX64M_change_sts(ref nextState);
                                 break;
                             case 128:
-                                num1 = 0;
+                                nextState = 0;
                                 // A result of 128 always hands state 0 to sTransitionFSM. The
                                 // message for the user has already been put in vfFSMErrorHandle by
                                 // the failing command.
-                                this.sTransitionFSM(ref num1);
+                                this.sTransitionFSM(ref nextState);
                                 break;
                         }
                         break;
                     case 1:
-                        num1 = 0;
-                        switch (this.RX64M_Endian_Notification_Cmd(ref num1))
+                        byte endianess = 0;
+                        switch (this.RX64M_Endian_Notification_Cmd(ref endianess))
                         {
                             case 1:
-                                num1 = 2;
-                                this.RX64M_change_sts(ref num1);
+                                nextState = 2;
+                                this.RX64M_change_sts(ref nextState);
                                 break;
                             case 128:
-                                num1 = 0;
-                                this.sTransitionFSM(ref num1);
+                                nextState = 0;
+                                this.sTransitionFSM(ref nextState);
                                 break;
                         }
                         break;
@@ -58,12 +58,12 @@ namespace M5FlashLib
                         switch (this.RX64M_Frequency_Setting_Cmd())
                         {
                             case 1:
-                                num1 = 3;
-                                this.RX64M_change_sts(ref num1);
+                                nextState = 3;
+                                this.RX64M_change_sts(ref nextState);
                                 break;
                             case 128:
-                                num1 = 0;
-                                this.sTransitionFSM(ref num1);
+                                nextState = 0;
+                                this.sTransitionFSM(ref nextState);
                                 break;
                         }
                         break;
@@ -74,12 +74,12 @@ namespace M5FlashLib
                         switch (this.RX64M_Bit_Rate_Setting_Cmd(ref this.vfProgrammingBaudRate))
                         {
                             case 1:
-                                num1 = 4;
-                                this.RX64M_change_sts(ref num1);
+                                nextState = 4;
+                                this.RX64M_change_sts(ref nextState);
                                 break;
                             case 128:
-                                num1 = 0;
-                                this.sTransitionFSM(ref num1);
+                                nextState = 0;
+                                this.sTransitionFSM(ref nextState);
                                 break;
                         }
                         break;
@@ -87,12 +87,12 @@ namespace M5FlashLib
                         switch (this.RX64M_Synchronization_Cmd())
                         {
                             case 1:
-                                num1 = 5;
-                                this.RX64M_change_sts(ref num1);
+                                nextState = 5;
+                                this.RX64M_change_sts(ref nextState);
                                 break;
                             case 128:
-                                num1 = 0;
-                                this.sTransitionFSM(ref num1);
+                                nextState = 0;
+                                this.sTransitionFSM(ref nextState);
                                 break;
                         }
                         break;
@@ -100,12 +100,12 @@ namespace M5FlashLib
                         switch (this.RX64M_ID_Authentication_Mode_Acquisition_Cmd())
                         {
                             case 1:
-                                num1 = 6;
-                                this.RX64M_change_sts(ref num1);
+                                nextState = 6;
+                                this.RX64M_change_sts(ref nextState);
                                 break;
                             case 128:
-                                num1 = 0;
-                                this.sTransitionFSM(ref num1);
+                                nextState = 0;
+                                this.sTransitionFSM(ref nextState);
                                 break;
                         }
                         break;
@@ -115,12 +115,12 @@ namespace M5FlashLib
                         switch (this.RX64M_Area_Erase_Cmd((byte)16))
                         {
                             case 1:
-                                num1 = 7;
-                                this.RX64M_change_sts(ref num1);
+                                nextState = 7;
+                                this.RX64M_change_sts(ref nextState);
                                 break;
                             case 128:
-                                num1 = 0;
-                                this.sTransitionFSM(ref num1);
+                                nextState = 0;
+                                this.sTransitionFSM(ref nextState);
                                 break;
                         }
                         break;
@@ -128,12 +128,12 @@ namespace M5FlashLib
                         switch (this.RX64M_Area_Erase_Cmd((byte)32))
                         {
                             case 1:
-                                num1 = 8;
-                                this.RX64M_change_sts(ref num1);
+                                nextState = 8;
+                                this.RX64M_change_sts(ref nextState);
                                 break;
                             case 128:
-                                num1 = 0;
-                                this.sTransitionFSM(ref num1);
+                                nextState = 0;
+                                this.sTransitionFSM(ref nextState);
                                 break;
                         }
                         break;
@@ -146,16 +146,16 @@ namespace M5FlashLib
                                 // settings.
                                 if (this.vfBootModeActive == FSMBoot.eBootModes.cfERASE_ONLY)
                                 {
-                                    num1 = 101;
-                                    this.sTransitionFSM(ref num1);
+                                    nextState = 101;
+                                    this.sTransitionFSM(ref nextState);
                                     break;
                                 }
-                                num1 = 9;
-                                this.RX64M_change_sts(ref num1);
+                                nextState = 9;
+                                this.RX64M_change_sts(ref nextState);
                                 break;
                             case 128:
-                                num1 = 0;
-                                this.sTransitionFSM(ref num1);
+                                nextState = 0;
+                                this.sTransitionFSM(ref nextState);
                                 break;
                         }
                         break;
@@ -163,12 +163,12 @@ namespace M5FlashLib
                         switch (this.RX64M_configuration_clearing_Cmd())
                         {
                             case 1:
-                                num1 = 10;
-                                this.RX64M_change_sts(ref num1);
+                                nextState = 10;
+                                this.RX64M_change_sts(ref nextState);
                                 break;
                             case 128:
-                                num1 = 0;
-                                this.sTransitionFSM(ref num1);
+                                nextState = 0;
+                                this.sTransitionFSM(ref nextState);
                                 break;
                         }
                         break;
@@ -176,12 +176,12 @@ namespace M5FlashLib
                         switch (this.RX64M_Programming_Cmd())
                         {
                             case 1:
-                                num1 = 11;
-                                this.RX64M_change_sts(ref num1);
+                                nextState = 11;
+                                this.RX64M_change_sts(ref nextState);
                                 break;
                             case 128:
-                                num1 = 0;
-                                this.sTransitionFSM(ref num1);
+                                nextState = 0;
+                                this.sTransitionFSM(ref nextState);
                                 break;
                         }
                         break;
@@ -189,12 +189,12 @@ namespace M5FlashLib
                         switch (this.RX64M_OFS_Setting_Cmd())
                         {
                             case 1:
-                                num1 = 12;
-                                this.RX64M_change_sts(ref num1);
+                                nextState = 12;
+                                this.RX64M_change_sts(ref nextState);
                                 break;
                             case 128:
-                                num1 = 0;
-                                this.sTransitionFSM(ref num1);
+                                nextState = 0;
+                                this.sTransitionFSM(ref nextState);
                                 break;
                         }
                         break;
@@ -202,12 +202,12 @@ namespace M5FlashLib
                         switch (this.RX64M_Endian_Setting_Cmd())
                         {
                             case 1:
-                                num1 = 13;
-                                this.RX64M_change_sts(ref num1);
+                                nextState = 13;
+                                this.RX64M_change_sts(ref nextState);
                                 break;
                             case 128:
-                                num1 = 0;
-                                this.sTransitionFSM(ref num1);
+                                nextState = 0;
+                                this.sTransitionFSM(ref nextState);
                                 break;
                         }
                         break;
@@ -215,12 +215,12 @@ namespace M5FlashLib
                         switch (this.RX64M_ID_code_setting_Cmd())
                         {
                             case 1:
-                                num1 = 14;
-                                this.RX64M_change_sts(ref num1);
+                                nextState = 14;
+                                this.RX64M_change_sts(ref nextState);
                                 break;
                             case 128:
-                                num1 = 0;
-                                this.sTransitionFSM(ref num1);
+                                nextState = 0;
+                                this.sTransitionFSM(ref nextState);
                                 break;
                         }
                         break;
@@ -228,12 +228,12 @@ namespace M5FlashLib
                         switch (this.RX64M_ID_code_acquisition_Cmd())
                         {
                             case 1:
-                                num1 = 15;
-                                this.RX64M_change_sts(ref num1);
+                                nextState = 15;
+                                this.RX64M_change_sts(ref nextState);
                                 break;
                             case 128:
-                                num1 = 0;
-                                this.sTransitionFSM(ref num1);
+                                nextState = 0;
+                                this.sTransitionFSM(ref nextState);
                                 break;
                         }
                         break;
@@ -243,12 +243,12 @@ namespace M5FlashLib
                             case 1:
                                 // Last step of a full run. Success goes to state 101, the same end
                                 // state used by erase-only mode.
-                                num1 = 101;
-                                this.sTransitionFSM(ref num1);
+                                nextState = 101;
+                                this.sTransitionFSM(ref nextState);
                                 break;
                             case 128:
-                                num1 = 0;
-                                this.sTransitionFSM(ref num1);
+                                nextState = 0;
+                                this.sTransitionFSM(ref nextState);
                                 break;
                         }
                         break;
@@ -256,21 +256,21 @@ namespace M5FlashLib
                         // An unknown step value is treated as a failure, not skipped, so the
                         // sequence cannot stall in an unhandled state.
                         this.vfFSMErrorHandle = "FSM Status Unknow";
-                        num1 = 0;
-                        this.sTransitionFSM(ref num1);
+                        nextState = 0;
+                        this.sTransitionFSM(ref nextState);
                         break;
                 }
-                num2 = this.vfActualState;
+                function_return_value = this.vfActualState;
             }
             catch (Exception ex)
             {
                 ProjectData.SetProjectError(ex);
                 this.vfStrErrorString = "Class name: FSMBoot\r\n\r\nError source: " + ex.Source + "\r\n" + "\r\nError StackTrace: " + ex.StackTrace + "\r\n" + "\r\nError Message: " + ex.Message;
                 Module1.MsgErr(this.vfStrErrorString);
-                num2 = this.vfActualState;
+                function_return_value = this.vfActualState;
                 ProjectData.ClearProjectError();
             }
-            return num2;
+            return function_return_value;
         }
 
         /// <summary>
