@@ -280,7 +280,7 @@ namespace M5FlashLib
         /// </summary>
         private ushort RX64M_Device_Type_Acquisition_Cmd()
         {
-            ushort num1 = 0;
+            ushort function_return_value = 0;
             try
             {
                 switch (this.RX64M_Sts)
@@ -313,22 +313,22 @@ namespace M5FlashLib
                     case 2:
                         // A negative count means a port error. A count below 6 means the reply is
                         // not complete yet, so the state stays at 2 until the 2000 ms timeout.
-                        int num4 = this.vfCOMHandle.fSerialRead();
-                        if (num4 < 0)
+                        int SerialRxByteCount = this.vfCOMHandle.fSerialRead();
+                        if (SerialRxByteCount < 0)
                         {
                             this.vfFSMErrorHandle = "RX64M Device Type Acquisition Command\r\nSerial - General error";
-                            num1 = 128;
+                            function_return_value = 128;
                             break;
                         }
-                        else if (num4 >= 6)
+                        else if (SerialRxByteCount >= 6)
                         {
                             // The buffer is sized to exactly the bytes received, so any later
                             // index assumes at least 6 bytes. That is the minimum checked above.
-                            this.RX64M_RX_Buf = new byte[num4 - 1 + 1];
-                            this.RX64M_TX_Buf = new byte[num4 - 1 + 1];
-                            uint num5 = Convert.ToUInt32(num4 - 1);
+                            this.RX64M_RX_Buf = new byte[SerialRxByteCount - 1 + 1];
+                            this.RX64M_TX_Buf = new byte[SerialRxByteCount - 1 + 1];
+                            uint loopTo = Convert.ToUInt32(SerialRxByteCount - 1);
                             uint index = 0;
-                            while ((int)index <= (int)num5)
+                            while ((int)index <= (int)loopTo)
                             {
                                 this.RX64M_RX_Buf[(int)index] = this.vfCOMHandle.afByteSerialBuffer[(int)index];
                                 checked { ++index; }
@@ -345,7 +345,7 @@ namespace M5FlashLib
                         if (this.WaitTimer(ref ms2))
                         {
                             this.vfFSMErrorHandle = "RX64M Device Type Acquisition Command\r\nSerial - Timeout error";
-                            num1 = 128;
+                            function_return_value = 128;
                         }
                         break;
                     case 3:
@@ -363,11 +363,11 @@ namespace M5FlashLib
                         {
                             if (this.RX64M_RX_Buf[3] == 184)
                             {
-                                byte num7 = this.RX64M_RX_Buf[4];
+                                byte errorCode = this.RX64M_RX_Buf[4];
                                 // Subtracting 193 maps error codes 193, 194 and 195 to cases 0, 1
                                 // and 2. Anything lower wraps to a large unsigned value and falls
                                 // into default.
-                                switch ((uint)num7 - 193U)
+                                switch ((uint)errorCode - 193U)
                                 {
                                     case 0:
                                         this.vfFSMErrorHandle = "RX64M Device Type Acquisition Command\r\nPacket Error";
@@ -385,7 +385,7 @@ namespace M5FlashLib
                             }
                             else
                                 this.vfFSMErrorHandle = "RX64M Device Type Acquisition Command\r\nSerial Data Error";
-                            num1 = 128;
+                            function_return_value = 128;
                             break;
                         }
                     case 4:
@@ -398,23 +398,23 @@ namespace M5FlashLib
                         }
                         break;
                     case 5:
-                        int num8 = this.vfCOMHandle.fSerialRead();
-                        if (num8 < 0)
+                        int SecondRxByteCount = this.vfCOMHandle.fSerialRead();
+                        if (SecondRxByteCount < 0)
                         {
                             this.vfFSMErrorHandle = "RX64M Device Type Acquisition Command\r\nSerial - General error";
-                            num1 = 128;
+                            function_return_value = 128;
                             break;
                         }
                         else
                         {
                             // The second reply is only accepted once at least 30 bytes have
                             // arrived.
-                            if (num8 >= 30)
+                            if (SecondRxByteCount >= 30)
                             {
-                                this.RX64M_RX_Buf = new byte[num8 - 1 + 1];
-                                uint num9 = Convert.ToUInt32(num8 - 1);
+                                this.RX64M_RX_Buf = new byte[SecondRxByteCount - 1 + 1];
+                                uint loopTo = Convert.ToUInt32(SecondRxByteCount - 1);
                                 uint index = 0;
-                                while ((int)index <= (int)num9)
+                                while ((int)index <= (int)loopTo)
                                 {
                                     this.RX64M_RX_Buf[(int)index] = this.vfCOMHandle.afByteSerialBuffer[(int)index];
                                     checked { ++index; }
@@ -426,7 +426,7 @@ namespace M5FlashLib
                             if (this.WaitTimer(ref ms4))
                             {
                                 this.vfFSMErrorHandle = "RX64M Device Type Acquisition Command\r\nSerial - Timeout error";
-                                num1 = 128;
+                                function_return_value = 128;
                             }
                             break;
                         }
@@ -442,15 +442,15 @@ namespace M5FlashLib
                             // Verbose is set after ProgressStr, presumably so the message text is
                             // in place when it is shown.
                             this.vfFSMProgressHandle.Verbose = num11 != 0;
-                            num1 = 1;
+                            function_return_value = 1;
                             break;
                         }
                         else
                         {
                             if (this.RX64M_RX_Buf[3] == 184)
                             {
-                                byte num7 = this.RX64M_RX_Buf[4];
-                                switch ((uint)num7 - 193U)
+                                byte errorCode = this.RX64M_RX_Buf[4];
+                                switch ((uint)errorCode - 193U)
                                 {
                                     case 0:
                                         this.vfFSMErrorHandle = "RX64M Device Type Acquisition Command\r\nPacket Error";
@@ -468,14 +468,14 @@ namespace M5FlashLib
                             }
                             else
                                 this.vfFSMErrorHandle = "RX64M Device Type Acquisition Command\r\nSerial Data Error";
-                            num1 = 128;
+                            function_return_value = 128;
                             break;
                         }
                     default:
                         byte num13 = 0;
                         this.RX64M_command_change_status(ref num13);
                         this.vfFSMErrorHandle = "RX64M Device Type Acquisition Command\r\nProgramming send command - Software error";
-                        num1 = 128;
+                        function_return_value = 128;
                         break;
                 }
             }
@@ -484,10 +484,10 @@ namespace M5FlashLib
                 ProjectData.SetProjectError(ex);
                 this.vfStrErrorString = "Class name: FSMBoot\r\n\r\nError source: " + ex.Source + "\r\n" + "\r\nError StackTrace: " + ex.StackTrace + "\r\n" + "\r\nError Message: " + ex.Message;
                 Module1.MsgErr(this.vfStrErrorString);
-                num1 = 128;
+                function_return_value = 128;
                 ProjectData.ClearProjectError();
             }
-            return num1;
+            return function_return_value;
         }
 
         /// <summary>
@@ -496,8 +496,8 @@ namespace M5FlashLib
         /// </summary>
         private ushort RX64M_Endian_Notification_Cmd(ref byte endianess)
         {
-            ushort num1 = 0;
-            int num2 = 0;
+            ushort function_return_value = 0;
+            int SerialRxByteCount = 0;
             try
             {
                 switch (this.RX64M_Sts)
@@ -527,23 +527,23 @@ namespace M5FlashLib
                         }
                         break;
                     case 2:
-                        num2 = this.vfCOMHandle.fSerialRead();
-                        if (num2 < 0)
+                        SerialRxByteCount = this.vfCOMHandle.fSerialRead();
+                        if (SerialRxByteCount < 0)
                         {
                             this.vfFSMErrorHandle = "RX64M Endian Notification Command\r\nSerial - General error";
-                            num1 = 128;
+                            function_return_value = 128;
                             break;
                         }
                         else
                         {
                             // Replies shorter than 6 bytes keep the method waiting in sub-step 2
                             // until the 2000 ms timeout.
-                            if (num2 >= 6)
+                            if (SerialRxByteCount >= 6)
                             {
-                                this.RX64M_RX_Buf = new byte[num2 - 1 + 1];
-                                uint num5 = Convert.ToUInt32(num2 - 1);
+                                this.RX64M_RX_Buf = new byte[SerialRxByteCount - 1 + 1];
+                                uint loopTo = Convert.ToUInt32(SerialRxByteCount - 1);
                                 uint index = 0;
-                                while ((int)index <= (int)num5)
+                                while ((int)index <= (int)loopTo)
                                 {
                                     this.RX64M_RX_Buf[(int)index] = this.vfCOMHandle.afByteSerialBuffer[(int)index];
                                     checked { ++index; }
@@ -555,7 +555,7 @@ namespace M5FlashLib
                             if (this.WaitTimer(ref ms2))
                             {
                                 this.vfFSMErrorHandle = "RX64M Endian Notification Command\r\nSerial - Timeout error";
-                                num1 = 128;
+                                function_return_value = 128;
                             }
                             break;
                         }
@@ -568,15 +568,15 @@ namespace M5FlashLib
                             this.vfFSMProgressHandle.ProgressStr = "Endian Notification     --> OK";
                             int num7 = 1;
                             this.vfFSMProgressHandle.Verbose = num7 != 0;
-                            num1 = 1;
+                            function_return_value = 1;
                             break;
                         }
                         else
                         {
                             if (this.RX64M_RX_Buf[3] == 182)
                             {
-                                byte num8 = this.RX64M_RX_Buf[4];
-                                switch ((uint)num8 - 193U)
+                                byte errorCode = this.RX64M_RX_Buf[4];
+                                switch ((uint)errorCode - 193U)
                                 {
                                     case 0:
                                         this.vfFSMErrorHandle = "RX64M Endian Notification Command\r\nPacket Error";
@@ -591,7 +591,7 @@ namespace M5FlashLib
                                         // 215 is the only command-specific error code recognised
                                         // here. Other codes outside 193..195 are reported as a
                                         // data error.
-                                        if (num8 == 215)
+                                        if (errorCode == 215)
                                             this.vfFSMErrorHandle = "RX64M Endian Notification Command\r\nEndian Error";
                                         else
                                             this.vfFSMErrorHandle = "RX64M Endian Notification Command\r\nSerial data error";
@@ -600,14 +600,14 @@ namespace M5FlashLib
                             }
                             else
                                 this.vfFSMErrorHandle = "RX64M Endian Notification Command\r\nSerial data error";
-                            num1 = 128;
+                            function_return_value = 128;
                             break;
                         }
                     default:
                         byte num10 = 0;
                         this.RX64M_command_change_status(ref num10);
                         this.vfFSMErrorHandle = "RX64M Endian Notification Command\r\nProgramming send command - Software error";
-                        num1 = 128;
+                        function_return_value = 128;
                         break;
                 }
             }
@@ -616,10 +616,10 @@ namespace M5FlashLib
                 ProjectData.SetProjectError(ex);
                 this.vfStrErrorString = "Class name: FSMBoot\r\n\r\nError source: " + ex.Source + "\r\n" + "\r\nError StackTrace: " + ex.StackTrace + "\r\n" + "\r\nError Message: " + ex.Message;
                 Module1.MsgErr(this.vfStrErrorString);
-                num1 = 128;
+                function_return_value = 128;
                 ProjectData.ClearProjectError();
             }
-            return num1;
+            return function_return_value;
         }
 
         /// <summary>
@@ -628,7 +628,7 @@ namespace M5FlashLib
         /// </summary>
         private ushort RX64M_Frequency_Setting_Cmd()
         {
-            ushort num1 = 0;
+            ushort function_return_value = 0;
             try
             {
                 switch (this.RX64M_Sts)
@@ -647,17 +647,17 @@ namespace M5FlashLib
                         this.RX64M_TX_Buf[9] = 39;
                         this.RX64M_TX_Buf[10] = 14;
                         this.RX64M_TX_Buf[11] = 0;
-                        int num2 = 0;
+                        int i = 0;
                         // Sums length and data bytes 1..11, which is eleven bytes, so byte 12
                         // makes the total zero modulo 256. Changing any of bytes 1..11 updates the
                         // checksum automatically.
                         int checksum = 0;
                         do
                         {
-                            checked { checksum += (int)this.RX64M_TX_Buf[1 + num2]; }
-                            checked { ++num2; }
+                            checked { checksum += (int)this.RX64M_TX_Buf[1 + i]; }
+                            checked { ++i; }
                         }
-                        while (num2 <= 10);
+                        while (i <= 10);
                         // Negating and masking gives the two's-complement low byte. For example, a
                         // sum of 300 gives -300 & 255 = 212, and 300+212 = 512, which is 0 modulo
                         // 256.
@@ -677,20 +677,20 @@ namespace M5FlashLib
                         }
                         break;
                     case 2:
-                        int num5 = this.vfCOMHandle.fSerialRead();
-                        if (num5 < 0)
+                        int SerialRxByteCount = this.vfCOMHandle.fSerialRead();
+                        if (SerialRxByteCount < 0)
                         {
                             this.vfFSMErrorHandle = "RX64M Frequency Setting Command\r\nSerial - General error";
-                            num1 = 128;
+                            function_return_value = 128;
                             break;
                         }
-                        else if (num5 >= 6)
+                        else if (SerialRxByteCount >= 6)
                         {
-                            this.RX64M_RX_Buf = new byte[num5 - 1 + 1];
-                            this.RX64M_TX_Buf = new byte[num5 - 1 + 1];
-                            uint num6 = Convert.ToUInt32(num5 - 1);
+                            this.RX64M_RX_Buf = new byte[SerialRxByteCount - 1 + 1];
+                            this.RX64M_TX_Buf = new byte[SerialRxByteCount - 1 + 1];
+                            uint loopTo = Convert.ToUInt32(SerialRxByteCount - 1);
                             uint index = 0;
-                            while ((int)index <= (int)num6)
+                            while ((int)index <= (int)loopTo)
                             {
                                 this.RX64M_RX_Buf[(int)index] = this.vfCOMHandle.afByteSerialBuffer[(int)index];
                                 checked { ++index; }
@@ -705,7 +705,7 @@ namespace M5FlashLib
                         if (this.WaitTimer(ref ms2))
                         {
                             this.vfFSMErrorHandle = "RX64M Frequency Setting Command\r\nSerial - Timeout error";
-                            num1 = 128;
+                            function_return_value = 128;
                         }
                         break;
                     case 3:
@@ -721,8 +721,8 @@ namespace M5FlashLib
                         {
                             if (this.RX64M_RX_Buf[3] == 178)
                             {
-                                byte num8 = this.RX64M_RX_Buf[4];
-                                switch ((uint)num8 - 193U)
+                                byte errorCode = this.RX64M_RX_Buf[4];
+                                switch ((uint)errorCode - 193U)
                                 {
                                     case 0:
                                         this.vfFSMErrorHandle = "RX64M Frequency Setting Command\r\nPacket Error";
@@ -740,7 +740,7 @@ namespace M5FlashLib
                             }
                             else
                                 this.vfFSMErrorHandle = "RX64M Frequency Setting Command\r\nSerial Data Error";
-                            num1 = 128;
+                            function_return_value = 128;
                             break;
                         }
                     case 4:
@@ -753,22 +753,22 @@ namespace M5FlashLib
                         }
                         break;
                     case 5:
-                        int num9 = this.vfCOMHandle.fSerialRead();
-                        if (num9 < 0)
+                        int SecondRxByteCount = this.vfCOMHandle.fSerialRead();
+                        if (SecondRxByteCount < 0)
                         {
                             this.vfFSMErrorHandle = "RX64M Frequency Setting Command\r\nSerial - General error";
-                            num1 = 128;
+                            function_return_value = 128;
                             break;
                         }
                         else
                         {
                             // The second reply must reach 14 bytes before it is parsed.
-                            if (num9 >= 14)
+                            if (SecondRxByteCount >= 14)
                             {
-                                this.RX64M_RX_Buf = new byte[num9 - 1 + 1];
-                                uint num10 = Convert.ToUInt32(num9 - 1);
+                                this.RX64M_RX_Buf = new byte[SecondRxByteCount - 1 + 1];
+                                uint loopTo = Convert.ToUInt32(SecondRxByteCount - 1);
                                 uint index = 0;
-                                while ((int)index <= (int)num10)
+                                while ((int)index <= (int)loopTo)
                                 {
                                     this.RX64M_RX_Buf[(int)index] = this.vfCOMHandle.afByteSerialBuffer[(int)index];
                                     checked { ++index; }
@@ -780,7 +780,7 @@ namespace M5FlashLib
                             if (this.WaitTimer(ref ms4))
                             {
                                 this.vfFSMErrorHandle = "RX64M Frequency Setting Command\r\nSerial - Timeout error";
-                                num1 = 128;
+                                function_return_value = 128;
                             }
                             break;
                         }
@@ -792,15 +792,15 @@ namespace M5FlashLib
                             this.vfFSMProgressHandle.ProgressStr = "Frequency Setting       --> OK";
                             int num12 = 1;
                             this.vfFSMProgressHandle.Verbose = num12 != 0;
-                            num1 = 1;
+                            function_return_value = 1;
                             break;
                         }
                         else
                         {
                             if (this.RX64M_RX_Buf[3] == 178)
                             {
-                                byte num8 = this.RX64M_RX_Buf[4];
-                                switch ((uint)num8 - 193U)
+                                byte errorCode = this.RX64M_RX_Buf[4];
+                                switch ((uint)errorCode - 193U)
                                 {
                                     case 0:
                                         this.vfFSMErrorHandle = "RX64M Frequency Setting Command\r\nPacket Error";
@@ -815,7 +815,7 @@ namespace M5FlashLib
                                         // 209 and 210 are the clock-specific error codes this
                                         // command recognises. Any other code is reported as a data
                                         // error.
-                                        switch (num8)
+                                        switch (errorCode)
                                         {
                                             case (byte)209:
                                                 this.vfFSMErrorHandle = "RX64M Frequency Setting Command\r\nInput Frequency Error";
@@ -832,14 +832,14 @@ namespace M5FlashLib
                             }
                             else
                                 this.vfFSMErrorHandle = "RX64M Frequency Setting Command\r\nSerial Data Error";
-                            num1 = 128;
+                            function_return_value = 128;
                             break;
                         }
                     default:
                         byte num16 = 0;
                         this.RX64M_command_change_status(ref num16);
                         this.vfFSMErrorHandle = "RX64M Frequency Setting Command\r\nProgramming send command - Software error";
-                        num1 = 128;
+                        function_return_value = 128;
                         break;
                 }
             }
@@ -848,10 +848,10 @@ namespace M5FlashLib
                 ProjectData.SetProjectError(ex);
                 this.vfStrErrorString = "Class name: FSMBoot\r\n\r\nError source: " + ex.Source + "\r\n" + "\r\nError StackTrace: " + ex.StackTrace + "\r\n" + "\r\nError Message: " + ex.Message;
                 Module1.MsgErr(this.vfStrErrorString);
-                num1 = 128;
+                function_return_value = 128;
                 ProjectData.ClearProjectError();
             }
-            return num1;
+            return function_return_value;
         }
 
         /// <summary>
@@ -860,8 +860,8 @@ namespace M5FlashLib
         /// </summary>
         private ushort RX64M_Bit_Rate_Setting_Cmd(ref ushort bitrate)
         {
-            ushort num1 = 0;
-            int num2 = 0;
+            ushort function_return_value = 0;
+            int SerialRxByteCount = 0;
             try
             {
                 switch (this.RX64M_Sts)
@@ -874,13 +874,13 @@ namespace M5FlashLib
                         this.RX64M_TX_Buf[3] = 52;
                         // The ushort maximum 65535 times 100 is 6553500, which fits in an int, so
                         // this checked multiply cannot overflow.
-                        int num3 = checked((int)bitrate * 100);
+                        int scaledBitRate = checked((int)bitrate * 100);
                         // Bytes 4..7 carry the value most significant byte first. Byte 7 is always
                         // 0, so the low 8 bits of the scaled value are never sent. For example,
                         // 1152 becomes 115200 = 0x0001C200, which is sent as 00 01 C2 00.
-                        this.RX64M_TX_Buf[4] = checked((byte)(((long)num3 & -16777216L) >> 24));
-                        this.RX64M_TX_Buf[5] = checked((byte)(((long)num3 & 16711680L) >> 16));
-                        this.RX64M_TX_Buf[6] = checked((byte)(((long)num3 & 65280L) >> 8));
+                        this.RX64M_TX_Buf[4] = checked((byte)(((long)scaledBitRate & -16777216L) >> 24));
+                        this.RX64M_TX_Buf[5] = checked((byte)(((long)scaledBitRate & 16711680L) >> 16));
+                        this.RX64M_TX_Buf[6] = checked((byte)(((long)scaledBitRate & 65280L) >> 8));
                         this.RX64M_TX_Buf[7] = 0;
                         // 57 = 0+5+52 for bytes 1..3. In the 1152 example the sum is 57+0+1+194+0
                         // = 252, so the checksum is 4.
@@ -900,21 +900,21 @@ namespace M5FlashLib
                         }
                         break;
                     case 2:
-                        num2 = this.vfCOMHandle.fSerialRead();
-                        if (num2 < 0)
+                        SerialRxByteCount = this.vfCOMHandle.fSerialRead();
+                        if (SerialRxByteCount < 0)
                         {
                             this.vfFSMErrorHandle = "RX64M Bit-Rate Setting Command\r\nSerial - General error";
-                            num1 = 128;
+                            function_return_value = 128;
                             break;
                         }
                         else
                         {
-                            if (num2 >= 6)
+                            if (SerialRxByteCount >= 6)
                             {
-                                this.RX64M_RX_Buf = new byte[num2 - 1 + 1];
-                                uint num6 = Convert.ToUInt32(num2 - 1);
+                                this.RX64M_RX_Buf = new byte[SerialRxByteCount - 1 + 1];
+                                uint loopTo = Convert.ToUInt32(SerialRxByteCount - 1);
                                 uint index = 0;
-                                while ((int)index <= (int)num6)
+                                while ((int)index <= (int)loopTo)
                                 {
                                     this.RX64M_RX_Buf[(int)index] = this.vfCOMHandle.afByteSerialBuffer[(int)index];
                                     checked { ++index; }
@@ -926,7 +926,7 @@ namespace M5FlashLib
                             if (this.WaitTimer(ref ms2))
                             {
                                 this.vfFSMErrorHandle = "RX64M Bit-Rate Setting Command\r\nSerial - Timeout error";
-                                num1 = 128;
+                                function_return_value = 128;
                             }
                             break;
                         }
@@ -946,12 +946,12 @@ namespace M5FlashLib
                             this.vfCOMHandle.NewBaudRateValue = this.vfProgrammingBaudRate;
                             if (this.vfCOMHandle.NewBaudRateCom())
                             {
-                                num1 = 1;
+                                function_return_value = 1;
                             }
                             else
                             {
                                 this.vfFSMErrorHandle = "Bit rate setting error - COM problem error";
-                                num1 = 128;
+                                function_return_value = 128;
                             }
                             break;
                         }
@@ -959,8 +959,8 @@ namespace M5FlashLib
                         {
                             if (this.RX64M_RX_Buf[3] == 180)
                             {
-                                byte num9 = this.RX64M_RX_Buf[4];
-                                switch ((uint)num9 - 193U)
+                                byte errorCode = this.RX64M_RX_Buf[4];
+                                switch ((uint)errorCode - 193U)
                                 {
                                     case 0:
                                         this.vfFSMErrorHandle = "RX64M Bit Rate Setting Command\r\nPacket Error";
@@ -974,7 +974,7 @@ namespace M5FlashLib
                                     default:
                                         // 212 is the only bit-rate-specific error code recognised.
                                         // Other codes are reported as a data error.
-                                        if (num9 == 212)
+                                        if (errorCode == 212)
                                             this.vfFSMErrorHandle = "RX64M Bit Rate Setting Command\r\nBit Rate Error";
                                         else
                                             this.vfFSMErrorHandle = "RX64M Bit Rate Setting Command\r\nSerial data error";
@@ -983,14 +983,14 @@ namespace M5FlashLib
                             }
                             else
                                 this.vfFSMErrorHandle = "RX64M Bit Rate Setting Command\r\nSerial data error";
-                            num1 = 128;
+                            function_return_value = 128;
                             break;
                         }
                     default:
                         byte num11 = 0;
                         this.RX64M_command_change_status(ref num11);
                         this.vfFSMErrorHandle = "RX64M Bit-Rate Setting Command\r\nProgramming send command - Software error";
-                        num1 = 128;
+                        function_return_value = 128;
                         break;
                 }
             }
@@ -999,10 +999,10 @@ namespace M5FlashLib
                 ProjectData.SetProjectError(ex);
                 this.vfStrErrorString = "Class name: FSMBoot\r\n\r\nError source: " + ex.Source + "\r\n" + "\r\nError StackTrace: " + ex.StackTrace + "\r\n" + "\r\nError Message: " + ex.Message;
                 Module1.MsgErr(this.vfStrErrorString);
-                num1 = 128;
+                function_return_value = 128;
                 ProjectData.ClearProjectError();
             }
-            return num1;
+            return function_return_value;
         }
     }
 }
