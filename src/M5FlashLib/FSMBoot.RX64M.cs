@@ -438,10 +438,9 @@ namespace M5FlashLib
                         if (this.RX64M_RX_Buf[3] == 56)
                         {
                             this.vfFSMProgressHandle.ProgressStr = "Device Type Acquisition --> OK";
-                            int num11 = 1;
                             // Verbose is set after ProgressStr, presumably so the message text is
                             // in place when it is shown.
-                            this.vfFSMProgressHandle.Verbose = num11 != 0;
+                            this.vfFSMProgressHandle.Verbose = true;
                             function_return_value = 1;
                             break;
                         }
@@ -566,8 +565,7 @@ namespace M5FlashLib
                         if (this.RX64M_RX_Buf[3] == 54)
                         {
                             this.vfFSMProgressHandle.ProgressStr = "Endian Notification     --> OK";
-                            int num7 = 1;
-                            this.vfFSMProgressHandle.Verbose = num7 != 0;
+                            this.vfFSMProgressHandle.Verbose = true;
                             function_return_value = 1;
                             break;
                         }
@@ -790,8 +788,7 @@ namespace M5FlashLib
                         if (this.RX64M_RX_Buf[3] == 50)
                         {
                             this.vfFSMProgressHandle.ProgressStr = "Frequency Setting       --> OK";
-                            int num12 = 1;
-                            this.vfFSMProgressHandle.Verbose = num12 != 0;
+                            this.vfFSMProgressHandle.Verbose = true;
                             function_return_value = 1;
                             break;
                         }
@@ -937,8 +934,7 @@ namespace M5FlashLib
                         if (this.RX64M_RX_Buf[3] == 52)
                         {
                             this.vfFSMProgressHandle.ProgressStr = "Bit-Rate Setting        --> OK";
-                            int num8 = 1;
-                            this.vfFSMProgressHandle.Verbose = num8 != 0;
+                            this.vfFSMProgressHandle.Verbose = true;
                             // The host port changes rate only after the device has confirmed,
                             // because both ends have to switch together for the following sync
                             // step. If the local change fails, the step reports 128 even though
