@@ -112,7 +112,7 @@ namespace M5FlashLib
                     case 6:
                         // The three erase steps pass 16, 32 and then 0 as the area argument, in
                         // that order.
-                        switch (this.RX64M_Area_Erase_Cmd((byte)16))
+                        switch (this.RX64M_Area_Erase_Cmd(16))
                         {
                             case 1:
                                 nextState = 7;
@@ -125,7 +125,7 @@ namespace M5FlashLib
                         }
                         break;
                     case 7:
-                        switch (this.RX64M_Area_Erase_Cmd((byte)32))
+                        switch (this.RX64M_Area_Erase_Cmd(32))
                         {
                             case 1:
                                 nextState = 8;
@@ -138,7 +138,7 @@ namespace M5FlashLib
                         }
                         break;
                     case 8:
-                        switch (this.RX64M_Area_Erase_Cmd((byte)0))
+                        switch (this.RX64M_Area_Erase_Cmd(0))
                         {
                             case 1:
                                 // In erase-only mode the sequence ends here with state 101. It
@@ -814,10 +814,10 @@ namespace M5FlashLib
                                         // error.
                                         switch (errorCode)
                                         {
-                                            case (byte)209:
+                                            case 209:
                                                 this.vfFSMErrorHandle = "RX64M Frequency Setting Command\r\nInput Frequency Error";
                                                 break;
-                                            case (byte)210:
+                                            case 210:
                                                 this.vfFSMErrorHandle = "RX64M Frequency Setting Command\r\nSystem Clock ICLK Frequency Error";
                                                 break;
                                             default:
