@@ -212,29 +212,29 @@ namespace M5FlashLib
     /// </summary>
     private uint TimerDuration()
     {
-      uint num4;
+      uint function_return_value;
       try
       {
         // Example: a start of -1 maps to 2147483647, and a current value of 5 maps to 2147483653,
         // giving 6.
-        uint num1 = checked ((uint) unchecked ((long) this.vfStartTimerDuration - -2147483648L));
-        uint num2 = checked ((uint) unchecked ((long) My.MyProject.Computer.Clock.TickCount - -2147483648L));
-        uint num3;
-        if (num1 <= num2)
-          num3 = checked (num2 - num1);
+        uint startTicks = checked ((uint) unchecked ((long) this.vfStartTimerDuration - -2147483648L));
+        uint currentTicks = checked ((uint) unchecked ((long) My.MyProject.Computer.Clock.TickCount - -2147483648L));
+        uint elapsed;
+        if (startTicks <= currentTicks)
+          elapsed = checked (currentTicks - startTicks);
         else
-          num3 = checked (uint.MaxValue - (num1 - num2));
-        num4 = num3;
+          elapsed = checked (uint.MaxValue - (startTicks - currentTicks));
+        function_return_value = elapsed;
       }
       catch (Exception ex)
       {
         ProjectData.SetProjectError(ex);
         this.vfStrErrorString = "Class name: FSMBoot\r\n\r\nError source: " + ex.Source + "\r\n" + ("\r\nError StackTrace: " + ex.StackTrace + "\r\n") + "\r\nError Message: " + ex.Message;
         Module1.MsgErr(this.vfStrErrorString);
-        num4 = 0U;
+        function_return_value = 0U;
         ProjectData.ClearProjectError();
       }
-      return num4;
+      return function_return_value;
     }
 
     private void StartTimerDuration()
