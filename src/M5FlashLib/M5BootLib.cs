@@ -145,9 +145,8 @@ namespace M5FlashLib
         this.vfStrErrorString = "Class name: FSMBoot\r\n\r\nError source: " + ex.Source + "\r\n" + ("\r\nError StackTrace: " + ex.StackTrace + "\r\n") + "\r\nError Message: " + ex.Message;
         Module1.MsgErr(this.vfStrErrorString);
         this.vfErrorDesc = ex.Message;
-        uint num = 2;
         ProjectData.ClearProjectError();
-        return num;
+        return 2;
       }
     }
 
