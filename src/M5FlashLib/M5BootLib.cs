@@ -63,7 +63,7 @@ namespace M5FlashLib
           this.vfErrorDesc = (string) null;
           this.vfProgressSts = 0U;
           // Baud rate code 1152 matches cfBR_115200. It is always used, whatever Com_Speed says.
-          this.vfProgrammingBaudRate = (ushort) 1152;
+          this.vfProgrammingBaudRate = M5BootLib.cfBR_115200;
           this.vfProgressBarValue = 0;
           if (Operators.CompareString(this.vfPathNameFileName, (string) null, false) == 0)
           {
@@ -85,7 +85,7 @@ namespace M5FlashLib
           this.vfFSMBoot.BootProgramCaller = PrgCaller;
             this.vfFSMBoot.Com_Speed = Com_Speed;
           // The file is checked only in cfBOOTSINGLE2 mode, before the worker starts.
-          if (aBootModeActive == FSMBoot.eBootModes.cfBOOTSINGLE2 && this.CheckFile(micro, ref board_current) != 0U)
+          if (aBootModeActive == FSMBoot.eBootModes.cfBOOTSINGLE2 && this.CheckFile(micro, ref board_current) != M5BootLib.cfOKFILE)
           {
             this.vfProgressSts = 2U;
             return;
@@ -123,7 +123,7 @@ namespace M5FlashLib
         else
         {
           this.vfErrorDesc = "File Empty";
-          return 1;
+          return M5BootLib.cfNAMEFILEEMPTY;
         }
         // INFOFILESTRUCT is a struct, so it is edited as a local copy and then written back.
         M5BootLib.INFOFILESTRUCT vfInfoFile1 = this.vfInfoFile;
@@ -135,7 +135,7 @@ namespace M5FlashLib
         if (!this.vfFSMBoot.fPrg_BootNewFwCheck(micro, ref board_current))
         {
           this.vfErrorDesc = this.vfFSMBoot.vfFSMErrorHandle;
-          return 2;
+          return M5BootLib.cfFILEERROR;
         }
         return M5BootLib.cfOKFILE;
       }
@@ -146,7 +146,7 @@ namespace M5FlashLib
         Module1.MsgErr(this.vfStrErrorString);
         this.vfErrorDesc = ex.Message;
         ProjectData.ClearProjectError();
-        return 2;
+        return M5BootLib.cfFILEERROR;
       }
     }
 
