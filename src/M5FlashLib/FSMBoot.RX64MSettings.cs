@@ -18,7 +18,7 @@ namespace M5FlashLib
 
             // Running checksum. Only its low byte is used, so wrap-around from the ushort casts
             // does not change the result.
-            uint temp = 0;
+            uint checksum = 0;
             int i;
             int Readsize = 0;
             byte sts;
@@ -78,12 +78,12 @@ namespace M5FlashLib
                             // The sum covers bytes 1 through 11: the length, the command and the
                             // data, but not the leading 0x01.
                             for (i = 0x01; i <= (11); i++)
-                                temp = (ushort)(temp + RX64M_TX_Buf[i]);
+                                checksum = (ushort)(checksum + RX64M_TX_Buf[i]);
 
                             // '-' binds tighter than '&', so this is the two's complement of the
                             // sum's low byte, and bytes 1..12 then add to 0 mod 256. Example: a
                             // sum of 0x4D gives 0xB3.
-                            RX64M_TX_Buf[12] = (byte)(0x00 - temp & 0xff);
+                            RX64M_TX_Buf[12] = (byte)(0x00 - checksum & 0xff);
 
                             RX64M_TX_Buf[13] = 0x03;
                             vfCOMHandle.sSerialWrite(ref RX64M_TX_Buf);
@@ -258,7 +258,7 @@ namespace M5FlashLib
             ushort functionReturnValue = default;
 
 
-            uint temp = 0;
+            uint checksum = 0;
             int i;
             int Readsize = 0;
             byte sts;
@@ -299,9 +299,9 @@ namespace M5FlashLib
                             // Sum of bytes 1..4. Example with flag 0x01: 0x00+0x02+0x4A+0x01 =
                             // 0x4D, so the checksum is 0xB3.
                             for (i = 0x01; i <= (4); i++)
-                                temp = (ushort)(temp + RX64M_TX_Buf[i]);
+                                checksum = (ushort)(checksum + RX64M_TX_Buf[i]);
 
-                            RX64M_TX_Buf[5] = (byte)(0x00 - temp & 0xff);
+                            RX64M_TX_Buf[5] = (byte)(0x00 - checksum & 0xff);
 
                             RX64M_TX_Buf[6] = 0x03;
                             vfCOMHandle.sSerialWrite(ref RX64M_TX_Buf);
@@ -459,7 +459,7 @@ namespace M5FlashLib
             ushort functionReturnValue = default;
 
 
-            uint temp = 0;
+            uint checksum = 0;
             int i;
             int Readsize = 0;
             byte sts;
@@ -533,9 +533,9 @@ namespace M5FlashLib
                             // The checksum covers bytes 1..19, which are the length, the command
                             // and all 16 ID bytes.
                             for (i = 0x01; i <= (19); i++)
-                                temp = (ushort)(temp + RX64M_TX_Buf[i]);
+                                checksum = (ushort)(checksum + RX64M_TX_Buf[i]);
 
-                            RX64M_TX_Buf[20] = (byte)(0x00 - temp & 0xff);
+                            RX64M_TX_Buf[20] = (byte)(0x00 - checksum & 0xff);
 
                             RX64M_TX_Buf[21] = 0x03;
                             vfCOMHandle.sSerialWrite(ref RX64M_TX_Buf);
