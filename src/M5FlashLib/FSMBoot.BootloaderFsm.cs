@@ -57,7 +57,7 @@ namespace M5FlashLib
                 {
                     // Every boot mode continues to state 18. If init fails the machine stays at
                     // state 0, and vfFSMErrorHandle holds the reason when init set one.
-                    case 0: 
+                    case cfFSM_INIT: 
                         if (sBootloaderFSMInit(ref board_current)) 
                         {
                             switch (vfBootModeActive) 
@@ -82,7 +82,7 @@ namespace M5FlashLib
                             sTransitionFSM(ref nextState);
                         }
                         break;
-                    case 18: 
+                    case cfFSM_FTDIEEPROM: 
                         // The stopwatch starts only after the EEPROM write succeeds, so the
                         // elapsed time logged in the unmount state covers the unmount wait alone.
                         if (sFTDIEEPROMWrite(ref board_current)) 
@@ -123,7 +123,7 @@ namespace M5FlashLib
                             sTransitionFSM(ref nextState);
                         }
                         break;
-                    case 16: 
+                    case cfFSM_USBCONN: 
                         if (sFTDIConnState(ref board_current))
                         {
                             // The board check against the selected micro is done only in
@@ -194,7 +194,7 @@ namespace M5FlashLib
                             sTransitionFSM(ref nextState);
                         }
                         break;
-                    case 32: 
+                    case cfFSM_RESET: 
                         // Each board type picks its reset lines. When both micros are fitted, the
                         // second argument is true. If the board type matches none of these cases,
                         // result keeps its default of 0, the state does not change, and the check
@@ -228,7 +228,7 @@ namespace M5FlashLib
                             sTransitionFSM(ref nextState);
                         }
                         break;
-                    case 33: 
+                    case cfFSM_BOOTMODE: 
                         result = sBootModeState(ref board_current);
                         if (result == 1) 
                         {
@@ -261,7 +261,7 @@ namespace M5FlashLib
                             sTransitionFSM(ref nextState);
                         }
                         break;
-                    case 21: 
+                    case cfFSM_COMBAUDRATE: 
                         // The link starts at the initial value 96. The programming rate is set
                         // only after the switch succeeds and the state has moved on, so the adjust
                         // step in state 48 negotiates toward vfProgrammingBaudRate.
@@ -283,7 +283,7 @@ namespace M5FlashLib
                             sTransitionFSM(ref nextState);
                         }
                         break;
-                    case 48: 
+                    case cfFSM_BITRATEADJUST: 
                         result = fBitRateAdjustState();
                         if (result == 1) 
                         {
@@ -302,7 +302,7 @@ namespace M5FlashLib
                             sTransitionFSM(ref nextState);
                         }
                         break;
-                    case 49: 
+                    case cfFSM_BITRATEADJUSTEND: 
                         result = fBitRateAdjustEndState(ref board_current);
                         if (result == 1) 
                         {
@@ -332,7 +332,7 @@ namespace M5FlashLib
                             sTransitionFSM(ref nextState);
                         }
                         break;
-                    case 65: 
+                    case FSM_RX64M_FSM_STS: 
                         result = RX64M_FSM();
                         if (result == 1) 
                         {
@@ -345,7 +345,7 @@ namespace M5FlashLib
                             sTransitionFSM(ref nextState);
                         }
                         break;
-                    case 64: 
+                    case cfFSM_WAITINQUIRY: 
                         result = fWaitInquiryState();
                         if (result == 1) 
                         {
@@ -374,7 +374,7 @@ namespace M5FlashLib
                             sTransitionFSM(ref nextState);
                         }
                         break;
-                    case 96: 
+                    case cfFSM_PROGRAMMING: 
                         result = fWaitProgrammingState();
                         if (result == 1) 
                         {
@@ -387,7 +387,7 @@ namespace M5FlashLib
                             sTransitionFSM(ref nextState);
                         }
                         break;
-                    case 101: 
+                    case cfFSM_CLOSESERIAL: 
                         result = fCloseSerialState();
                         if (result == 1) 
                         {
@@ -400,7 +400,7 @@ namespace M5FlashLib
                             sTransitionFSM(ref nextState);
                         }
                         break;
-                    case 112: 
+                    case cfFSM_RESETAFTERPROGRAMMING: 
                         result = fMicroResetAfterProgrState();
                         if (result == 1) 
                         {
@@ -413,7 +413,7 @@ namespace M5FlashLib
                             sTransitionFSM(ref nextState);
                         }
                         break;
-                    case 128: 
+                    case cfFSM_USERBOOTAFTERRESET: 
                         result = fUserBootModeState();
                         if (result == 1) 
                         {
