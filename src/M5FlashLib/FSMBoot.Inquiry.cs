@@ -17,11 +17,11 @@ namespace M5FlashLib
             byte result;
             try
             {
-                byte b = 32;
-                byte b2 = 48;
+                byte s_Supported_Device_Req = 32;
+                byte s_Supported_Device_Resp = 48;
                 bool cMD_PROTECT = false;
                 int tReceiveTimeout = 500;
-                byte b3 = fReceiveData(ref b, ref b2, ref cMD_PROTECT, ref tReceiveTimeout);
+                byte b3 = fReceiveData(ref s_Supported_Device_Req, ref s_Supported_Device_Resp, ref cMD_PROTECT, ref tReceiveTimeout);
                 if (b3 == 1)
                 {
                     // Reading starts at index 2, after the response code and one more header byte.
