@@ -152,7 +152,7 @@ namespace M5FlashLib
 
     /// <summary>
     /// Worker loop: steps the state machine every 5 ms until it reports the exit state (status 1)
-    /// or the error state (status 2), then closes the serial port. An exception skips the close.
+    /// or the error state (status 2), then closes the serial port, also after an exception.
     /// </summary>
     private void sThreadBootloaderSafe(object o)
     {
@@ -200,6 +200,7 @@ namespace M5FlashLib
             ProjectData.SetProjectError(ex);
             this.vfStrErrorString = "Class name: FSMBoot\r\n\r\nError source: " + ex.Source + "\r\n" + ("\r\nError StackTrace: " + ex.StackTrace + "\r\n") + "\r\nError Message: " + ex.Message;
             Module1.MsgErr(this.vfStrErrorString);
+            this.vfFSMBoot.sBootloaderCloseSerial();
             ProjectData.ClearProjectError();
         }
     }

@@ -357,6 +357,8 @@ namespace M5FlashLib
                 vfStrErrorString = "Error source: " + ex.Source + "\r\n" + "\r\nError StackTrace: " + ex.StackTrace + "\r\n" + "\r\nError Message: " + ex.Message;
                 // visualizza dati eccezione
                 Module1.MsgErr(vfStrErrorString);
+                // chiudi porta seriale
+                vfFSMFlash.sUserloaderCloseSerial();
                 // imposta stato esci
                 vfProgressSts = 2;
             }

@@ -173,6 +173,30 @@ namespace Renrorix.Tests
         }
 
         [Fact]
+        public void M5BootLib_ClosesThePortWhenAStepThrows()
+        {
+            var com = new COMHandle(null) { vfComPort = SerialRig.Port, PrgCaller = COMHandle.EnumProgramCaller.RENRORIX_RESET };
+            Assert.True(com.sFTDICardDetect());
+            var board = (Board.Board_desc)typeof(M5Flash).GetMethod("ReadBoard", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { Board.BoardConnected });
+            var lib = new M5BootLib(null, com) { vfPathNameFileName = Mot("throws.mot", MotLines()), vfComPort = SerialRig.Port };
+            bool thrown = false;
+            lib.vfGraphManageLib = () =>
+            {
+                if (!thrown && com.fIsOpenPort())
+                {
+                    thrown = true;
+                    throw new InvalidOperationException("progress window gone");
+                }
+            };
+            lib.M5BootExe(FSMBoot.eBootModes.cfCOMPLETE, Board.EnumMicroType.RX21A, FSMBoot.EnumProgramCaller.RENRORIX_RESET, "", ref board);
+            var sw = Stopwatch.StartNew();
+            while (!(thrown && !com.fIsOpenPort()) && sw.ElapsedMilliseconds < 30000)
+                Thread.Sleep(50);
+            Assert.True(thrown);
+            Assert.False(com.fIsOpenPort());
+        }
+
+        [Fact]
         public void M5Flash_ReportsMissingFileClosedPortAndWrongBoard()
         {
             bool restarted;
