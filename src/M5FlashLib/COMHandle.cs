@@ -1448,7 +1448,8 @@ namespace M5FlashLib
 				}
 
 				// The inclusive bounds (<= MaxNum, <= MaxNum2, <= Numb) write the header word plus
-				// every character word of each string.
+				// every character word of each string; the serial loop goes on to the end of the
+				// cleared string area, so the chip holds the zeros the checksum counts.
 				for (ushort ii = 0; ii <= MaxNum; ii++)
 				{
 					ftStatus = FTDI_Obj.WriteEEPROMLocation((ushort)(cfEE_Manufacturer_Add + ii), vfEEPromDataBuffer[cfEE_Manufacturer_Add + ii]);
@@ -1471,7 +1472,7 @@ namespace M5FlashLib
 					}
 				}
 
-				for (ushort ii = 0; ii <= Numb; ii++)
+				for (ushort ii = 0; ii <= Numb || TempInt + ii < cfEE_Manufacturer_Add + cf_StringDescLen; ii++)
 				{
 					ftStatus = FTDI_Obj.WriteEEPROMLocation((UInt16)(TempInt + ii), vfEEPromDataBuffer[TempInt + ii]);
 					if (ftStatus != FTD2XX_NET.FTDI.FT_STATUS.FT_OK)

@@ -170,6 +170,16 @@ namespace Renrorix.Tests
             byte[] area = File.ReadAllBytes(SerialRig.Store + ".boot.bin");
             Assert.Equal(BootImage, area.Take(BootImage.Length).ToArray());
             Assert.All(area.Skip(BootImage.Length), b => Assert.Equal((byte)0xFF, b));
+
+            // The adapter's EEPROM held a longer product name before: the checksum written
+            // covers the words the chip now holds.
+            var chip = new FTD2XX_NET.FTDI();
+            chip.OpenByLocation(4097);
+            var words = new ushort[128];
+            for (uint i = 0; i < words.Length; i++)
+                chip.ReadEEPROMLocation(i, ref words[i]);
+            chip.Close();
+            Assert.Equal(new COMHandle(null).fEEPromCheckSumCalc(ref words), words[127]);
         }
 
         [Fact]
