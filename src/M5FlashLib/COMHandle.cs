@@ -2561,6 +2561,8 @@ namespace M5FlashLib
 					}
 					else
 					{
+						// The open was only a probe: the handle is let go for the next poll or step.
+						FTDI_ObjClose("IsFTDIdisconnect");
 						return false;
 					}
 				}
